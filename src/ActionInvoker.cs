@@ -1,0 +1,15 @@
+using UnityEngine;
+
+/// <summary>
+/// Component with empty Start and Update.
+/// </summary>
+public class ActionInvoker : MonoBehaviour
+{
+	void Start ()
+	{
+	}
+
+	void Update ()
+	{
+	}
+}

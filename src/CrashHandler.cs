@@ -1,0 +1,12 @@
+using UnityEngine;
+
+/// <summary>
+/// Has an empty Start only.
+/// </summary>
+public class CrashHandler : MonoBehaviour
+{
+    void Start()
+    {
+
+    }
+}
