@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 
 public enum DogAnimations {
+    None,
     Idle,
     Run,
     Jump,
@@ -28,6 +29,25 @@ public enum DogAnimations {
 
     StartPill,
     Boots,
+
+    Dig,
+    DigDown,
+    JetPack,
+    JumpDown,
+    FlyDown,
+    Pi,
+    Pi_idle,
+    IdleOfOf,
+    IdleSmell,
+    Scent,
+    SlowRun,
+    FearIdle,
+    SleepIdle,
+    EatIdle,
+    FoodIsComing,
+    FoodEnd,
+    Death,
+    DeathIdle,
 }
 
 /// <summary>

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using Extentions;
 
 /// <summary>
 /// Empty cell that draws borders and outer corners on the sides chosen by its sprite flags.

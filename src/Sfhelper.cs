@@ -1,6 +1,8 @@
 using System;
 using System.Text;
 
+namespace Extentions
+{
 /// <summary>
 /// SpriteFlag helper.
 /// </summary>
@@ -98,7 +100,7 @@ public static class SFHelper
 	/// <summary>
 	/// Get the SpriteFlags given a string
 	/// </summary>
-	public static SpriteFlags StringToSpriteFlags(string name)
+	public static SpriteFlags StringToSpriteFlags(this string name)
 	{
 		// A null or empty name parses as a plain Rev1 tile with no borders or corners.
 		if (string.IsNullOrEmpty(name))
@@ -236,4 +238,5 @@ public static class SFHelper
 		return ((flags & SpriteFlags.Bottom) == SpriteFlags.Bottom);
 	}
 	#endregion
+}
 }

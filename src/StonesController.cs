@@ -266,8 +266,8 @@ public class StonesController : Singleton<StonesController>, ISaveObjectOnPause
         newStone.SetActive(true);
 
         blockController.ContainObject = newStone;
-        // isAdmin only matters for square stones. A round stone is always CircleStone.
-        blockController.ContainType = isRound ? ContainObjectType.CircleStone : isAdmin ? ContainObjectType.SquareAdvancedStone : ContainObjectType.SquareStone;
+        // isAdmin only matters for square stones. A round stone is always Stone.
+        blockController.ContainType = isRound ? ContainObjectType.Stone : isAdmin ? ContainObjectType.AdminStone : ContainObjectType.Stone;
         // With IsDigable false, the block drops out of the GetSpawnAbleBlocks candidates.
         blockController.IsDigable = false;
 

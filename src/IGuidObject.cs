@@ -1,0 +1,7 @@
+/// <summary>
+/// An object that is known by its GUID.
+/// </summary>
+public interface IGuidObject
+{
+    string ItemGUIDString { get; }
+}

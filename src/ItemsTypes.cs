@@ -1,0 +1,9 @@
+/// <summary>
+/// A saved item's kind, stored as an int in DBDataItem.
+/// </summary>
+public enum ItemsTypes
+{
+    Normal,
+    Useable,
+    ACHIEVEMENT
+}
