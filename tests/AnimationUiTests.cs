@@ -1,0 +1,138 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+public class AnimationUiTests
+{
+    static Animation AddAnimation(GameObject go, params AnimationClip[] clips)
+    {
+        Animation animation = go.AddComponent<Animation>();
+        foreach (AnimationClip clip in clips) animation.AddClip(clip, clip.name);
+        return animation;
+    }
+
+    [Fact]
+    public void TappingTheOkButtonPlaysOutAndItsEventDisablesTheAlert()
+    {
+        EngineHost.Reset();
+        AlertWindow alert = null;
+        EngineHost.LoadScene(() =>
+        {
+            GameObject window = new GameObject("AlertWindow", typeof(RectTransform));
+            alert = window.AddComponent<AlertWindow>();
+            AnimationClip outClip = new AnimationClip("Out", 0.5f);
+            outClip.AddEvent(new AnimationEvent { functionName = "Disable", time = 0.5f });
+            alert.animation = AddAnimation(window, new AnimationClip("In", 0.3f), outClip);
+            alert.messageText = new GameObject("Message", typeof(RectTransform)).AddComponent<Text>();
+            alert.messageText.transform.SetParent(window.transform, false);
+
+            GameObject ok = new GameObject("OkButton", typeof(RectTransform));
+            ok.transform.SetParent(window.transform, false);
+            alert.buttonText = ok.AddComponent<Text>();
+            alert.okButtonAnimation = AddAnimation(ok, new AnimationClip("In", 0.3f), new AnimationClip("Out", 0.3f));
+            ok.AddComponent<Button>().onClick.AddListener(alert.Buy);
+            window.SetActive(false);
+        });
+
+        alert.ShowAndInitAsText("Not enough gold", "OK");
+        EngineHost.Run(0.5f, 0.1f);
+        Assert.True(alert.gameObject.activeSelf);
+        Assert.Equal("Not enough gold", alert.messageText.text);
+        Assert.False(alert.animation.isPlaying);
+
+        Assert.True(EventSystemHost.Tap("OkButton"));
+        EngineHost.Run(0.4f, 0.1f);
+        Assert.True(alert.gameObject.activeSelf);
+        Assert.True(alert.animation.isPlaying);
+        EngineHost.Run(0.2f, 0.1f);
+        Assert.False(alert.gameObject.activeSelf);
+        Assert.False(EventSystemHost.Tap("OkButton"));
+    }
+
+    [Fact]
+    public void ATriggerPlaysHideAndItsEventReachesAnimSpeedDisabledOnThePlayingSide()
+    {
+        EngineHost.Reset();
+        Animator animator = null;
+        GameObject forward = null, backward = null;
+        EngineHost.LoadScene(() =>
+        {
+            GameObject panel = new GameObject("Panel");
+            animator = panel.AddComponent<Animator>();
+            AnimationClip hide = new AnimationClip("Hide", 0.5f);
+            hide.AddEvent(new AnimationEvent { functionName = "Disable", time = 0.5f });
+            animator.AddState("Shown", new AnimationClip("Shown", 1f, true));
+            animator.AddState("Hide", hide);
+            animator.AddState("Hidden", null);
+            animator.AddTransition("Hide", "Hidden");
+
+            forward = new GameObject("Forward");
+            backward = new GameObject("Backward");
+            AnimSpeedDisabled onForward = panel.AddComponent<AnimSpeedDisabled>();
+            onForward.Animator = animator;
+            onForward.go = forward;
+            onForward.posAnim = true;
+            AnimSpeedDisabled onBackward = panel.AddComponent<AnimSpeedDisabled>();
+            onBackward.Animator = animator;
+            onBackward.go = backward;
+        });
+
+        EngineHost.Run(1.5f, 0.1f);
+        Assert.True(animator.GetCurrentAnimatorStateInfo(0).IsName("Shown"));
+        animator.SetTrigger("Hide");
+        EngineHost.Run(0.3f, 0.1f);
+        Assert.True(animator.GetCurrentAnimatorStateInfo(0).IsName("Hide"));
+        Assert.True(forward.activeSelf);
+
+        EngineHost.Run(0.3f, 0.1f);
+        Assert.False(forward.activeSelf);
+        Assert.True(backward.activeSelf);
+        Assert.True(animator.GetCurrentAnimatorStateInfo(0).IsName("Hidden"));
+    }
+
+    [Fact]
+    public void ADragAcrossTheScrollRectSnapsHorizontalScrollSnapToTheNearestPage()
+    {
+        EngineHost.Reset();
+        GameObject view = null;
+        ScrollRect scroll = null;
+        HorizontalScrollSnap snap = null;
+        EngineHost.LoadScene(() =>
+        {
+            new GameObject("EventSystem").AddComponent<EventSystem>();
+            view = new GameObject("Pages view", typeof(RectTransform));
+            view.transform.position = new Vector3(200, 200, 0);
+            view.AddComponent<Image>();
+            scroll = view.AddComponent<ScrollRect>();
+            scroll.vertical = false;
+
+            RectTransform pages = (RectTransform)new GameObject("Pages", typeof(RectTransform)).transform;
+            pages.SetParent(view.transform, false);
+            pages.anchorMin = pages.anchorMax = pages.pivot = new Vector2(0, 0.5f);
+            pages.sizeDelta = new Vector2(300, 100);
+            pages.anchoredPosition = Vector2.zero;
+            for (int i = 0; i < 3; i++) new GameObject("Page" + i, typeof(RectTransform)).transform.SetParent(pages, false);
+            scroll.content = pages;
+
+            snap = view.AddComponent<HorizontalScrollSnap>();
+            snap.scrollRect = scroll;
+            snap.scrollParent = pages;
+            snap.speed = 2f;
+        });
+        int finished = -1;
+        snap.onScrollFinish += page => finished = page;
+        EngineHost.Step(0.02f);
+        Assert.Equal(0f, scroll.horizontalNormalizedPosition);
+
+        // A swipe of 140 pixels to the left, of which 105 move the pages once the drag has begun.
+        EventSystemHost.Drag(view, new Vector2(200, 200), new Vector2(60, 200), 4, 0.02f);
+        Assert.True(snap.isSnapping);
+        Assert.InRange(scroll.horizontalNormalizedPosition, 0.5f, 0.53f);
+
+        EngineHost.Run(0.2f, 0.02f);
+        Assert.False(snap.isSnapping);
+        Assert.Equal(1, finished);
+        Assert.Equal(0.5f, scroll.horizontalNormalizedPosition, 3);
+    }
+}
