@@ -16,7 +16,7 @@ public class PushNotifyController : MonoBehaviour
 		#region Variables
 		#region Private
 		private string api_key_ = "YOUR_API_KEY";
-		private string url_ = "http://api.upinapp.com";
+		public string url_; // the push service's address, a setting the scene sets
 
 		#endregion
 

@@ -1,0 +1,29 @@
+// Stand-in for VoxelBusters NativePlugins' NPBinding (the device plugin is not here): the entry to the
+// plain notification, billing and utility stand-ins; EngineHost.Reset gives fresh ones.
+using UnityEngine;
+
+namespace VoxelBusters.NativePlugins
+{
+    public class NPBinding
+    {
+        static NotificationService notificationService = new NotificationService();
+        static Billing billing = new Billing();
+        static Utility utility = new Utility();
+
+        static NPBinding()
+        {
+            EngineHost.Resetting += () =>
+            {
+                notificationService = new NotificationService();
+                billing = new Billing();
+                utility = new Utility();
+            };
+        }
+
+        public static NotificationService NotificationService { get { return notificationService; } }
+
+        public static Billing Billing { get { return billing; } }
+
+        public static Utility Utility { get { return utility; } }
+    }
+}
