@@ -12,34 +12,43 @@ namespace UnityEngine
         internal Quaternion localRot = Quaternion.identity;
         internal Vector3 localScl = Vector3.one;
 
+        /// <summary>Hook for the physics stand-in (it keeps its colliders' world shapes): raised when
+        /// the place, turn, scale or parent is set; all below this transform moved with it.</summary>
+        internal static event System.Action<Transform> Changed;
+
+        void Moved()
+        {
+            if (Changed != null) Changed(this);
+        }
+
         public Vector3 localPosition
         {
             get { return localPos; }
-            set { localPos = value; }
+            set { localPos = value; Moved(); }
         }
 
         public Quaternion localRotation
         {
             get { return localRot; }
-            set { localRot = value; }
+            set { localRot = value; Moved(); }
         }
 
         public Vector3 localScale
         {
             get { return localScl; }
-            set { localScl = value; }
+            set { localScl = value; Moved(); }
         }
 
         public Vector3 position
         {
             get { return parentT == null ? localPos : parentT.TransformPoint(localPos); }
-            set { localPos = parentT == null ? value : parentT.InverseTransformPoint(value); }
+            set { localPos = parentT == null ? value : parentT.InverseTransformPoint(value); Moved(); }
         }
 
         public Quaternion rotation
         {
             get { return parentT == null ? localRot : parentT.rotation * localRot; }
-            set { localRot = parentT == null ? value : Quaternion.Inverse(parentT.rotation) * value; }
+            set { localRot = parentT == null ? value : Quaternion.Inverse(parentT.rotation) * value; Moved(); }
         }
 
         internal Vector3 LossyScale
@@ -92,6 +101,7 @@ namespace UnityEngine
                 Vector3 ps = newParent == null ? Vector3.one : newParent.LossyScale;
                 localScl = new Vector3(ps.x == 0 ? 0 : scale.x / ps.x, ps.y == 0 ? 0 : scale.y / ps.y, ps.z == 0 ? 0 : scale.z / ps.z);
             }
+            Moved();
             EngineHost.RefreshTree(gameObject);
         }
 
@@ -113,6 +123,7 @@ namespace UnityEngine
         public void Rotate(float xAngle, float yAngle, float zAngle)
         {
             localRot = localRot * Quaternion.Euler(xAngle, yAngle, zAngle);
+            Moved();
         }
     }
 }
