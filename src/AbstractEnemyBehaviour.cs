@@ -72,7 +72,7 @@ public abstract class AbstractEnemyBehaviour : MonoBehaviour, Healthable
         data.state = state;
         data.PositionX = transform.position.x;
         data.PositionY = transform.position.y;
-        Singleton<DBController>.Instance.AddObject(data, false);
+        Singleton<DBController>.Instance.AddObject<DBDataEnemy>(data, false);
     }
 
     public virtual void DigBlock(Vector2 v)

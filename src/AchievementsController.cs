@@ -105,7 +105,7 @@ public class AchievementsController : ExEvent.EventBehaviour
             achievementDbData.status = stage.status;
             achievementDbData.currentStageIndex = stage.indexInAchievement;
             // AddObject is called for each queued stage, and the queue is cleared after the loop.
-            Singleton<DBController>.Instance.AddObject(achievementDbData, false);
+            Singleton<DBController>.Instance.AddObject<DBAchievementData>(achievementDbData, false);
         }
 
         saveStagesInNextTime.Clear();

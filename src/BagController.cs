@@ -226,7 +226,7 @@ public class BagController : Singleton<BagController>
 
         deserializedBagData.ItemsInBag = itemsInBagGUIDS.ToArray();
         bagData.SetObjectContinedObject(deserializedBagData, deserializedBagData.GetType().ToString());
-        DBController.Instance.AddObject(bagData);
+        DBController.Instance.AddObject<DBParametrData>(bagData);
     }
 
     public void PlaceToBag(string guid, bool fromLoad)

@@ -80,7 +80,7 @@ public class CollectionAwardWindow : MonoBehaviour {
 
         // An unreleased wear item, if set and still closed, is shown in place of the currency
         // reward.
-        if (collection.wear != null && Singleton<WearController>.Instance.GetStateOfWear(this.collection.wear) == TimeBasedObjectState.CLOSED) {
+        if (collection.wear != null && Singleton<WearController>.Instance.GetStateOfWear(this.collection.wear) == WearState.NONE) {
             award.gameObject.SetActive(false);
             goldImage.SetActive(false);
             crystalImage.SetActive(false);

@@ -134,7 +134,7 @@ public class CollectionController : Singleton<CollectionController>
             collectedGuids.Add(deserializedDataCollcetion.CollectionCollected[i]);
             // load is true here so the window restores state without treating the item as a fresh
             // pickup.
-            window.OnCollectionUpdate(deserializedDataCollcetion.CollectionCollected[i], update : false, load : true);
+            window.OnCollectionUpdate(deserializedDataCollcetion.CollectionCollected[i], quest : false, fromLoad : true);
         }
         // Replaces, not merges, the defaults built in Awake.
         ShelfStateses = ConvertShelfStatesBack(deserializedDataCollcetion.CollectionsShelftStates);

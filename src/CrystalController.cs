@@ -103,7 +103,7 @@ public class CrystalController : Singleton<CrystalController>, ICurrencyControll
         if (data.IntValue != Crystals)
         {
             data.IntValue = Crystals;
-            DBController.Instance.AddObject(data);
+            DBController.Instance.AddObject<DBParametrData>(data);
         }
 
 
@@ -118,7 +118,7 @@ public class CrystalController : Singleton<CrystalController>, ICurrencyControll
             adData.DateTimeValue = currentADTimerStartTime;
             adData.IntValue = adAvailableCount;
 
-            DBController.Instance.AddObject(adData);
+            DBController.Instance.AddObject<DBParametrData>(adData);
         }
     }
 

@@ -96,11 +96,11 @@ public class DailyBonusController : MonoBehaviour
         {
             if (Item1Data != null)
             {
-                DBController.Instance.AddObject(Item1Data);
+                DBController.Instance.AddObject<DBParametrData>(Item1Data);
             }
         }
 
-        DBController.Instance.AddObject(data);
+        DBController.Instance.AddObject<DBParametrData>(data);
     }
 
     public void Load()

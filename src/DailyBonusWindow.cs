@@ -4,6 +4,7 @@ using UnityEngine;
 using Core;
 using UnityEngine.UI;
 using AnimationState = Spine.AnimationState;
+using Animation = UnityEngine.Animation;
 using Debug = UnityEngine.Debug;
 
 /// <summary>

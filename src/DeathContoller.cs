@@ -92,7 +92,7 @@ public class DeathContoller : Singleton<DeathContoller>
     {
         if (!IsAlive)
         {
-            InterfaceController.instance.SetActiveBackGroundElements(false);
+            InterfaceController.instance.SetActiveBackGroundElements(false, null);
         }
 
         LanguageController.instance.languageManager.OnChangeLanguage += UpdateText;
@@ -261,7 +261,7 @@ public class DeathContoller : Singleton<DeathContoller>
         }
 
         VegetableAutoSleepController.instance.RegisterAction(false);
-        DogBehaviour.instance.StopDog(DogStopReason.Death, dontBlockState: DogBehaviour.instance.InAir());
+        DogBehaviour.instance.StopDog(DogStopReason.Death, forceWaitEvent: DogBehaviour.instance.InAir());
         IsAlive = false;
         DeathTime = DateTime.UtcNow;
         if (EnemiesController.Instance != null)
@@ -298,7 +298,7 @@ public class DeathContoller : Singleton<DeathContoller>
         int index = UnityEngine.Random.Range(0, 2);
 
         SoundsController.instance.PlaySound(index == 0 ? AudioTypes.DogDieLong : AudioTypes.DogDieShort);
-        InterfaceController.instance.SetActiveBackGroundElements(false);
+        InterfaceController.instance.SetActiveBackGroundElements(false, null);
     }
 
     private void SetDeathTime()
@@ -339,7 +339,7 @@ public class DeathContoller : Singleton<DeathContoller>
         IsAlive = true;
         if (InterfaceController.instance != null)
         {
-            InterfaceController.instance.SetActiveBackGroundElements(true);
+            InterfaceController.instance.SetActiveBackGroundElements(true, null);
         }
         if (DogBehaviour.instance != null)
         {
@@ -532,7 +532,7 @@ public class DeathContoller : Singleton<DeathContoller>
     {
         if (this.respData != null)
         {
-            DBController.instance.AddObject(respData);
+            DBController.instance.AddObject<DBParametrData>(respData);
         }
 
         if (this.resData == null)
@@ -573,7 +573,7 @@ public class DeathContoller : Singleton<DeathContoller>
 
         this.isDeathData.BoolValue = !this.IsAlive;
 
-        DBController.instance.AddObject(this.isDeathData);
+        DBController.instance.AddObject<DBParametrData>(this.isDeathData);
         // The countdown times are stored only while the pet is dead.
         if (this.IsAlive)
         {
@@ -583,8 +583,8 @@ public class DeathContoller : Singleton<DeathContoller>
         this.resData.DateTimeValue = ResTime;
         this.deathTimeData.DateTimeValue = DeathTime;
 
-        DBController.instance.AddObject(this.resData);
-        DBController.instance.AddObject(this.deathTimeData);              
+        DBController.instance.AddObject<DBParametrData>(this.resData);
+        DBController.instance.AddObject<DBParametrData>(this.deathTimeData);              
     }
 
     /// <summary>

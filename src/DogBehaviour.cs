@@ -282,7 +282,7 @@ public class DogBehaviour : EventBehaviour {
                     dogAnimator.ShowAnimation((curDirection == Direction.Down ? DogAnimations.JumpDown : DogAnimations.Jump), (a) =>
                     {
                         dogAnimator.ShowIdle(dogAnimator.FlippedNow());
-                    }, curDirection == Direction.Left | curDirection == Direction.UpLeft | curDirection == Direction.DownLeft);
+                    }, curDirection == Direction.Left | curDirection == Direction.UpLeft | curDirection == Direction.DownLeft, false);
                     state = MovementState.CancelDig;
                     rigidbody2D.velocity = Vector2.zero;
                 }
@@ -427,7 +427,7 @@ public class DogBehaviour : EventBehaviour {
                             dogAnimator.ShowAnimation((curDirection == Direction.Down ? DogAnimations.JumpDown : DogAnimations.Jump), (a) =>
                             {
                                 dogAnimator.ShowIdle(dogAnimator.FlippedNow());
-                            }, curDirection == Direction.Left || curDirection == Direction.UpLeft || curDirection == Direction.DownLeft);
+                            }, curDirection == Direction.Left || curDirection == Direction.UpLeft || curDirection == Direction.DownLeft, false);
                             return;
                         }
                     }
@@ -445,7 +445,7 @@ public class DogBehaviour : EventBehaviour {
 
             // When energy is low and the screen is released, letting go puts the hero to sleep
             // instead of idle, if auto-eat allows a slow sleep.
-            if (Singleton<EnergyController>.Instance != null && Singleton<EnergyController>.Instance.IsUnderBoundaryValue() && !TouchBehaviour.Instance.IsPressed && Singleton<AutoEatController>.Instance.CanSlowSleep())
+            if (Singleton<EnergyController>.Instance != null && Singleton<EnergyController>.Instance.IsUnderBoundaryValue(false) && !TouchBehaviour.Instance.IsPressed && Singleton<AutoEatController>.Instance.CanSlowSleep())
             {
                 Singleton<SleepController>.Instance.StartBlockedSleep();
             }
@@ -516,7 +516,7 @@ public class DogBehaviour : EventBehaviour {
                     dogAnimator.blocked = false;
                     dogAnimator.ShowAnimation(DogAnimations.FlyDown, true);
                     state = MovementState.Fall;
-                }, dogAnimator.FlippedNow());
+                }, dogAnimator.FlippedNow(), false);
             }
             
             else
@@ -541,7 +541,7 @@ public class DogBehaviour : EventBehaviour {
         {
             dogAnimator.ShowIdle(dogAnimator.FlippedNow());
             state = MovementState.Idle;
-        }, dogAnimator.FlippedNow());
+        }, dogAnimator.FlippedNow(), false);
         rigidbody2D.velocity = new Vector2(0, rigidbody2D.velocity.y);
     }
 
@@ -1083,7 +1083,7 @@ public class DogBehaviour : EventBehaviour {
         {
             return false;
         }
-        if (Singleton<FoodController>.Instance.IsUnderBoundaryValue())
+        if (Singleton<FoodController>.Instance.IsUnderBoundaryValue(false))
         {
             return false;
         }
@@ -1116,7 +1116,7 @@ public class DogBehaviour : EventBehaviour {
                         {
                             // IsBlockDigable returning true means an enemy blocks the dig, so the
                             // result is inverted here.
-                            if (!EnemiesController.Instance.IsBlockDigable(_neighbourBlock[direction].BC.Position))
+                            if (!EnemiesController.Instance.IsBlockDigable(_neighbourBlock[direction].BC.Position, true))
                             {
                                 return true;
                             }
@@ -1133,7 +1133,7 @@ public class DogBehaviour : EventBehaviour {
             if (_neighbourBlock[Direction.Down].IsDigable)
             {
                 wantedBlock = _neighbourBlock[direction].BC.Position;
-                if(!EnemiesController.Instance.IsBlockDigable(_neighbourBlock[Direction.Down].BC.Position))
+                if(!EnemiesController.Instance.IsBlockDigable(_neighbourBlock[Direction.Down].BC.Position, true))
                 {
                     return true;
                 }
@@ -1281,7 +1281,7 @@ public class DogBehaviour : EventBehaviour {
             {
                 dogAnimator.ShowIdle(dogAnimator.FlippedNow());
                 state = MovementState.Idle;
-            }, dogAnimator.FlippedNow());
+            }, dogAnimator.FlippedNow(), false);
             return;
         }
         if ((bool)_digObject && _digObject.IsDigable && !_digObject.IsThicket)
@@ -1456,7 +1456,7 @@ public class DogBehaviour : EventBehaviour {
                     }
                     if (ib.state == ItemBehaviour.ItemState.Disappeared || ib.state == ItemBehaviour.ItemState.Free)
                     {
-                        ib.SetIsContainedFalse();
+                        ib.SetIsContainedFalse(true, false);
                     }
                     // Digging out an energy-shown action scroll stops the hero, so the scroll can
                     // be handled before movement resumes.
@@ -1672,7 +1672,7 @@ public class DogBehaviour : EventBehaviour {
                     }
                     if (ib.state == ItemBehaviour.ItemState.Disappeared || ib.state == ItemBehaviour.ItemState.Free)
                     {
-                        ib.SetIsContainedFalse();
+                        ib.SetIsContainedFalse(true, false);
                     }
                     if (ib.useableItem != null && ib.useableItem is ActionScrollBehaviour && ib.ShowedByEnergy)
                     {

@@ -82,7 +82,7 @@ public class DropStoneBehaviour : BreakableMonoBehaviour
             data.PositionY = -transform.position.y;
         }
 
-        DBController.Instance.AddObject(data, false);
+        DBController.Instance.AddObject<DBDataStone>(data, false);
     }
 
     public void OnDestroy()

@@ -91,7 +91,7 @@ public class EnemiesController : MonoBehaviour
         {
             if (cellsOfIncellEnemies[i].OID == 0)
             {
-                DBController.Instance.AddObject(cellsOfIncellEnemies[i]);
+                DBController.Instance.AddObject<DBDataEnemy>(cellsOfIncellEnemies[i]);
             }
         }
 
@@ -156,7 +156,7 @@ public class EnemiesController : MonoBehaviour
         {
             // Freshly spawned shell enemies clear the zone around their position; on load the map
             // is already in its saved state, so this is skipped.
-            MapController.Instance.ExplodeZone(0, pos);
+            MapController.Instance.ExplodeZone(0, pos, false, false, null, false, false, false, true);
         }
         var b = Instantiate(shellEnemyPrefa, shellPos, shellEnemyPrefa.transform.rotation);
         b.GetComponent<ShellEnemyBehaviour>().data = data;

@@ -205,7 +205,7 @@ public class EnergyController : Singleton<EnergyController>
         if (bonusSave)
         {
             bonusSave = false;
-            DBController.instance.AddObject(bonusData);
+            DBController.instance.AddObject<DBParametrData>(bonusData);
         }
            
         // Unlimited-energy state is written only after a purchase or first creation, not on every
@@ -216,7 +216,7 @@ public class EnergyController : Singleton<EnergyController>
             unlimData.BoolValue = unlimEnergyDataEntry.isMaxUnlimNow;
             unlimData.DateTimeValue = unlimEnergyDataEntry.finishDate;
 
-            DBController.instance.AddObject(unlimData);               
+            DBController.instance.AddObject<DBParametrData>(unlimData);               
         }
 
         if(data == null)
@@ -225,14 +225,14 @@ public class EnergyController : Singleton<EnergyController>
             this.data.FloatValue = this.Value;
             this.data.DateTimeValue = DateTime.UtcNow;
 
-            DBController.instance.AddObject(data);
+            DBController.instance.AddObject<DBParametrData>(data);
         }        
         else
         {       
             data.FloatValue = this.Value;
             this.data.DateTimeValue = DateTime.UtcNow;
 
-            DBController.instance.AddObject(data);
+            DBController.instance.AddObject<DBParametrData>(data);
         }
         this.Upgrader.Save();
     }

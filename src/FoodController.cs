@@ -140,7 +140,7 @@ public class FoodController : Singleton<FoodController>
 
         this.data.DateTimeValue = DateTime.UtcNow;
 
-        DBController.instance.AddObject(data);
+        DBController.instance.AddObject<DBParametrData>(data);
 
         this.Upgrader.Save();
     }
@@ -203,7 +203,7 @@ public class FoodController : Singleton<FoodController>
 
         if (summ / max < 0.25f && withAnim)
         {
-            StatsController.instance.ShowFoodAnim();
+            StatsController.instance.ShowFoodAnim(false);
         }
 
         if (summ < 0)

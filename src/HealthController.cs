@@ -92,12 +92,12 @@ public class HealthController : Singleton<HealthController>, Healthable
         {
             data = new DBParametrData(800);
             data.FloatValue = _Value;
-            DBController.Instance.AddObject(data);
+            DBController.Instance.AddObject<DBParametrData>(data);
         }
         else
         {
             data.FloatValue = _Value;
-            DBController.Instance.AddObject(data);
+            DBController.Instance.AddObject<DBParametrData>(data);
         }
         Upgrader.Save();
     }

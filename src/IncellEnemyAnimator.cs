@@ -7,7 +7,7 @@ public class IncellEnemyAnimator : AbstractEnemyAnimator
     {
         base.PlayWakeUpAnim();
         // When this animation finishes, StateOnComplete switches the enemy to Follow.
-        PlayAnimation(this.animation, 0, ANIM_CRAWLING_HEAD_PA);
+        PlayAnimation(this.animation, 0, ANIM_CRAWLING_HEAD_PA, false, false);
         PlayAudioAwake();
     }
 

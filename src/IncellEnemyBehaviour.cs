@@ -367,7 +367,7 @@ public class IncellEnemyBehaviour : AbstractEnemyBehaviour
         data.FloatValue = distance;
         data.PositionX = transform.position.x;
         data.PositionY = transform.position.y;
-        DBController.Instance.AddObject(data);
+        DBController.Instance.AddObject<DBDataEnemy>(data);
     }
 
     public void Load(DBDataEnemy data)

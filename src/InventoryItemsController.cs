@@ -602,7 +602,7 @@ public class InventoryItemsController : Singleton<InventoryItemsController> {
                 _inventoryItems = new DBParametrData(1400);
             }
             _inventoryItems.StringValue = DBController.SerializeObject<List<SaveItemData>>(invData);
-            Singleton<DBController>.Instance.AddObject(_inventoryItems);
+            Singleton<DBController>.Instance.AddObject<DBParametrData>(_inventoryItems);
         }
 
         if (chestChanged || full) {
@@ -614,7 +614,7 @@ public class InventoryItemsController : Singleton<InventoryItemsController> {
                 _chestItems = new DBParametrData(1300);
             }
             _chestItems.StringValue = DBController.SerializeObject<List<SaveItemData>>(chestData);
-            Singleton<DBController>.Instance.AddObject(_chestItems);
+            Singleton<DBController>.Instance.AddObject<DBParametrData>(_chestItems);
         }
 
         
@@ -629,7 +629,7 @@ public class InventoryItemsController : Singleton<InventoryItemsController> {
             }
             _keys.StringValue = DBController.SerializeObject<List<SaveItemData>>(keysData);
             _keys.BoolValue = IsMasterKeyWasBought();
-            Singleton<DBController>.Instance.AddObject(_keys);
+            Singleton<DBController>.Instance.AddObject<DBParametrData>(_keys);
         }
 
         if (saveBlockData || full)
@@ -642,7 +642,7 @@ public class InventoryItemsController : Singleton<InventoryItemsController> {
                 saveData += availableSlot[i] ? "1" : "0";
             }
             blockData.StringValue = saveData;
-            Singleton<DBController>.Instance.AddObject(blockData);
+            Singleton<DBController>.Instance.AddObject<DBParametrData>(blockData);
         }
         saveBlockData = false;
         inventoryChanged = false;
@@ -728,9 +728,9 @@ public class InventoryItemsController : Singleton<InventoryItemsController> {
             masterKeyBought = _keys.BoolValue;
         }
         _chestItems = Singleton<DBController>.Instance.GetParamData(1300);
-        invData = DBController.DeserializeObject<List<SaveItemData>>(_inventoryItems.StringValue);
-        chestData = DBController.DeserializeObject<List<SaveItemData>>(_chestItems.StringValue);
-        keysData = DBController.DeserializeObject<List<SaveItemData>>(_keys.StringValue);
+        invData = (List<SaveItemData>)DBController.DeserializeObject<List<SaveItemData>>(_inventoryItems.StringValue);
+        chestData = (List<SaveItemData>)DBController.DeserializeObject<List<SaveItemData>>(_chestItems.StringValue);
+        keysData = (List<SaveItemData>)DBController.DeserializeObject<List<SaveItemData>>(_keys.StringValue);
 
         chestItems = new Dictionary<int, ItemData>();
         chestData.ForEach(pair => {

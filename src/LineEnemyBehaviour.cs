@@ -53,7 +53,7 @@ public class LineEnemyBehaviour : AbstractEnemyBehaviour
 	public void Sleep()
 	{
 		state = EnemyState.Sleep;
-		animator.StopAnimation();
+		animator.StopAnimation(0);
 		animator.PlayPassiveHead(false);
 	}
 

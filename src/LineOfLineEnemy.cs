@@ -64,7 +64,7 @@ public class LineOfLineEnemy : MonoBehaviour
 		data.FloatValue = xSize;
 		data.StartPositionX = enemy.transform.position.x;
 		data.StartPositionY = enemy.transform.position.y;
-		DBController.Instance.AddObject(data);
+		DBController.Instance.AddObject<DBDataEnemy>(data);
 	}
 
     public void Init(int sizex, Vector2 start, DBDataEnemy data)

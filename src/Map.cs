@@ -150,7 +150,7 @@ public class Map : Singleton<Map>
 							Destroy(ib.gameObject);
 						}
 
-						if(ib.state == ItemBehaviour.ItemState.Contained)
+						if(ib.state == ItemBehaviour.ItemState.Underground)
 						{
 							ib.Disappear();
 

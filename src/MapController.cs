@@ -901,19 +901,19 @@ public class MapController : Singleton<MapController>
                 dino1Position = new Vector2(startX, startY);
                 dino1 = new DBParametrData(1600);
                 dino1.SetObjectContinedObject(new IVector2(dino1Position), typeof(IVector2).ToString());
-                Singleton<DBController>.Instance.AddObject(dino1, false);
+                Singleton<DBController>.Instance.AddObject<DBParametrData>(dino1, false);
                 break;
             case 2:
                 dino2Position = new Vector2(startX, startY);
                 dino2 = new DBParametrData(1700);
                 dino2.SetObjectContinedObject(new IVector2(dino2Position), typeof(IVector2).ToString());
-                Singleton<DBController>.Instance.AddObject(dino2, false);
+                Singleton<DBController>.Instance.AddObject<DBParametrData>(dino2, false);
                 break;
             case 3:
                 dino3Position = new Vector2(startX, startY);
                 dino3 = new DBParametrData(1800);
                 dino3.SetObjectContinedObject(new IVector2(dino3Position), typeof(IVector2).ToString());
-                Singleton<DBController>.Instance.AddObject(dino3, false);
+                Singleton<DBController>.Instance.AddObject<DBParametrData>(dino3, false);
                 break;
         }
         // Marking starts from layer 0, so a fossil starting in that layer does not mark its
@@ -1116,7 +1116,7 @@ public class MapController : Singleton<MapController>
         {
             for (int j = 0; j < MAP_HEIGTH; j ++)
             {
-                db.AddObject(map.GetBlockController(i, j).Element, false);
+                db.AddObject<DBDataUBlock>(map.GetBlockController(i, j).Element, false);
             }
         }
         // The enumerator's Current is read before the first MoveNext call. A zero value is shown
@@ -2249,9 +2249,9 @@ public class MapController : Singleton<MapController>
         if (!saveDino)
             return;
         saveDino = false;
-        Singleton<DBController>.Instance.AddObject(dino1, false);
-        Singleton<DBController>.Instance.AddObject(dino2, false);
-        Singleton<DBController>.Instance.AddObject(dino3, false);
+        Singleton<DBController>.Instance.AddObject<DBParametrData>(dino1, false);
+        Singleton<DBController>.Instance.AddObject<DBParametrData>(dino2, false);
+        Singleton<DBController>.Instance.AddObject<DBParametrData>(dino3, false);
     }
 
     public void SpawnScrolls()

@@ -88,7 +88,7 @@ public class MoneyController : Singleton<MoneyController>, ICurrencyController
 
         data.IntValue = Money;
 
-        DBController.Instance.AddObject(data);
+        DBController.Instance.AddObject<DBParametrData>(data);
     }
 
     /// <summary>

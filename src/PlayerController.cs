@@ -171,7 +171,7 @@ public class PlayerController : Singleton<PlayerController>
     {
         switch (e.Type)
         {
-            case DogBehaviour.RequestHealthDecreaseArgs.RequstType.EnvironmentDamage:
+            case DogBehaviour.RequestHealthDecreaseArgs.RequstType.Drop:
                 {
                     // e.Value is passed as is, so it is expected to be negative for damage.
                     HealthController.Instance.AddHealth(e.Value);

@@ -378,7 +378,7 @@ public class PortalController : MonoBehaviour
 
         data.PARTS_IN_BAG_PARAM_ID = partsInBag.ToArray();
         paramData.SetObjectContinedObject(data, typeof (DBDataPortal).ToString());
-        Singleton<DBController>.Instance.AddObject(paramData, false);
+        Singleton<DBController>.Instance.AddObject<DBParametrData>(paramData, false);
 
     }
     #endregion

@@ -99,13 +99,13 @@ public class RollController : MonoBehaviour, ISaveObjectOnPause
         countData.IntValue = count;
         countData.BoolValue = wasOpened;
 
-        DBController.Instance.AddObject(countData);
+        DBController.Instance.AddObject<DBParametrData>(countData);
 
         if (needSave)
         {
             needSave = false;
             if (lastVideoTimeData != null)
-                DBController.Instance.AddObject(lastVideoTimeData);
+                DBController.Instance.AddObject<DBParametrData>(lastVideoTimeData);
         }
     }
 

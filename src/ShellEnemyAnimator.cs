@@ -61,7 +61,7 @@ public class ShellEnemyAnimator : AbstractEnemyAnimator
 	{
 		animation.gameObject.SetActive(true);
 		animation.AnimationName = string.Empty;
-		PlayAnimation(animation, 0, ANIM_JUMP, false);
+		PlayAnimation(animation, 0, ANIM_JUMP, false, false);
 		animation.Update();
 	}
 

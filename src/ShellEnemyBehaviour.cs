@@ -555,7 +555,7 @@ public class ShellEnemyBehaviour : AbstractEnemyBehaviour
             data.StartPositionY = ((ShellEnemyAnimator)animator).shellAnimation.transform.position.y;
         }
 
-        DBController.Instance.AddObject(data);
+        DBController.Instance.AddObject<DBDataEnemy>(data);
     }
 
     public override void SetStateForce(EnemyState state)
@@ -673,7 +673,7 @@ public class ShellEnemyBehaviour : AbstractEnemyBehaviour
 
     public virtual void GoToCell(Vector2 v)
     {
-        path = CellPathfind.Instance.GetPath(transform.position, v);
+        path = CellPathfind.Instance.GetPath(transform.position, v, false);
 
         // An empty list instead of null, so later Add and Any calls work.
         if (path == null)
@@ -704,7 +704,7 @@ public class ShellEnemyBehaviour : AbstractEnemyBehaviour
                 ItemBehaviour item = _digObject.ContainObject.GetComponent<ItemBehaviour>();
 
                 if (item.state == ItemBehaviour.ItemState.Disappeared || item.state == ItemBehaviour.ItemState.Free)
-                    item.SetIsContainedFalse();
+                    item.SetIsContainedFalse(true, false);
             }
 
             element = _digObject.Element;
@@ -818,7 +818,7 @@ public class ShellEnemyBehaviour : AbstractEnemyBehaviour
 
             wantedBlock = block.Position;
             // A true result aborts the dig and freezes the enemy in place.
-            bool b = EnemiesController.Instance.IsBlockDigable(block.Position);
+            bool b = EnemiesController.Instance.IsBlockDigable(block.Position, false);
 
             if (b)
             {
@@ -849,7 +849,7 @@ public class ShellEnemyBehaviour : AbstractEnemyBehaviour
         if (direction == Direction.Down)
         {
             wantedBlock = block.Position;
-            bool b = EnemiesController.Instance.IsBlockDigable(block.Position);
+            bool b = EnemiesController.Instance.IsBlockDigable(block.Position, false);
 
             if (b)
             {

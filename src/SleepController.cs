@@ -148,7 +148,7 @@ public class SleepController : Singleton<SleepController>
         if (!IsSleeping) return;
 
         // Low energy offers the ad sticker; enough energy hides it.
-        if (Singleton<EnergyController>.Instance.IsUnderBoundaryValue())
+        if (Singleton<EnergyController>.Instance.IsUnderBoundaryValue(false))
         {
             if (!sleepADKennel.gameObject.activeInHierarchy)
                 TryShowVideo();
@@ -175,7 +175,7 @@ public class SleepController : Singleton<SleepController>
             UnlimEnergyButton.Hide();
         }
 
-        if (this.EnergyController.IsUnderBoundaryValue())
+        if (this.EnergyController.IsUnderBoundaryValue(false))
         {
             // The energy buy buttons show only when sleeping outside the kennel; button 0's state
             // stands for the whole array.
@@ -260,7 +260,7 @@ public class SleepController : Singleton<SleepController>
 
             this.EnergyController.timer.gameObject.SetActive(true);
             IsSleepingHouse = false;
-            dogAnimator.ShowAnimation(DogAnimations.SleepIdle);
+            dogAnimator.ShowAnimation(DogAnimations.SleepIdle, true);
             InterfaceController temp = InterfaceController.instance;
             if (temp != null)
             {
@@ -295,7 +295,7 @@ public class SleepController : Singleton<SleepController>
             dogBehaviour.state = MovementState.Idle;
         }
 
-        dogAnimator.ShowAnimation(DogAnimations.SleepIdle);
+        dogAnimator.ShowAnimation(DogAnimations.SleepIdle, true);
         SoundsController.instance.PlaySoundSecondary(AudioTypes.SLEEP_IN);
         SoundsController.instance.PlayIdle(SoundsController.IdleTypes.SLEEP);
         // The delay matches the sleep-in sound, so the loop resumes after it.
@@ -405,9 +405,9 @@ public class SleepController : Singleton<SleepController>
                     if (data2.BoolValue == false)
                     {
                         if (DogBehaviour.instance.InAir())
-                            dogAnimator.ShowIdle();
+                            dogAnimator.ShowIdle(dogAnimator.FlippedNow());
                         else
-                            dogAnimator.ShowAnimation(DogAnimations.SleepIdle);
+                            dogAnimator.ShowAnimation(DogAnimations.SleepIdle, true);
                     }
                 }
                 else
@@ -421,7 +421,7 @@ public class SleepController : Singleton<SleepController>
                     {
                         RestorePerSecond = PlayerController.Instance.transform.position.y > 0.8 ? EnergyController.RES_IN_SEC : EnergyController.RES_IN_SEC;
                         DogBehaviour.instance.state = MovementState.Idle;
-                        DogBehaviour.instance.dogAnimator.ShowIdle();
+                        DogBehaviour.instance.dogAnimator.ShowIdle(DogBehaviour.instance.dogAnimator.FlippedNow());
                     }
                 }
 
@@ -430,7 +430,7 @@ public class SleepController : Singleton<SleepController>
                     // Offline energy is rate times whole seconds since the last save; 600 s at 0.1
                     // per second gives 60. Before EnergyController loads, it is queued instead.
                     if (Singleton<EnergyController>.Instance.loaded)
-                        Singleton<EnergyController>.Instance.AddEnergy((RestorePerSecond * Mathf.Round((float)(DateTime.UtcNow - data.DateTimeValue).TotalSeconds)));
+                        Singleton<EnergyController>.Instance.AddEnergy((RestorePerSecond * Mathf.Round((float)(DateTime.UtcNow - data.DateTimeValue).TotalSeconds)), false);
                     else
                         Singleton<EnergyController>.Instance.AddEnergyInNextTimerIteration = (RestorePerSecond * Mathf.Round((float)(DateTime.UtcNow - data.DateTimeValue).TotalSeconds));
                 }
@@ -440,11 +440,11 @@ public class SleepController : Singleton<SleepController>
                     notFirstInit = true;
                 }
 
-                dogAnimator.ShowAnimation(DogAnimations.SleepIdle);
+                dogAnimator.ShowAnimation(DogAnimations.SleepIdle, true);
             }
             else
             {
-                dogAnimator.ShowIdle();
+                dogAnimator.ShowIdle(dogAnimator.FlippedNow());
             }
         }
         else

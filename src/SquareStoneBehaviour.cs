@@ -31,7 +31,7 @@ public class SquareStoneBehaviour : BreakableMonoBehaviour
         data.PositionY = -transform.position.y;
         data.IsAdmin = isAdmin;
 
-        DBController.Instance.AddObject(data, false);
+        DBController.Instance.AddObject<DBDataStone>(data, false);
     }
 
     public override void Break()

@@ -105,7 +105,7 @@ public class UncompleteSticker : Singleton<UncompleteSticker> {
 		
 	}
 
-	private void SetSprite(Image image,Guid guid){
+	private void SetSprite(Image image,System.Guid guid){
 		image.sprite = Singleton<ItemsController>.Instance.SearchByGUID (guid).GetComponent<ItemBehaviour> ().SpriteRenderer.sprite;
 	}
 }

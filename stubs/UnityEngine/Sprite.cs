@@ -16,5 +16,8 @@ namespace UnityEngine
         public Rect rect { get { return pixelRect; } }
 
         public float pixelsPerUnit { get { return unitPixels; } }
+
+        /// <summary>The sprite's extent in world units: its pixel size over pixelsPerUnit.</summary>
+        public Bounds bounds { get { return new Bounds(Vector3.zero, new Vector3(pixelRect.width, pixelRect.height, 0) / unitPixels); } }
     }
 }

@@ -20,5 +20,10 @@ namespace UnityEngine
         {
             activityIndicatorShown = false;
         }
+
+        /// <summary>The stand-in device has no vibration motor.</summary>
+        public static void Vibrate()
+        {
+        }
     }
 }

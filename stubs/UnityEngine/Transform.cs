@@ -112,6 +112,12 @@ namespace UnityEngine
             return children[index];
         }
 
+        /// <summary>foreach over a Transform visits its children, in order.</summary>
+        public System.Collections.IEnumerator GetEnumerator()
+        {
+            return children.GetEnumerator();
+        }
+
         public void SetAsLastSibling()
         {
             if (parentT == null) return;

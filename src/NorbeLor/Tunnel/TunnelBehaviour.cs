@@ -207,7 +207,7 @@ namespace NorbeLor.Tunnel
             _data.positionY = transform.position.y;
 
             // Position is copied on every save, so a moved gate keeps its new place.
-            DBController.Instance.AddObject<DBDateItem>(_data);
+            DBController.Instance.AddObject<DBDataTunnel>(_data);
         }
 
         public void SetOpen(bool isOpen)

@@ -51,7 +51,7 @@ namespace NorbeLor.Tunnel
             LightController.Instance.HideCollectionWindow(() =>
             {
                 PlayerController.Instance.gameObject.transform.position = gateExit.transform.position;
-                LightController.Instance.ShowCollectionWindow();
+                LightController.Instance.ShowCollectionWindow(null);
             });
         }
 
@@ -82,7 +82,7 @@ namespace NorbeLor.Tunnel
                 _data.tunnelClass = DBDataTunnel.TunnelClass.manager;
             }
             // The manager record goes first, then each gate's own record.
-            DBController.Instance.AddObject(_data);
+            DBController.Instance.AddObject<DBDataTunnel>(_data);
             _gateList.ForEach(x=>x.Save());
         }
 

@@ -30,10 +30,16 @@ namespace UnityEngine.EventSystems
         /// <summary>Taps the active object of that name; false when there is none.</summary>
         public static bool Tap(string name)
         {
-            GameObject target = EngineHost.objects.Find(o => o.name == name && !o.destroyed && o.Alive);
+            GameObject target = Find(name);
             if (target == null) return false;
             Tap(target);
             return true;
+        }
+
+        /// <summary>The active object of that name, or null.</summary>
+        public static GameObject Find(string name)
+        {
+            return EngineHost.objects.Find(o => o.name == name && !o.destroyed && o.Alive);
         }
 
         /// <summary>Presses on target at from, moves to to in steps (one frame of frameDelta before

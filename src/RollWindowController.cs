@@ -1,0 +1,54 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// The roll window: the prizes in its slots (content), the slot that the next roll wins (winSlot)
+/// and the balls left.
+/// </summary>
+public class RollWindowController : Singleton<RollWindowController>
+{
+    public Image[] slotIcons;
+    public Text[] slotCounts;
+    public Text ballsCount;
+    public Button rollButton;
+
+    public SlotContentEntry[] content;
+    public int winSlot;
+
+    public RollWindowController()
+    {
+        Instance = this;
+    }
+
+    void OnEnable()
+    {
+        GenerateContent();
+        UpdateWinSlot();
+        UpdateInfo();
+    }
+
+    public void UpdateInfo()
+    {
+        ballsCount.text = RollController.instance.GetBallsCount().ToString();
+        rollButton.interactable = RollController.instance.GetBallsCount() > 0;
+    }
+
+    public void GenerateContent()
+    {
+        content = RollController.instance.GenerateSlotsContent();
+        for (int i = 0; i < content.Length; i++)
+        {
+            slotIcons[i].sprite = content[i].item != null ? content[i].item.GetIcon() : null;
+            slotCounts[i].text = content[i].count.ToString();
+        }
+    }
+
+    public void UpdateWinSlot()
+    {
+        winSlot = RollController.instance.GetWinSlot();
+        for (int i = 0; i < content.Length; i++)
+        {
+            content[i].itWillBeWin = i == winSlot;
+        }
+    }
+}

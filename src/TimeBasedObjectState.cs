@@ -1,7 +1,0 @@
-/// <summary>
-/// The state of an object that opens with time.
-/// </summary>
-public enum TimeBasedObjectState
-{
-    CLOSED
-}
