@@ -85,11 +85,11 @@ public class EnemiesController : MonoBehaviour
           
 		}
 
-        // Only entries with OID 0 are added to the database, so saving twice does not insert the
-        // same dormant enemy again.
+        // Only entries without a row yet (OID not above 0) are added to the database, so saving
+        // twice does not insert the same dormant enemy again.
         for (int i = 0; i < cellsOfIncellEnemies.Count; i++)
         {
-            if (cellsOfIncellEnemies[i].OID == 0)
+            if (cellsOfIncellEnemies[i].OID <= 0)
             {
                 DBController.Instance.AddObject<DBDataEnemy>(cellsOfIncellEnemies[i]);
             }

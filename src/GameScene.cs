@@ -1,0 +1,412 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using SmartLocalization.Editor;
+using Spine.Unity;
+using UnityEngine;
+using UnityEngine.UI;
+using Object = UnityEngine.Object;
+
+/// <summary>
+/// The start: the game's scene written in code, since Unity's scene file is not here. Build creates
+/// the real classes as the scene held them, sets the fields their code reads, holds the scene's
+/// settings, builds the prefabs that code instantiates and registers the Resources paths; the host
+/// hands it to EngineHost.LoadScene. The world waits inactive until LoadingScreen has opened the save.
+/// A field left empty here gets what Unity's serializer gives: art gets a blank placeholder named
+/// after the field, a scene object field the scene's object of that class, an engine component field
+/// a child object holding one, a list or array an empty one.
+/// </summary>
+public static class GameScene
+{
+    public const string TouchAreaName = "TouchArea";
+
+    static readonly Dictionary<Type, Component> held = new Dictionary<Type, Component>();
+    static readonly List<Component> made = new List<Component>();
+
+    public static void Build()
+    {
+        held.Clear();
+        made.Clear();
+        wired = 0;
+        // The layers in their project order: "Map" is layer 9, which MapController gives its colliders.
+        LayerMask.NameToLayer("Stones");
+        LayerMask.NameToLayer("Map");
+
+        GameObject loading = new GameObject("LoadingScreen");
+        Add<DBController>(loading);
+        Add<SQLiteController>(loading);
+        Add<SQOController>(loading);
+        GameObject world = new GameObject("World");
+        world.SetActive(false);
+        Add<LoadingScreen>(loading).game = world;
+
+        Add<UnityEngine.EventSystems.EventSystem>(Make("EventSystem", world));
+        Camera camera = Add<Camera>(Make("Main Camera", world));
+        camera.gameObject.tag = "MainCamera";
+        Add<FollowBehaviour>(camera.gameObject);
+
+        foreach (Type type in Controllers)
+            Add(Make(type.Name, world), type);
+        Add<TouchBehaviour>(Make(TouchAreaName, world, true));
+        Add<ItemPanelController>(Make("Inventory", world, true));
+        Zone(Add<MultipleTrigger>(Make("Kennel", world)), 20);
+        Zone(Add<PortalTrigger>(Make("Portal", world)), 44);
+
+        Dog(world);
+        WireAll();
+        Settings(world);
+        WireAll();
+    }
+
+    static int wired;
+
+    static void WireAll()
+    {
+        for (; wired < made.Count; wired++)
+            Wire(made[wired]);
+    }
+
+    /// <summary>The scene's controllers, one object each.</summary>
+    static readonly Type[] Controllers =
+    {
+        typeof(Map), typeof(MapController), typeof(StonesController), typeof(ItemsController), typeof(ChestController),
+        typeof(EnemiesController), typeof(NorbeLor.Tunnel.TunnelsController), typeof(UseableItemController),
+        typeof(AdminWallController), typeof(CellPathfind), typeof(SaveController),
+        typeof(FoodController), typeof(EnergyController), typeof(HealthController), typeof(SleepController),
+        typeof(LightController), typeof(ScareController), typeof(DeathContoller), typeof(AutoEatController),
+        typeof(AutoSleepController), typeof(VegetableAutoSleepController), typeof(BuffController),
+        typeof(MoneyController), typeof(CrystalController), typeof(BagController), typeof(Inventory),
+        typeof(InventoryItemsController), typeof(CollectionController), typeof(RollController),
+        typeof(DailyBonusController), typeof(PortalController), typeof(AchievementsController),
+        typeof(FrameTutorialController), typeof(ActionsController), typeof(WearController), typeof(IngameTutorial),
+        typeof(SoundsController), typeof(InterfaceController), typeof(SocialWindowsController),
+        typeof(LanguageController), typeof(ComicsController), typeof(StatsController),
+        typeof(BillingController), typeof(BowlSpawner), typeof(DustSpawner), typeof(PushNotifyController),
+        typeof(SlowDogController), typeof(TrashTrigger), typeof(GrandmaCharacterController), typeof(PausePanel),
+        typeof(ShopWorkerCharacterController), typeof(QuestController), typeof(GameCenterController),
+        typeof(ApplicationController),
+    };
+
+    static DogBehaviour Dog(GameObject world)
+    {
+        GameObject go = Make("Dog", world);
+        Rigidbody2D body = Add<Rigidbody2D>(go);
+        body.gravityScale = 1;
+        Add<BoxCollider2D>(go).size = new Vector2(0.8f, 0.8f);
+        Add<PlayerController>(go).startPosition = new Vector3(25, 1.5f, 0);
+        DogBehaviour dog = Add<DogBehaviour>(go);
+        Add<DogAnimator>(go);
+        return dog;
+    }
+
+    static void Settings(GameObject world)
+    {
+        Map map = Get<Map>();
+        map.Filled = map.FilledFull = Block<FilledBlockController>("FilledBlock");
+        map.Empty = map.EmptyFull = Block<EmptyBlockController>("EmptyBlock");
+        map.Top = Block<TopBlockController>("TopBlock");
+
+        MapController mapController = Get<MapController>();
+        mapController.BlockMoveSample = Prefab("BlockMove", typeof(SpriteRenderer), typeof(MoveBlockBehaviour));
+        mapController.BlockMoveEnemySample = Prefab("BlockMoveEnemy", typeof(SpriteRenderer), typeof(MoveBlockBehaviour));
+        mapController.DropDust = Prefab("DropDust", typeof(SpriteRenderer));
+        mapController.BombExplode = Prefab("BombExplode", typeof(SpriteRenderer));
+
+        StonesController stones = Get<StonesController>();
+        stones.RoundStone = Prefab("RoundStone", typeof(SpriteRenderer), typeof(CircleCollider2D), typeof(Rigidbody2D), typeof(DropStoneBehaviour));
+        stones.SquareStone = Prefab("SquareStone", typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(SquareStoneBehaviour));
+        stones.RoundStone.layer = stones.SquareStone.layer = LayerMask.NameToLayer("Stones");
+        stones.SquareStoneUnderMap = Prefab("SquareStoneUnderMap", typeof(SpriteRenderer));
+        stones.stonesUnderGroundOne = stones.stonesUnderGroundTwo = stones.stonesUnderGroundThird = new int[MapController.MAP_WIDTH];
+
+        ItemBehaviour bone = Item("Bone", "6f1c2a0e-0001-4000-8000-000000000001");
+        ItemBehaviour crystal = Item("Crystal", "6f1c2a0e-0002-4000-8000-000000000002");
+        crystal.isCrystalItem = true;
+        ItemBehaviour rollBall = Item("RollBall", "6f1c2a0e-0003-4000-8000-000000000003");
+        rollBall.isRollBallItem = true;
+        Get<ItemsController>().items.AddRange(new[] { bone, crystal, rollBall });
+        KeyBehaviour key = (KeyBehaviour)Item("Key", "6f1c2a0e-0004-4000-8000-000000000004", typeof(KeyBehaviour));
+        Get<InventoryItemsController>().keysPrefabs.Add(key);
+        InventoryItemsController inventory = Get<InventoryItemsController>();
+        inventory.resourcePath = "Items";
+        inventory.GoldAsGood = Item("Gold", "6f1c2a0e-0005-4000-8000-000000000005");
+        inventory.GoldAsGood.isGoldItem = true;
+        inventory.crystalAsGood = crystal;
+        inventory.crystalItem = Goods<CrystalsAsGoods>("Crystals", "6f1c2a0e-0101-4000-8000-000000000101");
+        inventory.RandomDefaultItem = Goods<GoldAsGoods>("Coins", "6f1c2a0e-0102-4000-8000-000000000102");
+        Get<IngameTutorial>().tnt = Goods<TNTBehaviour>("TNT", "6f1c2a0e-0103-4000-8000-000000000103");
+        Goods<BeaconBehaviour>("Beacon", "6f1c2a0e-0104-4000-8000-000000000104");
+        Goods<LighterBehaviour>("Torch", "6f1c2a0e-0105-4000-8000-000000000105");
+        WearController wear = Get<WearController>();
+        wear.shareWear = Goods<WearBehaviour>("Cap", "6f1c2a0e-0106-4000-8000-000000000106");
+        wear.wears = new[] { wear.shareWear };
+        Comics<StartGameComics>(1);
+        Comics<CollectionComics>(2);
+        for (int i = 3; i <= 5; i++)
+            Comics<UniversalComics>(i);
+        ChestController chests = Get<ChestController>();
+        chests.boxesPrefabs = new BoxBehaviour[Enum.GetValues(typeof(BoxTypes)).Length];
+        for (int i = 0; i < chests.boxesPrefabs.Length; i++)
+            chests.boxesPrefabs[i] = Prefab("Box" + i, typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(Rigidbody2D), typeof(BoxBehaviour)).GetComponent<BoxBehaviour>();
+        Get<EnemiesController>().cellEnemyPrefab = Prefab("IncellEnemy", typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(Rigidbody2D), typeof(IncellEnemyAnimator), typeof(IncellEnemyBehaviour));
+
+        GroundLayerType type = Add<GroundLayerType>(Make("GroundType", world));
+        mapController.layers = new GroundLayer[MapController.MAP_HEIGTH / 5];
+        for (int i = 0; i < mapController.layers.Length; i++)
+        {
+            GroundLayer layer = Add<GroundLayer>(Make("Layer" + i, world));
+            layer.type = type;
+            layer.startDepth = i * 5;
+            layer.endDepth = i * 5 + 4;
+            layer.StonesCount = 4;
+            layer.BlocksCount = 2;
+            layer.BoxCount = 1;
+            layer.crystalsCount = 1;
+            layer.rollBallsCount = i % 3 == 0 ? 1 : 0;
+            layer.IncellEnemyCount = i > 2 ? 1 : 0;
+            layer.items = new[] { new ItemCountEntry(bone, 3) };
+            layer.keyGround = i == 2 ? key : null;
+            mapController.layers[i] = layer;
+        }
+        mapController.Dino1Width = mapController.Dino2Width = mapController.Dino3Width = 3;
+        mapController.Dino1Length = mapController.Dino2Length = mapController.Dino3Length = 2;
+
+        foreach (UpgradeWindowPanel upgrade in new[] { Get<EnergyController>().Upgrader, Get<FoodController>().Upgrader,
+            Get<HealthController>().Upgrader, Get<ScareController>().Upgrader })
+            upgrade.MaxValues = new float[] { 100, 125, 150, 175, 200 };
+        Get<LightController>().Upgrader.MaxValues = new float[] { 1, 2, 3, 4, 5 };
+        Get<BagController>().Upgrader.MaxValues = new float[] { 6, 8, 10, 12, 14 };
+        Get<HealthController>().FallDamageForCells = new int[] { 0, 0, 0, 0, 10, 15, 20, 25, 30, 35, 40, 45, 50, 55, 60 };
+        List<IngameTutorailEntry> hints = new List<IngameTutorailEntry>();
+        foreach (IngameTutorialTypes hint in Enum.GetValues(typeof(IngameTutorialTypes)))
+        {
+            GameObject arrow = Make("Arrow" + hint, world);
+            Make("Pointer", arrow).AddComponent<Animator>();
+            arrow.SetActive(false);
+            hints.Add(new IngameTutorailEntry { type = hint, text = "Tutorial." + hint, arrow = arrow });
+        }
+        Get<IngameTutorial>().tutorial = hints.ToArray();
+        Get<DailyBonusController>().coordinates = new[] { new Vector2(2, 20), new Vector2(30, 48) };
+        LightController light = Get<LightController>();
+        light.gameObject.AddComponent<UnityEngine.UI.Image>();
+        light.uilightGO.AddComponent<UnityEngine.UI.Image>();
+        Make("Dot", Make("Counter", Get<FrameTutorialWindow>().counterPrefab));
+        Get<IngameTutorial>().tutorialArrowForScreen.gameObject.AddComponent<Canvas>();
+        Zone(Get<TrashTrigger>(), 30);
+        Zone(Get<AutoEatController>(), 18);
+        Zone(Get<AutoSleepController>(), 21);
+        ItemPanelController panel = Get<ItemPanelController>();
+        for (int i = 0; i < 6; i++)
+        {
+            panel.elements.Add((InventoryElement)Add(Make("Slot" + i, panel.gameObject, true), typeof(InventoryElement), false));
+            panel.elements[i].slotNumber = i;
+        }
+        Get<PlayerController>().Movement.DigSpeed = 2;
+        Get<PlayerController>().Movement.ClimbSpeed = 3;
+        Get<PlayerController>().Movement.JumpDownForce = 150;
+
+        foreach (Component c in made)
+        {
+            if (c is RaycastDisabler)
+                c.gameObject.AddComponent<CanvasGroup>();
+            if (c is ScrollRect)
+                c.gameObject.AddComponent<HorizontalScrollSnap>();
+            if (c is ProgressBarController)
+                c.gameObject.SetActive(false);
+            if (c is BalloonController)
+                ((BalloonController)c).particles.gameObject.AddComponent<ParticleRenderer>();
+            Animation animation = c as Animation;
+            if (animation != null)
+                foreach (string clip in Clips)
+                    animation.AddClip(new AnimationClip(clip, 0.5f, false), clip);
+        }
+    }
+
+    /// <summary>The legacy animations' clips that the code plays by name.</summary>
+    static readonly string[] Clips =
+    {
+        "Bowl", "ChangeStatus", "ChestOpen", "Close", "CloseTurnQuestWindow", "CloudAnim", "CloudAnimReverse",
+        "GetItemAnim", "HideByLight", "In", "KeyStickerClickAnim", "Open", "Out", "RespButtonBlink",
+        "SetPartOfTeleportAnim", "Show", "ShowByLight", "TutorialReverseScale", "TutorialTextScale",
+    };
+
+    // A place on the surface that the dog walks into: a trigger a cell wide.
+    static void Zone(Component zone, float x)
+    {
+        zone.transform.position = new Vector3(x, 1, 0);
+        zone.gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
+    }
+
+    static T Get<T>() where T : Component
+    {
+        return (T)held[typeof(T)];
+    }
+
+    // A block: a trigger over its cell that the neighbour checks find, and a solid part that the dog
+    // stands on.
+    static T Block<T>(string name) where T : BlockController
+    {
+        GameObject go = Prefab(name, typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(T));
+        go.GetComponent<BoxCollider2D>().isTrigger = true;
+        GameObject solid = Make("Collider", go);
+        go.layer = solid.layer = LayerMask.NameToLayer("Map");
+        T block = go.GetComponent<T>();
+        if (block is FilledBlockController)
+            (block as FilledBlockController).collider = solid.AddComponent<BoxCollider2D>();
+        return block;
+    }
+
+    // An item of the registry that InventoryItemsController loads from Resources "Items".
+    static T Goods<T>(string name, string guid) where T : AbstractItem
+    {
+        GameObject go = Prefab(name, typeof(GuidForObject), typeof(T));
+        go.GetComponent<GuidForObject>().ItemGUIDString = guid;
+        T item = go.GetComponent<T>();
+        item.Name = name;
+        Resources.Register("Items/" + name, go);
+        return item;
+    }
+
+    static void Comics<T>(int folder) where T : AbstractComics
+    {
+        GameObject go = EngineHost.MarkPrefab(new GameObject("Comics" + folder, typeof(RectTransform)));
+        Add(go, typeof(T), false);
+        Resources.Register(ComicsController.COMICSES_PATH + "/" + folder + "/ComicsPrefab", go);
+    }
+
+    static ItemBehaviour Item(string name, string guid, Type type = null)
+    {
+        GameObject go = Prefab(name, typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(Rigidbody2D), typeof(GuidForObject), type ?? typeof(ItemBehaviour));
+        go.GetComponent<GuidForObject>().ItemGUIDString = guid;
+        return go.GetComponent<ItemBehaviour>();
+    }
+
+    // A prefab: kept out of the scene, copied by Instantiate; its fields are filled like the scene's.
+    static GameObject Prefab(string name, params Type[] types)
+    {
+        GameObject go = EngineHost.MarkPrefab(new GameObject(name));
+        foreach (Type type in types)
+            Add(go, type, false);
+        return go;
+    }
+
+    static Sprite[] Sprites(string prefix, int count)
+    {
+        Sprite[] sprites = new Sprite[count];
+        for (int i = 0; i < count; i++)
+            sprites[i] = new Sprite { name = prefix + i };
+        return sprites;
+    }
+
+    static GameObject Make(string name, GameObject parent, bool ui = false)
+    {
+        GameObject go = ui ? new GameObject(name, typeof(RectTransform)) : new GameObject(name);
+        if (parent != null)
+            go.transform.SetParent(parent.transform, false);
+        return go;
+    }
+
+    static T Add<T>(GameObject go) where T : Component
+    {
+        return (T)Add(go, typeof(T));
+    }
+
+    static Component Add(GameObject go, Type type, bool shared = true)
+    {
+        Component c = go.AddComponent(type);
+        if (shared && (type.Assembly == typeof(GameScene).Assembly || type == typeof(Camera)))
+            held[type] = c;
+        made.Add(c);
+        return c;
+    }
+
+    // The kinds that a scene field names as a prefab (the start sets those fields itself) or that
+    // the game adds at run time.
+    static bool Prefab(Type type)
+    {
+        return typeof(IGuidObject).IsAssignableFrom(type) || typeof(BlockController).IsAssignableFrom(type)
+            || type == typeof(GenerateTemplate) || type == typeof(Collection) || type == typeof(AchievementStage);
+    }
+
+    // A window or controller (a class with an instance of itself) is one object that every field
+    // shares; a bar, sticker or trigger is each field's own.
+    static bool Shared(Type type)
+    {
+        const BindingFlags statics = BindingFlags.Static | BindingFlags.Public | BindingFlags.FlattenHierarchy;
+        PropertyInfo p = type.GetProperty("Instance", statics);
+        FieldInfo f = type.GetField("instance", statics) ?? type.GetField("Instance", statics);
+        return p != null && p.PropertyType == type || f != null && f.FieldType == type;
+    }
+
+    // Fills each serialized field left empty, as described at the top.
+    static void Wire(Component c)
+    {
+        for (Type t = c.GetType(); t != null && t.Assembly == typeof(GameScene).Assembly; t = t.BaseType)
+            foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                if ((f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && !f.IsNotSerialized && !f.IsInitOnly
+                    && f.GetValue(c) == null)
+                {
+                    object value = Default(f.FieldType, f.Name, c);
+                    if (value != null)
+                        f.SetValue(c, value);
+                }
+    }
+
+    static object Default(Type type, string name, Component owner)
+    {
+        if (type == typeof(string))
+            return "";
+        if (type == typeof(GameObject))
+            return Make(name, owner.gameObject);
+        if (typeof(Component).IsAssignableFrom(type))
+        {
+            foreach (KeyValuePair<Type, Component> pair in held)
+                if (type.IsAssignableFrom(pair.Key))
+                    return pair.Value;
+            // A renderer or graphic in a field is a part of its own; any other component is the owner's.
+            Component own = typeof(Renderer).IsAssignableFrom(type) || typeof(Graphic).IsAssignableFrom(type)
+                ? null : owner.gameObject.GetComponent(type);
+            if (own != null)
+                return own;
+            if (type.Assembly == typeof(GameScene).Assembly)
+                return Prefab(type) || type.IsAbstract ? null : Add(Make(name, owner.gameObject, true), type, Shared(type));
+            if (type == typeof(Collider2D))
+                type = typeof(BoxCollider2D);
+            if (type == typeof(Renderer))
+                type = typeof(SpriteRenderer);
+            if (type.IsAbstract)
+                return null;
+            GameObject child = Make(name, owner.gameObject, type.Namespace == "UnityEngine.UI" || type == typeof(Canvas) || type == typeof(RectTransform) || type == typeof(LocalizedText));
+            if (type == typeof(LocalizedText))
+                child.AddComponent<UnityEngine.UI.Text>();
+            if (type == typeof(Transform) || type == typeof(RectTransform))
+                return child.transform;
+            Component part = child.AddComponent(type);
+            made.Add(part);
+            return part;
+        }
+        if (type == typeof(Material))
+            return new Material(new Shader { name = name }) { name = name };
+        if (type == typeof(AnimationCurve))
+            return new AnimationCurve();
+        if (typeof(Object).IsAssignableFrom(type))
+        {
+            if (type.IsAbstract || type.GetConstructor(Type.EmptyTypes) == null)
+                return null;
+            Object art = (Object)Activator.CreateInstance(type);
+            art.name = name;
+            return art;
+        }
+        if (type == typeof(Sprite[]))
+            return Sprites(name + "_", 16);
+        if (type == typeof(List<Sprite>))
+            return new List<Sprite>(Sprites(name + "_", 16));
+        if (type.IsArray && type.GetArrayRank() == 1)
+            return Array.CreateInstance(type.GetElementType(), 0);
+        if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+            return Activator.CreateInstance(type);
+        if (type.IsClass && type.IsDefined(typeof(SerializableAttribute), false) && type.GetConstructor(Type.EmptyTypes) != null)
+            return Activator.CreateInstance(type);
+        return null;
+    }
+}

@@ -1,0 +1,113 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using Mono.Data.Sqlite;
+using Xunit;
+
+/// <summary>
+/// The two jobs of the start, each game in its own process (the example, as the README runs it),
+/// with its typed lines; the result is read back from the save.
+/// </summary>
+public class StartTests
+{
+    static string Play(string save, string lines)
+    {
+        string example = Path.Combine(AppContext.BaseDirectory, "example.dll");
+        ProcessStartInfo info = new ProcessStartInfo("dotnet", "\"" + example + "\" \"" + save + "\"")
+        {
+            RedirectStandardInput = true,
+            RedirectStandardOutput = true,
+            RedirectStandardError = true,
+            WorkingDirectory = AppContext.BaseDirectory,
+        };
+        using (Process game = Process.Start(info))
+        {
+            game.StandardInput.Write(lines);
+            game.StandardInput.Close();
+            var error = game.StandardError.ReadToEndAsync();
+            string log = game.StandardOutput.ReadToEnd();
+            Assert.True(game.WaitForExit(300000), "the game did not end");
+            return log + error.Result;
+        }
+    }
+
+    static object Read(string save, string sql)
+    {
+        using (SqliteConnection db = new SqliteConnection("URI=file:" + Path.Combine(save, "DB.s3db")))
+        {
+            db.Open();
+            using (SqliteCommand cmd = db.CreateCommand())
+            {
+                cmd.CommandText = sql;
+                return cmd.ExecuteScalar();
+            }
+        }
+    }
+
+    static long Count(string save, string table)
+    {
+        return Convert.ToInt64(Read(save, "SELECT COUNT(*) FROM " + table));
+    }
+
+    static string NewSave()
+    {
+        string save = Path.Combine(Path.GetTempPath(), "digdog-test-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(save);
+        return save;
+    }
+
+    [Fact]
+    public void NewGameGeneratesAndSavesTheMap()
+    {
+        string save = NewSave();
+        string log = Play(save, "wait 1\nquit\n");
+
+        Assert.Contains("> loaded", log);
+        Assert.Equal(52L * 90, Count(save, "DBDataUBlock"));
+        foreach (int fossil in new[] { 1600, 1700, 1800, 900, 1000 })
+            Assert.Equal(1L, Count(save, "DBParametrData WHERE ParamID = " + fossil));
+        Assert.True(Count(save, "DBDataStone") > 0);
+        Assert.True(Count(save, "DBDataItem") > 0);
+        Assert.True(Count(save, "DBDataKey") > 0);
+        Assert.True(Count(save, "DBDataBox") > 0);
+        Assert.True(Count(save, "DBDataEnemy") > 0);
+    }
+
+    [Fact]
+    public void ResumedGameKeepsTheDugBlockTheDogAndTheMoney()
+    {
+        string save = NewSave();
+        Play(save, "wait 1\nswipe down\nwait 1\nquit\n");
+        Assert.Equal(0L, Count(save, "DBDataUBlock WHERE PositionX = 25 AND PositionY = 0 AND BlockType = 1"));
+        object dogY = Read(save, "SELECT FloatValue FROM DBParametrData WHERE ParamID = 1000");
+        Assert.True(Convert.ToDouble(dogY) < 0.5, "the dog went down into the dug cell");
+
+        string log = Play(save, "wait 1\nquit\n");
+
+        Assert.DoesNotContain("SAVE FULL MAP", log);
+        Assert.Equal(52L * 90, Count(save, "DBDataUBlock"));
+        Assert.Equal(0L, Count(save, "DBDataUBlock WHERE PositionX = 25 AND PositionY = 0 AND BlockType = 1"));
+        Assert.Equal(dogY, Read(save, "SELECT FloatValue FROM DBParametrData WHERE ParamID = 1000"));
+        Assert.Equal(500L, Convert.ToInt64(Read(save, "SELECT IntValue FROM DBParametrData WHERE ParamID = 200")));
+    }
+
+    [Fact]
+    public void ASaveWithoutTablesGetsThemAndStartsNew()
+    {
+        string save = NewSave();
+        using (SqliteConnection db = new SqliteConnection("URI=file:" + Path.Combine(save, "DB.s3db")))
+        {
+            db.Open();
+            using (SqliteCommand cmd = db.CreateCommand())
+            {
+                cmd.CommandText = "CREATE TABLE Notes (Text TEXT)";
+                cmd.ExecuteNonQuery();
+            }
+        }
+
+        string log = Play(save, "quit\n");
+
+        Assert.Contains("> loaded", log);
+        Assert.Equal(52L * 90, Count(save, "DBDataUBlock"));
+    }
+}
