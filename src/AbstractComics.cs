@@ -29,14 +29,6 @@ public abstract class AbstractComics : MonoBehaviour
 
     public abstract bool IsEnable();
 
-    /// <summary>
-    /// The tap on the comic.
-    /// </summary>
-    public void Tap()
-    {
-        tapped = true;
-    }
-
     protected void PlaySound(int i)
     {
         ComicsController.instance.comicsSource.clip = clips[i];

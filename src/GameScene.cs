@@ -56,6 +56,7 @@ public static class GameScene
         WireAll();
         Settings(world);
         WireAll();
+        Parts();
     }
 
     static int wired;
@@ -113,7 +114,7 @@ public static class GameScene
         mapController.BombExplode = Prefab("BombExplode", typeof(SpriteRenderer));
 
         StonesController stones = Get<StonesController>();
-        stones.RoundStone = Prefab("RoundStone", typeof(SpriteRenderer), typeof(CircleCollider2D), typeof(Rigidbody2D), typeof(DropStoneBehaviour));
+        stones.RoundStone = Prefab("RoundStone", typeof(SpriteRenderer), typeof(CircleCollider2D), typeof(Rigidbody2D), typeof(AudioDistanceSource), typeof(DropStoneBehaviour));
         stones.SquareStone = Prefab("SquareStone", typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(SquareStoneBehaviour));
         stones.RoundStone.layer = stones.SquareStone.layer = LayerMask.NameToLayer("Stones");
         stones.SquareStoneUnderMap = Prefab("SquareStoneUnderMap", typeof(SpriteRenderer));
@@ -171,11 +172,12 @@ public static class GameScene
         mapController.Dino1Width = mapController.Dino2Width = mapController.Dino3Width = 3;
         mapController.Dino1Length = mapController.Dino2Length = mapController.Dino3Length = 2;
 
-        foreach (UpgradeWindowPanel upgrade in new[] { Get<EnergyController>().Upgrader, Get<FoodController>().Upgrader,
-            Get<HealthController>().Upgrader, Get<ScareController>().Upgrader })
-            upgrade.MaxValues = new float[] { 100, 125, 150, 175, 200 };
-        Get<LightController>().Upgrader.MaxValues = new float[] { 1, 2, 3, 4, 5 };
-        Get<BagController>().Upgrader.MaxValues = new float[] { 6, 8, 10, 12, 14 };
+        Upgrade("Energy", Get<EnergyController>().Upgrader, 100, 125, 150, 175, 200);
+        Upgrade("Food", Get<FoodController>().Upgrader, 100, 125, 150, 175, 200);
+        Upgrade("Health", Get<HealthController>().Upgrader, 100, 125, 150, 175, 200);
+        Upgrade("Fear", Get<ScareController>().Upgrader, 100, 125, 150, 175, 200);
+        Upgrade("Light", Get<LightController>().Upgrader, 1, 2, 3, 4, 5);
+        Upgrade("Bag", Get<BagController>().Upgrader, 6, 8, 10, 12, 14);
         Get<HealthController>().FallDamageForCells = new int[] { 0, 0, 0, 0, 10, 15, 20, 25, 30, 35, 40, 45, 50, 55, 60 };
         List<IngameTutorailEntry> hints = new List<IngameTutorailEntry>();
         foreach (IngameTutorialTypes hint in Enum.GetValues(typeof(IngameTutorialTypes)))
@@ -192,6 +194,15 @@ public static class GameScene
         light.uilightGO.AddComponent<UnityEngine.UI.Image>();
         Make("Dot", Make("Counter", Get<FrameTutorialWindow>().counterPrefab));
         Get<IngameTutorial>().tutorialArrowForScreen.gameObject.AddComponent<Canvas>();
+        PushNotifyController push = Get<PushNotifyController>();
+        push.url_ = PushServiceStandIn.Start().Url;
+        push.textForComebackNotifies = new[] { "Push.Comeback.1", "Push.Comeback.2" };
+        Get<FollowBehaviour>().ObjectToFollow = Get<DogBehaviour>().gameObject;
+        NorbeLor.Tunnel.TunnelsController tunnels = Get<NorbeLor.Tunnel.TunnelsController>();
+        tunnels.prefab = Prefab("Tunnel", typeof(SpriteRenderer), typeof(GuidForObject), typeof(NorbeLor.Tunnel.TunnelBehaviour));
+        tunnels.prefab.GetComponent<GuidForObject>().ItemGUIDString = "6f1c2a0e-0201-4000-8000-000000000201";
+        WireAll();
+        Zone(tunnels.Spawn(8, 1).GetComponent<NorbeLor.Tunnel.TunnelBehaviour>().playerChecker, 8);
         Zone(Get<TrashTrigger>(), 30);
         Zone(Get<AutoEatController>(), 18);
         Zone(Get<AutoSleepController>(), 21);
@@ -205,20 +216,37 @@ public static class GameScene
         Get<PlayerController>().Movement.ClimbSpeed = 3;
         Get<PlayerController>().Movement.JumpDownForce = 150;
 
+    }
+
+    // The parts that the scene held set up in their own way, once every field is filled.
+    static void Parts()
+    {
         foreach (Component c in made)
         {
             if (c is RaycastDisabler)
                 c.gameObject.AddComponent<CanvasGroup>();
             if (c is ScrollRect)
                 c.gameObject.AddComponent<HorizontalScrollSnap>();
+            if (Window(c.GetType()) && !(c is FrameTutorialWindow))
+                c.gameObject.SetActive(false);
             if (c is ProgressBarController)
                 c.gameObject.SetActive(false);
             if (c is BalloonController)
                 ((BalloonController)c).particles.gameObject.AddComponent<ParticleRenderer>();
+            if (c is KennelSticker)
+                ((KennelSticker)c).animationName = "Sticker";
             Animation animation = c as Animation;
             if (animation != null)
                 foreach (string clip in Clips)
-                    animation.AddClip(new AnimationClip(clip, 0.5f, false), clip);
+                    animation.AddClip(Clip(clip), clip);
+            Animator animator = c as Animator;
+            if (animator != null)
+            {
+                foreach (string state in States)
+                    animator.AddState(state, Clip(state));
+                animator.AddTransition("Show", "Shown");
+                animator.AddTransition("Hide", "Hidden");
+            }
         }
     }
 
@@ -227,8 +255,47 @@ public static class GameScene
     {
         "Bowl", "ChangeStatus", "ChestOpen", "Close", "CloseTurnQuestWindow", "CloudAnim", "CloudAnimReverse",
         "GetItemAnim", "HideByLight", "In", "KeyStickerClickAnim", "Open", "Out", "RespButtonBlink",
-        "SetPartOfTeleportAnim", "Show", "ShowByLight", "TutorialReverseScale", "TutorialTextScale",
+        "SetPartOfTeleportAnim", "Show", "ShowByLight", "Sticker",
     };
+
+    /// <summary>The animator states that the code plays by name; the first is where an animator starts.</summary>
+    static readonly string[] States =
+    {
+        "Shown", "Show", "Hide", "Hidden", "Open", "Close", "In", "Out", "CloudAnim", "CloudAnimReverse",
+        "universalStatUp", "ScareStatAnim", "DamageStatAnim", "KeyStickerLayoutAnim", "KeyStickerLayoutAnimRevers",
+        "KeyStickerClickAnim", "RespButtonBlink", "TutorialTextScale", "TutorialReverseScale", "ShowButton",
+        "ShowBeaconAnim", "HideBeaconAnim",
+    };
+
+    // Half a second, with the events that the code waits for at its start and end.
+    static AnimationClip Clip(string name)
+    {
+        AnimationClip clip = new AnimationClip(name, 0.5f, false);
+        if (name == "TutorialReverseScale")
+            clip.AddEvent(new AnimationEvent { functionName = "OnEndReverseScale", time = 0.5f });
+        if (name == "Sticker")
+        {
+            clip.AddEvent(new AnimationEvent { functionName = "OnStartTrigger", time = 0f });
+            clip.AddEvent(new AnimationEvent { functionName = "OnEndTrigger", time = 0.5f });
+        }
+        return clip;
+    }
+
+    // An upgrade table and its button in the upgrade window.
+    static void Upgrade(string name, UpgradeWindowPanel upgrade, params float[] maxValues)
+    {
+        upgrade.MaxValues = maxValues;
+        Make("Upgrade" + name, upgrade.gameObject, true).AddComponent<Button>().onClick.AddListener(upgrade.Upgrade);
+    }
+
+    // A popup window: the scene holds it hidden until it is shown.
+    static bool Window(Type type)
+    {
+        for (; type != null; type = type.BaseType)
+            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(AbstractWindow<>))
+                return true;
+        return false;
+    }
 
     // A place on the surface that the dog walks into: a trigger a cell wide.
     static void Zone(Component zone, float x)
@@ -270,7 +337,15 @@ public static class GameScene
     static void Comics<T>(int folder) where T : AbstractComics
     {
         GameObject go = EngineHost.MarkPrefab(new GameObject("Comics" + folder, typeof(RectTransform)));
-        Add(go, typeof(T), false);
+        go.AddComponent<Image>();
+        T comics = (T)Add(go, typeof(T), false);
+        comics.images = new Image[6];
+        comics.clips = new AudioClip[6];
+        for (int i = 0; i < 6; i++)
+        {
+            comics.images[i] = Make("Picture" + i, go, true).AddComponent<Image>();
+            comics.clips[i] = new AudioClip { name = "Voice" + i };
+        }
         Resources.Register(ComicsController.COMICSES_PATH + "/" + folder + "/ComicsPrefab", go);
     }
 
@@ -374,11 +449,16 @@ public static class GameScene
                 type = typeof(BoxCollider2D);
             if (type == typeof(Renderer))
                 type = typeof(SpriteRenderer);
-            if (type.IsAbstract)
+            // An animation plays on its owner's object, whose scripts hear its events.
+            if (type == typeof(Animator) || type == typeof(Animation))
+            {
+                made.Add(owner.gameObject.AddComponent(type));
+                return made[made.Count - 1];
+            }
+            // The label's LocalizedText is added by the code that sets its key.
+            if (type.IsAbstract || type == typeof(LocalizedText))
                 return null;
-            GameObject child = Make(name, owner.gameObject, type.Namespace == "UnityEngine.UI" || type == typeof(Canvas) || type == typeof(RectTransform) || type == typeof(LocalizedText));
-            if (type == typeof(LocalizedText))
-                child.AddComponent<UnityEngine.UI.Text>();
+            GameObject child = Make(name, owner.gameObject, type.Namespace == "UnityEngine.UI" || type == typeof(Canvas) || type == typeof(RectTransform));
             if (type == typeof(Transform) || type == typeof(RectTransform))
                 return child.transform;
             Component part = child.AddComponent(type);

@@ -1,10 +1,6 @@
-using UnityEngine;
-
 /// <summary>
-/// An item that can sit on the item panel, with its object and icon there.
+/// An item that can sit on the item panel.
 /// </summary>
 public interface ICanBeAddedToPanel
 {
-    GameObject Object { get; }
-    Sprite IconForPanel { get; }
 }

@@ -3,5 +3,4 @@
 /// </summary>
 public interface IGuidObject
 {
-    string ItemGUIDString { get; }
 }

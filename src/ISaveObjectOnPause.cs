@@ -3,5 +3,4 @@
 /// </summary>
 public interface ISaveObjectOnPause
 {
-    void NewSave();
 }

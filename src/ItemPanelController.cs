@@ -36,17 +36,6 @@ public class ItemPanelController : MonoBehaviour
         return opened;
     }
 
-    /// <summary> Joined to the bag buttons of the screen's two sides. </summary>
-    public void Open(bool onRightSide)
-    {
-        opened = true;
-        openedOnRightSide = onRightSide;
-        blockAnything = true;
-        gameObject.SetActive(true);
-        UpdatePanel();
-        animator.Play("Open");
-    }
-
     /// <summary> immediately hides the panel at once instead of playing its close animation. </summary>
     public void Close(bool immediately = false)
     {

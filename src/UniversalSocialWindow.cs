@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// The social prompt that SocialWindowsController schedules: either the rate-the-game panel or the
 /// share-on-Facebook panel. Its buttons call DonatPopup's RateUs / Share and the controller's
-/// WindowCancel, then Close.
+/// WindowCancel.
 /// </summary>
 public class UniversalSocialWindow : MonoBehaviour
 {
@@ -25,10 +25,5 @@ public class UniversalSocialWindow : MonoBehaviour
         rateContent.SetActive(rate);
         fbContent.SetActive(!rate);
         gameObject.SetActive(true);
-    }
-
-    public void Close()
-    {
-        gameObject.SetActive(false);
     }
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -134,5 +135,74 @@ public class AnimationUiTests
         Assert.False(snap.isSnapping);
         Assert.Equal(1, finished);
         Assert.Equal(0.5f, scroll.horizontalNormalizedPosition, 3);
+    }
+
+    static T Slot<T>(string name, int number, Vector3 position) where T : AbstractChestDropSlot
+    {
+        GameObject go = new GameObject(name, typeof(RectTransform));
+        go.transform.position = position;
+        go.AddComponent<Image>();
+        T slot = go.AddComponent<T>();
+        slot.slotNumber = number;
+        GameObject countBox = new GameObject("CountBox", typeof(RectTransform));
+        countBox.transform.SetParent(go.transform, false);
+        slot.lbl_count = new GameObject("Count", typeof(RectTransform)).AddComponent<Text>();
+        slot.lbl_count.transform.SetParent(countBox.transform, false);
+        slot.parentForItem = new GameObject("Item", typeof(RectTransform)).transform;
+        slot.parentForItem.SetParent(go.transform, false);
+        return slot;
+    }
+
+    [Fact]
+    public void DraggingABagItemOntoAChestSlotMovesItsIconThereAndSwapsTheSlots()
+    {
+        EngineHost.Reset();
+        ChestWindowDraggableObject.draggableItem = null;
+        ChestWindowBagSlot bagSlot = null;
+        ChestWindowElement chestSlot = null;
+        ChestWindowDraggableObject icon = null;
+        ItemData bone = null;
+        EngineHost.LoadScene(() =>
+        {
+            // A camera that maps screen pixels onto world units one to one.
+            Camera camera = new GameObject("Camera").AddComponent<Camera>();
+            camera.orthographicSize = Screen.height / 2f;
+            camera.transform.position = new Vector3(Screen.width / 2f, Screen.height / 2f, -10);
+            new GameObject("Sounds").AddComponent<SoundsController>();
+            GameObject boneItem = EngineHost.MarkPrefab(new GameObject("Bone"));
+            GoldAsGoods item = boneItem.AddComponent<GoldAsGoods>();
+            item.scaleInChest = new Vector3(0.8f, 0.8f, 1);
+            bone = new ItemData(item, 1);
+            // The inventory holds the bone in bag slot 0; the controller stays asleep.
+            GameObject inventory = new GameObject("Inventory");
+            inventory.SetActive(false);
+            InventoryItemsController controller = inventory.AddComponent<InventoryItemsController>();
+            controller.inventoryItems = new Dictionary<int, ItemData> { { 0, bone } };
+            controller.chestItems = new Dictionary<int, ItemData>();
+
+            bagSlot = Slot<ChestWindowBagSlot>("BagSlot0", 0, new Vector3(100, 300, 0));
+            chestSlot = Slot<ChestWindowElement>("ChestSlot2", 2, new Vector3(500, 300, 0));
+            GameObject iconGo = new GameObject("Icon", typeof(RectTransform));
+            iconGo.transform.SetParent(bagSlot.parentForItem, false);
+            iconGo.AddComponent<Image>();
+            icon = iconGo.AddComponent<ChestWindowDraggableObject>();
+            icon.canvasGroup = iconGo.AddComponent<CanvasGroup>();
+            icon.parentForDrag = new GameObject("DragLayer", typeof(RectTransform)).transform;
+            icon.slot = bagSlot;
+            icon.item = bone;
+            bagSlot.currentItem = icon;
+        });
+
+        EventSystemHost.Drag(icon.gameObject, new Vector2(100, 300), new Vector2(500, 300));
+
+        Assert.Same(icon, chestSlot.currentItem);
+        Assert.Null(bagSlot.currentItem);
+        Assert.Same(chestSlot, icon.slot);
+        Assert.Same(chestSlot.parentForItem, icon.transform.parent);
+        Assert.Equal(new Vector3(0.8f, 0.8f, 1), icon.transform.localScale);
+        Assert.True(icon.canvasGroup.blocksRaycasts);
+        Assert.Null(ChestWindowDraggableObject.draggableItem);
+        Assert.False(InventoryItemsController.Instance.inventoryItems.ContainsKey(0));
+        Assert.Same(bone, InventoryItemsController.Instance.chestItems[2]);
     }
 }

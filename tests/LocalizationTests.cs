@@ -7,7 +7,7 @@ using Xunit;
 public class LocalizationTests
 {
     // The repository's Data folder (Application.dataPath), found above the test's build folder.
-    static string DataFolder()
+    internal static string DataFolder()
     {
         for (DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
             if (File.Exists(Path.Combine(dir.FullName, "Data", LanguageManager.FileName))) return Path.Combine(dir.FullName, "Data");
