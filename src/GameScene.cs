@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using SmartLocalization.Editor;
-using Spine.Unity;
 using UnityEngine;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;
@@ -12,9 +11,11 @@ using Object = UnityEngine.Object;
 /// the real classes as the scene held them, sets the fields their code reads, holds the scene's
 /// settings, builds the prefabs that code instantiates and registers the Resources paths; the host
 /// hands it to EngineHost.LoadScene. The world waits inactive until LoadingScreen has opened the save.
-/// A field left empty here gets what Unity's serializer gives: art gets a blank placeholder named
-/// after the field, a scene object field the scene's object of that class, an engine component field
-/// a child object holding one, a list or array an empty one.
+/// A field left empty here is filled as the scene had it: art gets a blank placeholder named after the
+/// field (sprite arrays and lists sixteen); a field of a controller or window class gets the scene's
+/// one object of that class, of another game class (a bar, a sticker, a trigger) a part of its own;
+/// an engine component field gets its owner's component (a renderer or graphic: a child holding one);
+/// a string, list or array an empty one. Prefab fields are set here by hand.
 /// </summary>
 public static class GameScene
 {
@@ -88,16 +89,17 @@ public static class GameScene
         typeof(ApplicationController),
     };
 
-    static DogBehaviour Dog(GameObject world)
+    static void Dog(GameObject world)
     {
         GameObject go = Make("Dog", world);
-        Rigidbody2D body = Add<Rigidbody2D>(go);
-        body.gravityScale = 1;
+        Add<Rigidbody2D>(go).gravityScale = 1;
         Add<BoxCollider2D>(go).size = new Vector2(0.8f, 0.8f);
         Add<PlayerController>(go).startPosition = new Vector3(25, 1.5f, 0);
         DogBehaviour dog = Add<DogBehaviour>(go);
+        dog.DigSpeed = 2;
+        dog.ClimbSpeed = 3;
+        dog.JumpDownForce = 150;
         Add<DogAnimator>(go);
-        return dog;
     }
 
     static void Settings(GameObject world)
@@ -127,8 +129,8 @@ public static class GameScene
         rollBall.isRollBallItem = true;
         Get<ItemsController>().items.AddRange(new[] { bone, crystal, rollBall });
         KeyBehaviour key = (KeyBehaviour)Item("Key", "6f1c2a0e-0004-4000-8000-000000000004", typeof(KeyBehaviour));
-        Get<InventoryItemsController>().keysPrefabs.Add(key);
         InventoryItemsController inventory = Get<InventoryItemsController>();
+        inventory.keysPrefabs.Add(key);
         inventory.resourcePath = "Items";
         inventory.GoldAsGood = Item("Gold", "6f1c2a0e-0005-4000-8000-000000000005");
         inventory.GoldAsGood.isGoldItem = true;
@@ -190,8 +192,8 @@ public static class GameScene
         Get<IngameTutorial>().tutorial = hints.ToArray();
         Get<DailyBonusController>().coordinates = new[] { new Vector2(2, 20), new Vector2(30, 48) };
         LightController light = Get<LightController>();
-        light.gameObject.AddComponent<UnityEngine.UI.Image>();
-        light.uilightGO.AddComponent<UnityEngine.UI.Image>();
+        light.gameObject.AddComponent<Image>();
+        light.uilightGO.AddComponent<Image>();
         Make("Dot", Make("Counter", Get<FrameTutorialWindow>().counterPrefab));
         Get<IngameTutorial>().tutorialArrowForScreen.gameObject.AddComponent<Canvas>();
         PushNotifyController push = Get<PushNotifyController>();
@@ -212,10 +214,6 @@ public static class GameScene
             panel.elements.Add((InventoryElement)Add(Make("Slot" + i, panel.gameObject, true), typeof(InventoryElement), false));
             panel.elements[i].slotNumber = i;
         }
-        Get<PlayerController>().Movement.DigSpeed = 2;
-        Get<PlayerController>().Movement.ClimbSpeed = 3;
-        Get<PlayerController>().Movement.JumpDownForce = 150;
-
     }
 
     // The parts that the scene held set up in their own way, once every field is filled.
