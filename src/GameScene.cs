@@ -269,6 +269,8 @@ public static class GameScene
     static AnimationClip Clip(string name)
     {
         AnimationClip clip = new AnimationClip(name, 0.5f, false);
+        if (name == "GetItemAnim")
+            clip.AddEvent(new AnimationEvent { functionName = "Action", time = 0.25f });
         if (name == "TutorialReverseScale")
             clip.AddEvent(new AnimationEvent { functionName = "OnEndReverseScale", time = 0.5f });
         if (name == "Sticker")
@@ -351,7 +353,14 @@ public static class GameScene
     {
         GameObject go = Prefab(name, typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(Rigidbody2D), typeof(GuidForObject), type ?? typeof(ItemBehaviour));
         go.GetComponent<GuidForObject>().ItemGUIDString = guid;
-        return go.GetComponent<ItemBehaviour>();
+        ItemBehaviour item = go.GetComponent<ItemBehaviour>();
+        // The picture flies to the bag with its own animation, whose event reaches the trigger put beside it.
+        item.SpriteRenderer = Make("Sprite", go).AddComponent<SpriteRenderer>();
+        item.Animation = (Animation)Add(item.SpriteRenderer.gameObject, typeof(Animation), false);
+        item.PickupTrigger = Make("PickupTrigger", go);
+        item.PickupTrigger.AddComponent<CircleCollider2D>().isTrigger = true;
+        item.PickupTrigger.AddComponent<ItemPickupTrigger>();
+        return item;
     }
 
     // A prefab: kept out of the scene, copied by Instantiate; its fields are filled like the scene's.
