@@ -148,6 +148,17 @@ public static class GameScene
         for (int i = 3; i <= 5; i++)
             Comics<UniversalComics>(i);
         ChestController chests = Get<ChestController>();
+        ChestBehaviour chest = Prefab("Chest", typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(GuidForObject), typeof(ChestBehaviour)).GetComponent<ChestBehaviour>();
+        chest.GetComponent<GuidForObject>().ItemGUIDString = "6f1c2a0e-0301-4000-8000-000000000301";
+        chest.key = key;
+        chest.awards = new AbstractItem[] { inventory.RandomDefaultItem };
+        chests.chestsPrefabs.Add(chest);
+        GenerateTemplate chestTemplate = Add<GenerateTemplate>(Make("ChestTemplate", world));
+        chestTemplate.SizeX = 3;
+        chestTemplate.SizeY = 2;
+        for (int x = 0; x < 3; x++)
+            chestTemplate.SetTileValue(x, 0, GenerateTemplateDesignations.E);
+        chestTemplate.SetTileValue(1, 1, GenerateTemplateDesignations.C);
         chests.boxesPrefabs = new BoxBehaviour[Enum.GetValues(typeof(BoxTypes)).Length];
         for (int i = 0; i < chests.boxesPrefabs.Length; i++)
             chests.boxesPrefabs[i] = Prefab("Box" + i, typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(Rigidbody2D), typeof(BoxBehaviour)).GetComponent<BoxBehaviour>();
@@ -169,6 +180,8 @@ public static class GameScene
             layer.IncellEnemyCount = i > 2 ? 1 : 0;
             layer.items = new[] { new ItemCountEntry(bone, 3) };
             layer.keyGround = i == 2 ? key : null;
+            layer.chest = i == 2 ? chest : null;
+            layer.chestTemplate = chestTemplate;
             mapController.layers[i] = layer;
         }
         mapController.Dino1Width = mapController.Dino2Width = mapController.Dino3Width = 3;
