@@ -38,23 +38,9 @@ public class ChestController : Singleton<ChestController>
     public void SpawnKey(string guid, float x, float y, FilledBlockController block, DBDataKey data)
     {
         KeyBehaviour prefab = Singleton<InventoryItemsController>.Instance.keysPrefabs.First(k => k.ItemGUIDString == guid);
-        GameObject clone = Instantiate(prefab.gameObject);
-        clone.transform.position = new Vector2(x, y);
-        clone.transform.parent = Singleton<ItemsController>.Instance.ItemsInField;
-        clone.SetActive(true);
-        KeyBehaviour key = clone.GetComponent<KeyBehaviour>();
+        KeyBehaviour key = (KeyBehaviour)Singleton<ItemsController>.Instance.Place(block, prefab.gameObject, new Vector2(x, y));
         data.Guid = guid;
         key.data = data;
-        if (block != null)
-        {
-            key.SetIsContainedTrue(block);
-            block.ContainObject = clone;
-            block.ContainType = ContainObjectType.Item;
-        }
-        else
-        {
-            key.SetIsContainedFalse(true);
-        }
         keys.Add(key);
     }
 

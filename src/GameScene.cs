@@ -207,7 +207,9 @@ public static class GameScene
         LightController light = Get<LightController>();
         light.gameObject.AddComponent<Image>();
         light.uilightGO.AddComponent<Image>();
-        Make("Dot", Make("Counter", Get<FrameTutorialWindow>().counterPrefab));
+        FrameTutorialWindow frames = Get<FrameTutorialWindow>();
+        Make("Dot", Make("Counter", frames.counterPrefab));
+        frames.scrollRect.gameObject.AddComponent<HorizontalScrollSnap>();
         Get<IngameTutorial>().tutorialArrowForScreen.gameObject.AddComponent<Canvas>();
         PushNotifyController push = Get<PushNotifyController>();
         push.url_ = PushServiceStandIn.Start().Url;
@@ -236,8 +238,6 @@ public static class GameScene
         {
             if (c is RaycastDisabler)
                 c.gameObject.AddComponent<CanvasGroup>();
-            if (c is ScrollRect)
-                c.gameObject.AddComponent<HorizontalScrollSnap>();
             if (Window(c.GetType()) && !(c is FrameTutorialWindow))
                 c.gameObject.SetActive(false);
             if (c is ProgressBarController)

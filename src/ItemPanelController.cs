@@ -36,7 +36,7 @@ public class ItemPanelController : MonoBehaviour
         return opened;
     }
 
-    /// <summary> immediately hides the panel at once instead of playing its close animation. </summary>
+    /// <summary> With immediately the panel hides at once instead of playing its close animation. </summary>
     public void Close(bool immediately = false)
     {
         opened = false;

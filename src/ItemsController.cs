@@ -154,7 +154,7 @@ public class ItemsController : Singleton<ItemsController>
     }
 
     /// <summary> A clone in the field: held in the block when there is one, else free. </summary>
-    private ItemBehaviour Place(FilledBlockController block, GameObject prefab, Vector3 position)
+    public ItemBehaviour Place(FilledBlockController block, GameObject prefab, Vector3 position)
     {
         GameObject clone = Instantiate(prefab);
         clone.transform.position = position;

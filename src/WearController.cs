@@ -26,7 +26,6 @@ public class WearController : Singleton<WearController>
 
     void Awake()
     {
-        Instance = this;
         data = Singleton<DBController>.Instance.GetParamData(WEAR_PARAM_ID);
         if (data != null && !string.IsNullOrEmpty(data.StringValue))
         {

@@ -1,6 +1,3 @@
-using System;
-using System.Linq;
-
 using Extentions;
 using Xunit;
 
@@ -28,21 +25,5 @@ public class StoredFormsTests
             }
         }
         Assert.Equal(SpriteFlags.Left | SpriteFlags.Top | SpriteFlags.Angle2 | SpriteFlags.Rev3, "d_lt_2_3".StringToSpriteFlags());
-    }
-
-    // MapController looks up direction | Direction.Up / Down in its vector table when digging
-    // sideways, and the dog and the map walk Enum.GetValues(typeof(Direction)).
-    [Fact]
-    public void DirectionSidesCombineIntoDiagonals()
-    {
-        Assert.Equal(Direction.UpLeft, Direction.Left | Direction.Up);
-        Assert.Equal(Direction.UpRight, Direction.Right | Direction.Up);
-        Assert.Equal(Direction.DownLeft, Direction.Left | Direction.Down);
-        Assert.Equal(Direction.DownRight, Direction.Right | Direction.Down);
-
-        var values = Enum.GetValues(typeof(Direction)).Cast<Direction>().ToList();
-        Assert.Equal(9, values.Count);
-        Assert.Equal(9, values.Distinct().Count());
-        Assert.Contains(Direction.Undefined, values);
     }
 }

@@ -1,7 +1,6 @@
 // Stand-in for Google Play Games' PlayGamesPlatform (the service is not here): sign-in succeeds as a
-// stand-in user, and the achievement increments reported while signed in are kept to be read back.
+// stand-in user; achievement increments are taken while signed in and go nowhere.
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
 
@@ -35,12 +34,6 @@ namespace GooglePlayGames
 
         readonly PlayGamesLocalUser user = new PlayGamesLocalUser();
 
-        /// <summary>The increments reported (achievement id, steps), in order (tests read them).</summary>
-        public readonly List<KeyValuePair<string, int>> ReportedIncrements = new List<KeyValuePair<string, int>>();
-
-        /// <summary>How many times the achievements UI was opened.</summary>
-        public int AchievementsUIShown { get; private set; }
-
         public ILocalUser localUser { get { return user; } }
 
         public void Authenticate(Action<bool> callback)
@@ -49,17 +42,14 @@ namespace GooglePlayGames
             callback(true);
         }
 
-        /// <summary>Reports while signed in; the callback says whether it was taken.</summary>
+        /// <summary>The callback says whether the increment was taken (only while signed in).</summary>
         public void IncrementAchievement(string achievementID, int steps, Action<bool> callback)
         {
-            if (user.authenticated)
-                ReportedIncrements.Add(new KeyValuePair<string, int>(achievementID, steps));
             callback(user.authenticated);
         }
 
         public void ShowAchievementsUI()
         {
-            AchievementsUIShown++;
         }
     }
 

@@ -1,6 +1,6 @@
 // Stand-in for the Siaqodb object store (the licensed library is not here): its licence stays in force
-// and no key is made, so every key is refused and opening a store throws; the members an open store
-// would answer work on what it holds, which is nothing.
+// and no key is made, so every key is refused and opening a store throws; the members of an open store
+// answer as an empty one.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -21,8 +21,6 @@ namespace Sqo
 
     public class Siaqodb
     {
-        readonly List<object> objects = new List<object>();
-
         public Siaqodb(string path, long maxSize)
         {
             throw new InvalidOperationException("Siaqodb: " + (SiaqodbConfigurator.keyRefused ? "the licence key was refused" : "no licence key was set") +
@@ -31,25 +29,22 @@ namespace Sqo
 
         public IQueryable<T> Query<T>()
         {
-            return objects.OfType<T>().AsQueryable();
+            return new List<T>().AsQueryable();
         }
 
         public List<MetaType> GetAllTypes()
         {
-            return objects.Select(o => o.GetType()).Distinct().Select(t => new MetaType(t.Name)).ToList();
+            return new List<MetaType>();
         }
 
         public void DropType(Type type, ITransaction transaction)
         {
-            objects.RemoveAll(o => o.GetType() == type);
         }
 
         public void Delete(object obj)
         {
-            objects.Remove(obj);
         }
 
-        /// <summary>The store keeps nothing on disk, so there is nothing to write.</summary>
         public void Flush()
         {
         }
@@ -61,10 +56,9 @@ namespace Sqo
 
         public void Close()
         {
-            objects.Clear();
         }
 
-        /// <summary>Changes apply at once, so committing has nothing left to do.</summary>
+        /// <summary>The empty store changes nothing, so committing has nothing to do.</summary>
         sealed class Transaction : ITransaction
         {
             public void Commit()
@@ -76,11 +70,6 @@ namespace Sqo
     /// <summary>A stored type, by name.</summary>
     public class MetaType
     {
-        public readonly string Name;
-
-        public MetaType(string name)
-        {
-            Name = name;
-        }
+        public string Name;
     }
 }

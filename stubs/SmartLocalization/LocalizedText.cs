@@ -6,8 +6,8 @@ using UnityEngine.UI;
 namespace SmartLocalization.Editor
 {
     /// <summary>
-    /// Sets the text at Start, when SetKey gives a new key, and when the language changes. With
-    /// onlyFont the text is left as it is: the language's font is all it would set, and the one
+    /// Sets the text at Start and when SetKey gives a new key (the one language here never changes).
+    /// With onlyFont the text is left as it is: the language's font is all it would set, and the one
     /// language here has no font of its own.
     /// </summary>
     public class LocalizedText : MonoBehaviour
@@ -17,25 +17,19 @@ namespace SmartLocalization.Editor
 
         void Start()
         {
-            LanguageManager.Instance.OnChangeLanguage += OnChangeLanguage;
-            OnChangeLanguage(LanguageManager.Instance);
-        }
-
-        void OnDestroy()
-        {
-            LanguageManager.Instance.OnChangeLanguage -= OnChangeLanguage;
+            SetText();
         }
 
         public void SetKey(string key)
         {
             localizedKey = key;
-            OnChangeLanguage(LanguageManager.Instance);
+            SetText();
         }
 
-        void OnChangeLanguage(LanguageManager languageManager)
+        void SetText()
         {
             if (onlyFont) return;
-            GetComponent<Text>().text = languageManager.GetTextValue(localizedKey);
+            GetComponent<Text>().text = LanguageManager.Instance.GetTextValue(localizedKey);
         }
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for the Spine runtime's Animation (the runtime is not here): a name, a length and the
-// events it raises at their times; the skeleton data holds what the start declares.
+// events it raises at their times; the skeleton data holds what the host declares.
 using System.Collections.Generic;
 
 namespace Spine

@@ -1,5 +1,5 @@
 // Stand-in for the Spine runtime's Event and EventData (the runtime is not here): an event that an
-// animation raises at a time of its play, under the name the start declared for it.
+// animation raises at a time of its play, under the name the host declared for it.
 namespace Spine
 {
     public class EventData

@@ -1,5 +1,5 @@
 // Stand-in for the Spine runtime's Skeleton (the runtime is not here): the slots of one skeleton with
-// the attachment each shows, its skin and its flip. A slot that src/ names exists: one the start did
+// the attachment each shows, its skin and its flip. A slot that src/ names exists: one the host did
 // not declare is made on first lookup.
 using System;
 using System.Collections.Generic;
@@ -32,7 +32,7 @@ namespace Spine
         /// <summary>The slot of that name (declared now if the data had none).</summary>
         public Slot FindSlot(string slotName)
         {
-            return SlotAt(FindSlotIndex(slotName));
+            return slots[FindSlotIndex(slotName)];
         }
 
         /// <summary>The slot's index (declared now if the data had none).</summary>
@@ -42,12 +42,6 @@ namespace Spine
             if (index < 0) index = Data.AddSlot(slotName).Index;
             Sync();
             return index;
-        }
-
-        internal Slot SlotAt(int index)
-        {
-            Sync();
-            return slots[index];
         }
 
         // Gives the skeleton a slot for each slot of its data (which other skeletons of the same data
@@ -70,33 +64,28 @@ namespace Spine
             SetSkin(found);
         }
 
-        /// <summary>With a skin before, the attachments shown from it are swapped for the new skin's ones of
-        /// the same names; with none, each slot shows its setup attachment from the new skin if it has it.</summary>
+        /// <summary>With no skin before, each slot shows its setup attachment from the new skin if it has it;
+        /// the data has one skin, so setting it again changes nothing shown.</summary>
         public void SetSkin(Skin newSkin)
         {
-            if (newSkin != null)
+            if (skin == null)
             {
-                if (skin != null) newSkin.AttachAll(this, skin);
-                else
+                Sync();
+                foreach (Slot slot in slots)
                 {
-                    Sync();
-                    foreach (Slot slot in slots)
-                    {
-                        string name = slot.Data.AttachmentName;
-                        if (name == null) continue;
-                        Attachment attachment = newSkin.GetAttachment(slot.Data.Index, name);
-                        if (attachment != null) slot.attachment = attachment;
-                    }
+                    string name = slot.Data.AttachmentName;
+                    if (name == null) continue;
+                    Attachment attachment = newSkin.GetAttachment(slot.Data.Index, name);
+                    if (attachment != null) slot.attachment = attachment;
                 }
             }
             skin = newSkin;
         }
 
-        /// <summary>From the skeleton's skin, else the default skin; null if neither has it.</summary>
+        /// <summary>From the default skin (the data's one skin); null if it has none of that name.</summary>
         public Attachment GetAttachment(int slotIndex, string attachmentName)
         {
-            Attachment attachment = skin == null ? null : skin.GetAttachment(slotIndex, attachmentName);
-            return attachment ?? Data.DefaultSkin.GetAttachment(slotIndex, attachmentName);
+            return Data.DefaultSkin.GetAttachment(slotIndex, attachmentName);
         }
 
         /// <summary>Shows the named attachment in the slot, or clears it for null. The art is not here: an

@@ -1,24 +1,22 @@
-// Stand-in for the Spine runtime's SkeletonData (the runtime is not here): a skeleton's slots, skins
-// and animations. The art files are not here, so the start declares what matters (AddSlot,
-// AddAttachment, AddAnimation with Animation.AddEvent); an animation it did not declare lasts one
-// nominal second and raises no events.
+// Stand-in for the Spine runtime's SkeletonData (the runtime is not here): a skeleton's slots, its one
+// skin ("default") and animations. The art files are not here, so the host declares what matters
+// (AddSlot, AddAnimation with Animation.AddEvent); an animation it did not declare lasts one nominal
+// second and raises no events.
 using System.Collections.Generic;
 
 namespace Spine
 {
     public class SkeletonData
     {
-        /// <summary>The length of an animation that the start did not declare.</summary>
+        /// <summary>The length of an animation that the host did not declare.</summary>
         public const float NominalDuration = 1f;
 
         internal readonly List<SlotData> slots = new List<SlotData>();
-        readonly List<Skin> skins = new List<Skin>();
         readonly List<Animation> animations = new List<Animation>();
 
         public SkeletonData()
         {
             DefaultSkin = new Skin("default");
-            skins.Add(DefaultSkin);
         }
 
         /// <summary>The skin of the setup pose, named "default"; attachments not found in the skeleton's
@@ -31,9 +29,10 @@ namespace Spine
             return slots.FindIndex(s => s.Name == slotName);
         }
 
+        /// <summary>The default skin for its name, else null (the data has no other skin).</summary>
         public Skin FindSkin(string skinName)
         {
-            return skins.Find(s => s.Name == skinName);
+            return skinName == DefaultSkin.Name ? DefaultSkin : null;
         }
 
         /// <summary>The declared animation of that name, or null.</summary>
@@ -56,21 +55,6 @@ namespace Spine
                     DefaultSkin.AddAttachment(slot.Index, setupAttachment, new Attachment(setupAttachment));
             }
             return slot;
-        }
-
-        /// <summary>Host side: gives the skin (made if new; "default" is the default skin) an attachment of
-        /// that name for the slot (declared if new).</summary>
-        public Attachment AddAttachment(string skinName, string slotName, string attachmentName)
-        {
-            Skin skin = FindSkin(skinName);
-            if (skin == null)
-            {
-                skin = new Skin(skinName);
-                skins.Add(skin);
-            }
-            Attachment attachment = new Attachment(attachmentName);
-            skin.AddAttachment(AddSlot(slotName).Index, attachmentName, attachment);
-            return attachment;
         }
 
         /// <summary>Host side: declares an animation's length (replacing an earlier declaration of the

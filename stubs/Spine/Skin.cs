@@ -43,18 +43,5 @@ namespace Spine
             foreach (Entry e in entries)
                 if (e.slotIndex == slotIndex) attachments.Add(e.attachment);
         }
-
-        /// <summary>For each of the old skin's attachments the skeleton shows, shows this skin's one of the
-        /// same slot and name instead, where it has one.</summary>
-        internal void AttachAll(Skeleton skeleton, Skin oldSkin)
-        {
-            foreach (Entry e in oldSkin.entries)
-            {
-                Slot slot = skeleton.SlotAt(e.slotIndex);
-                if (slot.attachment != e.attachment) continue;
-                Attachment attachment = GetAttachment(e.slotIndex, e.name);
-                if (attachment != null) slot.attachment = attachment;
-            }
-        }
     }
 }

@@ -134,12 +134,6 @@ namespace UnityEngine
             get { return clip == null ? 0 : clip.length; }
         }
 
-        public float normalizedTime
-        {
-            get { return length > 0 ? time / length : 0; }
-            set { time = value * length; }
-        }
-
         internal void Stop()
         {
             enabled = false;

@@ -3,7 +3,6 @@
 // events are sent to the playing object's scripts when the time passes them (see Animator, Animation).
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -73,53 +72,12 @@ namespace UnityEngine
     {
         public string functionName { get; set; }
         public float time { get; set; }
-        public string stringParameter { get; set; }
-        public float floatParameter { get; set; }
-        public int intParameter { get; set; }
-        public Object objectReferenceParameter { get; set; }
-
-        public AnimationEvent()
-        {
-            functionName = "";
-            stringParameter = "";
-        }
 
         /// <summary>Calls functionName on every script of go (private methods too), as Unity sends
-        /// an animation event: a method with one parameter gets the string, float, int or object
-        /// parameter (or the event itself) by its type; an error is logged when none has it.</summary>
+        /// an animation event; an error is logged when none has it.</summary>
         internal void Send(GameObject go)
         {
-            if (!go.activeInHierarchy) return;
-            bool received = false;
-            foreach (Component c in go.components.ToArray())
-            {
-                if (!(c is MonoBehaviour) || c.destroyed) continue;
-                MethodInfo m = EngineHost.FindMessage(c.GetType(), functionName, 1);
-                if (m == null) continue;
-                received = true;
-                ParameterInfo[] ps = m.GetParameters();
-                object[] args = ps.Length == 0 ? null : new[] { Argument(ps[0].ParameterType) };
-                try
-                {
-                    m.Invoke(c, args);
-                }
-                catch (TargetInvocationException e)
-                {
-                    Debug.LogException(e.InnerException);
-                }
-            }
-            if (!received)
-                Debug.LogError("'" + go.name + "' AnimationEvent '" + functionName + "' has no receiver! Are you missing a component?");
-        }
-
-        object Argument(Type type)
-        {
-            if (type == typeof(string)) return stringParameter;
-            if (type == typeof(float)) return floatParameter;
-            if (type == typeof(int)) return intParameter;
-            if (type == typeof(AnimationEvent)) return this;
-            if (typeof(Object).IsAssignableFrom(type)) return type.IsInstanceOfType(objectReferenceParameter) ? objectReferenceParameter : null;
-            return type.IsValueType ? Activator.CreateInstance(type) : null;
+            if (go.activeInHierarchy) EngineHost.SendMessage(go, functionName, null, false, SendMessageOptions.RequireReceiver);
         }
     }
 }

@@ -41,12 +41,11 @@ namespace UnityEngine
             }
         }
 
+        // Taken when from's (non-looping) clip has played to its end.
         sealed class Transition
         {
-            internal State from;        // null: from any state
+            internal State from;
             internal State to;
-            internal string parameter;  // null: when from's clip has played to its end
-            internal bool value;
         }
 
         // The controller's data, shared with Instantiate's copies as the asset is.
@@ -68,7 +67,6 @@ namespace UnityEngine
         string pendingState;        // Play: applied at the next evaluation, as Unity does
         float pendingTime;
         List<string> triggers = new List<string>();
-        List<string> trueBools = new List<string>();
 
         public float speed { get; set; } = 1f;
 
@@ -82,21 +80,14 @@ namespace UnityEngine
             if (live && current == null) Enter(controller.states[0], 0f);
         }
 
-        /// <summary>Declares a transition from the state named from (null: any state) to the state
-        /// named to, taken when the trigger parameter is set or the bool parameter equals value;
-        /// with parameter null, taken when from's (non-looping) clip has played to its end.</summary>
-        public void AddTransition(string from, string to, string parameter = null, bool value = true)
+        /// <summary>Declares a transition from the state named from to the state named to, taken
+        /// when from's (non-looping) clip has played to its end.</summary>
+        public void AddTransition(string from, string to)
         {
-            State fromState = from == null ? null : controller.Find(from), toState = controller.Find(to);
-            if (toState == null || from != null && fromState == null)
+            State fromState = controller.Find(from), toState = controller.Find(to);
+            if (fromState == null || toState == null)
                 throw new ArgumentException("Declare the states of a transition first: " + from + " -> " + to);
-            controller.transitions.Add(new Transition
-            {
-                from = fromState,
-                to = toState,
-                parameter = parameter,
-                value = value
-            });
+            controller.transitions.Add(new Transition { from = fromState, to = toState });
         }
 
         // ---- the game's side ----
@@ -120,18 +111,6 @@ namespace UnityEngine
             if (Ready() && !triggers.Contains(name)) triggers.Add(name);
         }
 
-        public void SetBool(string name, bool value)
-        {
-            if (!Ready()) return;
-            trueBools.Remove(name);
-            if (value) trueBools.Add(name);
-        }
-
-        public bool GetBool(string name)
-        {
-            return trueBools.Contains(name);
-        }
-
         /// <summary>Stops recorder playback; the stand-in records nothing, so there is none to stop.</summary>
         public void Stop()
         {
@@ -147,7 +126,7 @@ namespace UnityEngine
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
             if (current == null) return new AnimatorStateInfo();
-            return new AnimatorStateInfo(current.name, time / current.Length, current.Length, current.speed);
+            return new AnimatorStateInfo(current.name, current.speed);
         }
 
         // ---- evaluation ----
@@ -173,7 +152,6 @@ namespace UnityEngine
             current = null;
             pendingState = null;
             triggers.Clear();
-            trueBools.Clear();
         }
 
         void Enter(State state, float normalizedTime)
@@ -198,7 +176,7 @@ namespace UnityEngine
                 Enter(controller.states[0], 0f);
             }
 
-            State next = ConditionTarget();
+            State next = TriggerTarget();
             if (next != null) Enter(next, 0f);
 
             State state = current;
@@ -210,24 +188,18 @@ namespace UnityEngine
 
             if (current == state && !state.Loop && time >= state.Length)
             {
-                Transition exit = controller.transitions.Find(t => t.from == state && t.parameter == null);
+                Transition exit = controller.transitions.Find(t => t.from == state);
                 if (exit != null) Enter(exit.to, 0f);
             }
         }
 
-        // The state a set trigger or a bool leads to from the current state; a trigger that no
-        // transition names plays the state of its own name, if there is one.
-        State ConditionTarget()
+        // The state a set trigger leads to: the state of the trigger's own name, if there is one.
+        State TriggerTarget()
         {
-            foreach (Transition t in controller.transitions)
-            {
-                if (t.parameter == null || (t.from == null ? t.to == current : t.from != current)) continue;
-                if (triggers.Remove(t.parameter) || trueBools.Contains(t.parameter) == t.value) return t.to;
-            }
             foreach (string trigger in triggers.ToArray())
             {
                 State named = controller.Find(trigger);
-                if (named == null || controller.transitions.Exists(t => t.parameter == trigger)) continue;
+                if (named == null) continue;
                 triggers.Remove(trigger);
                 return named;
             }
@@ -238,15 +210,11 @@ namespace UnityEngine
     public struct AnimatorStateInfo
     {
         readonly string name;
-        readonly float normalized;
-        readonly float stateLength;
         readonly float stateSpeed;
 
-        internal AnimatorStateInfo(string name, float normalizedTime, float length, float speed)
+        internal AnimatorStateInfo(string name, float speed)
         {
             this.name = name;
-            normalized = normalizedTime;
-            stateLength = length;
             stateSpeed = speed;
         }
 
@@ -255,11 +223,6 @@ namespace UnityEngine
         {
             return this.name != null && (name == this.name || name == "Base Layer." + this.name);
         }
-
-        /// <summary>Loops done plus the fraction of the current one (goes on past 1 when the clip is over).</summary>
-        public float normalizedTime { get { return normalized; } }
-
-        public float length { get { return stateLength; } }
 
         public float speed { get { return stateSpeed; } }
     }

@@ -1,6 +1,6 @@
-// Stand-in for the Unity engine's AudioSource (the engine is not here): it plays its clip silently:
-// the playback time runs on with unscaled time until the clip's end (or loops), so isPlaying and
-// time answer as they would; leaving the scene stops it.
+// Stand-in for the Unity engine's AudioSource (the engine is not here): it plays its clip silently;
+// a clip holds no samples, so a sound (a looping one too) has played to its end on the first step
+// after its delay has run on unscaled time; leaving the scene stops it.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -65,18 +65,8 @@ namespace UnityEngine
         void Advance(float deltaTime)
         {
             if (!playing) return;
-            if (delay > 0)
-            {
-                delay -= deltaTime;
-                if (delay > 0) return;
-                deltaTime = -delay;
-                delay = 0;
-            }
-            time += deltaTime;
-            float length = clip == null ? 0 : clip.length;
-            if (time < length) return;
-            if (loop && length > 0) time %= length;
-            else Stop();
+            delay -= deltaTime;
+            if (delay <= 0) Stop();
         }
     }
 }

@@ -8,8 +8,8 @@ namespace UnityEngine
         public string sortingLayerName { get; set; } = "Default";
         public int sortingOrder { get; set; }
 
-        /// <summary>1 unless a CanvasScaler on the canvas sets it.</summary>
-        public float scaleFactor { get; set; } = 1f;
+        /// <summary>1: the stand-in's UI is not scaled.</summary>
+        public float scaleFactor { get; } = 1f;
 
         /// <summary>Brings the canvases' layout up to date; layout is not computed in the stand-in.</summary>
         public static void ForceUpdateCanvases()
@@ -32,7 +32,5 @@ namespace UnityEngine
     {
         public int left { get; set; }
         public int right { get; set; }
-        public int top { get; set; }
-        public int bottom { get; set; }
     }
 }

@@ -22,7 +22,7 @@ namespace UnityEngine
         static readonly Type[] core = { typeof(Object), typeof(Component), typeof(Behaviour), typeof(MonoBehaviour), typeof(Transform) };
         static readonly Dictionary<Type, FieldInfo[]> fieldCache = new Dictionary<Type, FieldInfo[]>();
 
-        internal static Object Clone(Object original, Transform parent, bool keepLocal, bool placed, Vector3 position, Quaternion rotation)
+        internal static Object Clone(Object original, Transform parent, bool placed, Vector3 position, Quaternion rotation)
         {
             if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
             GameObject source = original is Component ? ((Component)original).gameObject : original as GameObject;
@@ -51,7 +51,7 @@ namespace UnityEngine
                     t.position = position;
                     t.rotation = rotation;
                 }
-                else if (!keepLocal)
+                else if (parent == null)
                 {
                     t.position = s.position;
                     t.rotation = s.rotation;

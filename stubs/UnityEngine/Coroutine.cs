@@ -31,20 +31,9 @@ namespace UnityEngine
     }
 
     /// <summary>Keeps a coroutine waiting while keepWaiting is true (checked once a frame).</summary>
-    public abstract class CustomYieldInstruction : IEnumerator
+    public abstract class CustomYieldInstruction
     {
         public abstract bool keepWaiting { get; }
-
-        public object Current { get { return null; } }
-
-        public bool MoveNext()
-        {
-            return keepWaiting;
-        }
-
-        public void Reset()
-        {
-        }
     }
 
     /// <summary>Resumes once this many seconds of unscaled time have passed.</summary>
@@ -66,7 +55,6 @@ namespace UnityEngine
 
         internal readonly MonoBehaviour owner;
         internal readonly IEnumerator routine;
-        internal readonly string methodName;
         internal bool done;
         internal Wait wait;
         internal int sinceFrame;           // frame of the yield; Frame, Seconds and Custom resume in a later one
@@ -74,11 +62,10 @@ namespace UnityEngine
         internal CustomYieldInstruction custom;
         internal Coroutine parent;         // waits for this one to end
 
-        internal Coroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             this.owner = owner;
             this.routine = routine;
-            this.methodName = methodName;
         }
 
         /// <summary>Runs the routine to its next yield and records what it waits for.</summary>
@@ -125,7 +112,7 @@ namespace UnityEngine
             {
                 // A nested routine runs as its own coroutine; this one goes on when it ends (or next
                 // frame if it ended at once).
-                Coroutine inner = y as Coroutine ?? EngineHost.StartCoroutine(owner, (IEnumerator)y, null);
+                Coroutine inner = y as Coroutine ?? EngineHost.StartCoroutine(owner, (IEnumerator)y);
                 if (inner != null && !inner.done)
                 {
                     inner.parent = this;

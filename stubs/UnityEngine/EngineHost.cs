@@ -17,9 +17,9 @@ namespace UnityEngine
     ///
     /// Hooks for the other stand-in parts (same assembly):
     /// - FixedStepped(step): after FixedUpdate in each fixed step; physics moves bodies and sends its
-    ///   collision and trigger messages here (GameObject.SendMessage with DontRequireReceiver).
+    ///   collision and trigger messages here (SendMessage below, with DontRequireReceiver).
     /// - AnimationStep(deltaTime): after the coroutines, before LateUpdate; animators advance here
-    ///   and send their events with GameObject.SendMessage.
+    ///   and send their clips' events (FindMessage below).
     /// - Resetting: at Reset, after the core has forgotten its state; each part forgets its own.
     /// - Component.EngineCreated / EngineEnabled / EngineDisabled / EngineDestroyed (internal virtual):
     ///   a stand-in component learns of its own life there (e.g. keep a list of live colliders).
@@ -87,7 +87,6 @@ namespace UnityEngine
             LayerMask.Reset();
             Application.Reset();
             Camera.Reset();
-            Array.Clear(Input.buttons, 0, Input.buttons.Length);
             if (Resetting != null) Resetting();
         }
 
@@ -115,11 +114,6 @@ namespace UnityEngine
             go.prefab = true;
             RefreshTree(go);
             return go;
-        }
-
-        public static void SetMouseButton(int button, bool down)
-        {
-            Input.buttons[button] = down;
         }
 
         /// <summary>One frame of delta seconds (unscaled; game time advances by delta * timeScale).</summary>
@@ -388,20 +382,20 @@ namespace UnityEngine
 
         // ---- coroutines and Invoke ----
 
-        internal static Coroutine StartCoroutine(MonoBehaviour owner, System.Collections.IEnumerator routine, string methodName)
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, System.Collections.IEnumerator routine)
         {
             if (!owner.go.Alive)
             {
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
                 return null;
             }
-            Coroutine c = new Coroutine(owner, routine, methodName);
+            Coroutine c = new Coroutine(owner, routine);
             coroutines.Add(c);
             c.Advance();
             return c;
         }
 
-        static void StopCoroutines(Component owner)
+        internal static void StopCoroutines(Component owner)
         {
             foreach (Coroutine c in coroutines)
                 if (c.owner == owner) c.done = true;

@@ -133,20 +133,5 @@ namespace UnityEngine
         {
             EngineHost.SendMessage(this, methodName, null, false, SendMessageOptions.RequireReceiver);
         }
-
-        public void SendMessage(string methodName, object value)
-        {
-            EngineHost.SendMessage(this, methodName, value, true, SendMessageOptions.RequireReceiver);
-        }
-
-        public void SendMessage(string methodName, object value, SendMessageOptions options)
-        {
-            EngineHost.SendMessage(this, methodName, value, true, options);
-        }
-
-        public void SendMessage(string methodName, SendMessageOptions options)
-        {
-            EngineHost.SendMessage(this, methodName, null, false, options);
-        }
     }
 }

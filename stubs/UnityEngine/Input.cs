@@ -1,16 +1,14 @@
-// Stand-in for the Unity engine's Input (the engine is not here): mouse buttons held as the host sets
-// them (EngineHost.SetMouseButton); touches come through the EventSystem stand-in.
+// Stand-in for the Unity engine's Input (the engine is not here): the stand-in device is a touch
+// screen, so no mouse button is held; touches come through the EventSystem stand-in.
 namespace UnityEngine
 {
     public static class Input
     {
-        internal static bool[] buttons = new bool[3];
-
         public static bool multiTouchEnabled { get; set; } = true;
 
         public static bool GetMouseButton(int button)
         {
-            return buttons[button];
+            return false;
         }
     }
 }

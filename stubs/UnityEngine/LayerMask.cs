@@ -1,5 +1,5 @@
-// Stand-in for the Unity engine's LayerMask (the engine is not here): a bit mask of layers, and the
-// project's layer names: Unity's built-in ones, and each new name asked for gets the next free index from 8.
+// Stand-in for the Unity engine's LayerMask (the engine is not here): the project's layer names,
+// Unity's built-in ones, and each new name asked for gets the next free index from 8.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -8,15 +8,10 @@ namespace UnityEngine
     {
         static readonly Dictionary<string, int> layers = new Dictionary<string, int>();
 
-        public int value;
-
         static LayerMask()
         {
             Reset();
         }
-
-        public static implicit operator int(LayerMask mask) { return mask.value; }
-        public static implicit operator LayerMask(int mask) { return new LayerMask { value = mask }; }
 
         public static int NameToLayer(string layerName)
         {

@@ -12,7 +12,7 @@ namespace UnityEngine
         /// <summary>Runs routine to its first yield now; null (with an error logged) on an inactive object.</summary>
         public Coroutine StartCoroutine(IEnumerator routine)
         {
-            return EngineHost.StartCoroutine(this, routine, null);
+            return EngineHost.StartCoroutine(this, routine);
         }
 
         /// <summary>Starts the named IEnumerator method (private ones too).</summary>
@@ -24,7 +24,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
                 return null;
             }
-            return EngineHost.StartCoroutine(this, (IEnumerator)method.Invoke(this, null), methodName);
+            return EngineHost.StartCoroutine(this, (IEnumerator)method.Invoke(this, null));
         }
 
         /// <summary>Stops the coroutine running this very enumerator, if any.</summary>
@@ -41,8 +41,7 @@ namespace UnityEngine
 
         public void StopAllCoroutines()
         {
-            foreach (Coroutine c in EngineHost.coroutines)
-                if (c.owner == this) c.done = true;
+            EngineHost.StopCoroutines(this);
         }
 
         /// <summary>Calls the named method (private ones too) after time seconds of game time.</summary>

@@ -46,28 +46,23 @@ namespace UnityEngine
 
         public static Object Instantiate(Object original)
         {
-            return Cloner.Clone(original, null, false, false, default(Vector3), default(Quaternion));
+            return Cloner.Clone(original, null, false, default(Vector3), default(Quaternion));
         }
 
         public static T Instantiate<T>(T original) where T : Object
         {
-            return (T)Cloner.Clone(original, null, false, false, default(Vector3), default(Quaternion));
+            return (T)Cloner.Clone(original, null, false, default(Vector3), default(Quaternion));
         }
 
         /// <summary>The copy goes under parent, keeping the original's local placement.</summary>
         public static T Instantiate<T>(T original, Transform parent) where T : Object
         {
-            return (T)Cloner.Clone(original, parent, true, false, default(Vector3), default(Quaternion));
+            return (T)Cloner.Clone(original, parent, false, default(Vector3), default(Quaternion));
         }
 
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
-            return (T)Cloner.Clone(original, null, false, true, position, rotation);
-        }
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-        {
-            return (T)Cloner.Clone(original, parent, false, true, position, rotation);
+            return (T)Cloner.Clone(original, null, true, position, rotation);
         }
 
         /// <summary>Destroys obj at the end of this frame, or of the frame in which t seconds have passed.</summary>

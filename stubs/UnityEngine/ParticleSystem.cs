@@ -1,18 +1,14 @@
 // Stand-in for the Unity engine's ParticleSystem and the legacy ParticleEmitter and ParticleRenderer
-// (the engine is not here): they hold whether they emit; no particles are made or drawn (the system's
-// Renderer is a ParticleSystemRenderer component next to it, as in Unity).
+// (the engine is not here): no particles are made or drawn; the emitter holds whether it emits (the
+// system's Renderer is a ParticleSystemRenderer component next to it, as in Unity).
 namespace UnityEngine
 {
     [RequireComponent(typeof(ParticleSystemRenderer))]
     public class ParticleSystem : Component
     {
-        public bool isPlaying { get; private set; }
-
-        /// <summary>Starts emitting, with the systems among the children too.</summary>
+        /// <summary>Starts emitting; the stand-in makes no particles, so there is nothing to start.</summary>
         public void Play(bool withChildren = true)
         {
-            foreach (ParticleSystem p in withChildren ? GetComponentsInChildren<ParticleSystem>() : new[] { this })
-                p.isPlaying = true;
         }
 
         /// <summary>Removes the particles alive; the stand-in makes none, so there are none to remove.</summary>

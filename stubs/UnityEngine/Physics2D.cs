@@ -91,7 +91,7 @@ namespace UnityEngine
                         c.mark = lookups;
                         float d;
                         if ((layerMask & (1 << c.gameObject.layer)) != 0 && c.WorldShape().Ray(origin, dir, distance, out d))
-                            hits.Add(new RaycastHit2D { collider = c, point = origin + dir * d, distance = d });
+                            hits.Add(new RaycastHit2D { collider = c, distance = d });
                     }
                 hits.Sort((a, b) => a.distance.CompareTo(b.distance));
                 float exit = Math.Min(nextX, nextY);
@@ -119,22 +119,7 @@ namespace UnityEngine
 
         public static Collider2D OverlapCircle(Vector2 point, float radius, int layerMask = DefaultRaycastLayers)
         {
-            return Overlap(Shape2D.Circle(point, radius), layerMask);
-        }
-
-        public static Collider2D OverlapPoint(Vector2 point, int layerMask = DefaultRaycastLayers)
-        {
-            return Overlap(Shape2D.Circle(point, 0), layerMask);
-        }
-
-        /// <summary>The box is axis-aligned here: angle is not turned.</summary>
-        public static Collider2D OverlapBox(Vector2 point, Vector2 size, float angle, int layerMask = DefaultRaycastLayers)
-        {
-            return Overlap(Shape2D.Box(point, size), layerMask);
-        }
-
-        static Collider2D Overlap(Shape2D shape, int layerMask)
-        {
+            Shape2D shape = Shape2D.Circle(point, radius);
             foreach (Collider2D c in Lookup(shape.Min, shape.Max))
                 if ((layerMask & (1 << c.gameObject.layer)) != 0 && Shape2D.Separation(shape, c.WorldShape()) <= 0) return c;
             return null;

@@ -42,12 +42,6 @@ namespace UnityEngine
             return v == null ? defaultValue : int.Parse(v, CultureInfo.InvariantCulture);
         }
 
-        public static float GetFloat(string key, float defaultValue = 0f)
-        {
-            string v = Get(key, "f:");
-            return v == null ? defaultValue : float.Parse(v, CultureInfo.InvariantCulture);
-        }
-
         public static string GetString(string key, string defaultValue = "")
         {
             return Get(key, "s:") ?? defaultValue;

@@ -1,17 +1,11 @@
 // Stand-in for the Unity engine's Sprite (the engine is not here): an image asset, known by its name,
-// with its size in pixels (a blank placeholder is 100 x 100) and its pixels per unit; nothing is drawn.
+// a blank placeholder of 100 x 100 pixels at 100 pixels per unit; nothing is drawn.
 namespace UnityEngine
 {
     public class Sprite : Object
     {
         Rect pixelRect = new Rect(0, 0, 100, 100);
         float unitPixels = 100f;
-
-        /// <summary>Host side: a sprite over rect's pixels of texture, pixelsPerUnit pixels to a world unit.</summary>
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
-        {
-            return new Sprite { pixelRect = rect, unitPixels = pixelsPerUnit };
-        }
 
         public Rect rect { get { return pixelRect; } }
 

@@ -15,7 +15,6 @@ namespace UnityEngine
         static readonly HttpClient client = new HttpClient();
 
         readonly Task<byte[]> request;
-        string failure;
 
         public WWW(string url) : this(url, null)
         {
@@ -41,23 +40,15 @@ namespace UnityEngine
                 using (HttpResponseMessage response = form == null
                     ? await client.GetAsync(url)
                     : await client.PostAsync(url, new FormUrlEncodedContent(form.fields)))
-                {
-                    if (!response.IsSuccessStatusCode)
-                        failure = (int)response.StatusCode + " " + response.ReasonPhrase;
                     return await response.Content.ReadAsByteArrayAsync();
-                }
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                failure = e.Message;
                 return new byte[0];
             }
         }
 
         public bool isDone { get { return request.IsCompleted; } }
-
-        /// <summary>Null on success, else what went wrong.</summary>
-        public string error { get { return isDone ? failure : null; } }
 
         public byte[] bytes { get { return isDone ? request.Result : new byte[0]; } }
 

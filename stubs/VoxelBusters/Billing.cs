@@ -1,5 +1,5 @@
 // Stand-in for VoxelBusters NativePlugins' Billing (the store is not here): a product request answers
-// with the products asked for; a purchase ends unpaid (FAILED) unless a test sets TestPurchasesPaid.
+// with the products asked for; a purchase ends unpaid (FAILED, not verified).
 using UnityEngine;
 
 namespace VoxelBusters.NativePlugins
@@ -27,37 +27,28 @@ namespace VoxelBusters.NativePlugins
         public static event BillingProductsRequestCompletion DidFinishProductsRequestEvent;
         public static event BillingTransactionCompletion DidFinishProductPurchaseEvent;
 
-        /// <summary>Test side only (no start or setting sets it; off by default and at each reset): a
-        /// test's own call sets it to have purchases end paid, verified PURCHASED.</summary>
-        public static bool TestPurchasesPaid;
-
         static Billing()
         {
             EngineHost.Resetting += () =>
             {
                 DidFinishRequestForBillingProductsEvent = null;
-                DidFinishProductsRequestEvent = null;
                 DidFinishProductPurchaseEvent = null;
-                TestPurchasesPaid = false;
             };
         }
 
-        /// <summary>The store knows every product asked for and answers with them, under both of the
-        /// plugin's names for the answer.</summary>
+        /// <summary>The store knows every product asked for and answers with them.</summary>
         public void RequestForBillingProducts(BillingProduct[] _products)
         {
             if (DidFinishRequestForBillingProductsEvent != null)
                 DidFinishRequestForBillingProductsEvent(_products, null);
-            if (DidFinishProductsRequestEvent != null)
-                DidFinishProductsRequestEvent(_products, null);
         }
 
         public void BuyProduct(BillingProduct _product)
         {
             BillingTransaction transaction = new BillingTransaction();
             transaction.ProductIdentifier = _product.ProductIdentifier;
-            transaction.TransactionState = TestPurchasesPaid ? eBillingTransactionState.PURCHASED : eBillingTransactionState.FAILED;
-            transaction.VerificationState = TestPurchasesPaid ? eBillingTransactionVerificationState.SUCCESS : eBillingTransactionVerificationState.NOTCHECKED;
+            transaction.TransactionState = eBillingTransactionState.FAILED;
+            transaction.VerificationState = eBillingTransactionVerificationState.NOTCHECKED;
             if (DidFinishProductPurchaseEvent != null)
                 DidFinishProductPurchaseEvent(transaction);
         }

@@ -1,5 +1,5 @@
 // Stand-in for VoxelBusters NativePlugins' NPBinding (the device plugin is not here): the entry to the
-// plain notification, billing and utility stand-ins; EngineHost.Reset gives fresh ones.
+// plain notification, billing and utility stand-ins; EngineHost.Reset gives a fresh notification service.
 using UnityEngine;
 
 namespace VoxelBusters.NativePlugins
@@ -7,17 +7,12 @@ namespace VoxelBusters.NativePlugins
     public class NPBinding
     {
         static NotificationService notificationService = new NotificationService();
-        static Billing billing = new Billing();
-        static Utility utility = new Utility();
+        static readonly Billing billing = new Billing();
+        static readonly Utility utility = new Utility();
 
         static NPBinding()
         {
-            EngineHost.Resetting += () =>
-            {
-                notificationService = new NotificationService();
-                billing = new Billing();
-                utility = new Utility();
-            };
+            EngineHost.Resetting += () => notificationService = new NotificationService();
         }
 
         public static NotificationService NotificationService { get { return notificationService; } }

@@ -34,9 +34,6 @@ namespace VoxelBusters.NativePlugins
         /// <summary>The local notifications scheduled and not cancelled, in order (tests read them).</summary>
         public readonly List<CrossPlatformNotification> ScheduledNotifications = new List<CrossPlatformNotification>();
 
-        /// <summary>The kinds of notification the user allowed at registration.</summary>
-        public NotificationType RegisteredTypes { get; private set; }
-
         /// <summary>This device's remote notification token, made at its first registration.</summary>
         public string DeviceToken { get; private set; }
 
@@ -45,9 +42,9 @@ namespace VoxelBusters.NativePlugins
             EngineHost.Resetting += () => DidFinishRegisterForRemoteNotificationEvent = null;
         }
 
+        /// <summary>The user allows the kinds asked for; there is no prompt here.</summary>
         public void RegisterNotificationTypes(NotificationType _notificationTypes)
         {
-            RegisteredTypes = _notificationTypes;
         }
 
         public void RegisterForRemoteNotifications()

@@ -1,5 +1,5 @@
 // Stand-in for VoxelBusters NativePlugins' Utility and RateMyApp (the device's store review prompt is not
-// here): a review request is counted.
+// here): a review request shows nothing.
 namespace VoxelBusters.NativePlugins
 {
     public class Utility
@@ -11,12 +11,8 @@ namespace VoxelBusters.NativePlugins
 
     public class RateMyApp
     {
-        /// <summary>How many times the review prompt was asked for.</summary>
-        public int ReviewRequests { get; private set; }
-
         public void AskForReviewNow()
         {
-            ReviewRequests++;
         }
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for spine-unity's SkeletonDataAsset (the runtime and the exported art are not here): the
-// asset a SkeletonAnimation reads its skeleton data from; the start declares on that data the slots,
+// asset a SkeletonAnimation reads its skeleton data from; the host declares on that data the slots,
 // attachments and animations (lengths and events) that matter.
 using UnityEngine;
 

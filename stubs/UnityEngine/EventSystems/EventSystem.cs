@@ -51,13 +51,6 @@ namespace UnityEngine.EventSystems
 
     public class PointerEventData : BaseEventData
     {
-        public enum InputButton
-        {
-            Left,
-            Right,
-            Middle
-        }
-
         public PointerEventData(EventSystem eventSystem) : base(eventSystem)
         {
         }
@@ -65,12 +58,7 @@ namespace UnityEngine.EventSystems
         /// <summary>Screen position in pixels, from the bottom left.</summary>
         public Vector2 position { get; set; }
 
-        /// <summary>The move since the last event.</summary>
-        public Vector2 delta { get; set; }
-
         public Vector2 pressPosition { get; set; }
-        public InputButton button { get; set; }
-        public int clickCount { get; set; }
         public bool dragging { get; set; }
         public bool eligibleForClick { get; set; }
 

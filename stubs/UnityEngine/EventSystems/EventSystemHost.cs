@@ -64,10 +64,7 @@ namespace UnityEngine.EventSystems
             {
                 position = position,
                 pressPosition = position,
-                delta = Vector2.zero,
-                button = PointerEventData.InputButton.Left,
                 eligibleForClick = true,
-                clickCount = 1,
                 pointerEnter = target
             };
             GameObject pressed = ExecuteHierarchy<IPointerDownHandler>(target, h => h.OnPointerDown(pointer));
@@ -80,7 +77,6 @@ namespace UnityEngine.EventSystems
         {
             PointerEventData p = pointer;
             if (p == null) return;
-            p.delta = position - p.position;
             p.position = position;
             p.pointerEnter = under ?? ObjectAt(position);
             if (p.pointerDrag == null) return;
@@ -106,7 +102,6 @@ namespace UnityEngine.EventSystems
             if (p == null) return;
             pointer = null;
             if (under != null) p.pointerEnter = under;
-            p.delta = Vector2.zero;
             if (p.pointerPress != null) Execute<IPointerUpHandler>(p.pointerPress, h => h.OnPointerUp(p));
             if (p.pointerPress != null && p.eligibleForClick && p.pointerPress == HandlerObject<IPointerClickHandler>(p.pointerEnter))
                 Execute<IPointerClickHandler>(p.pointerPress, h => h.OnPointerClick(p));

@@ -24,8 +24,6 @@ namespace UnityEngine.SocialPlatforms
 {
     public interface ISocialPlatform
     {
-        ILocalUser localUser { get; }
-
         void ShowAchievementsUI();
     }
 

@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine's UI ScrollRect (the engine is not here): dragging moves its content
-// with the pointer inside the view (the viewport, or the ScrollRect's own rectangle), kept within the
-// content's bounds (no elastic overshoot, no inertia after release); the normalized positions are read
-// and set from where the content lies in the view, and onValueChanged reports each move.
+// with the pointer inside the view (the ScrollRect's own rectangle), kept within the content's bounds
+// (no elastic overshoot, no inertia after release); the normalized positions are read and set from
+// where the content lies in the view, and onValueChanged reports each move.
 using System;
 using UnityEngine.EventSystems;
 using UnityEngine.Events;
@@ -20,7 +20,6 @@ namespace UnityEngine.UI
         Vector2 moveVelocity;
 
         public RectTransform content { get; set; }
-        public RectTransform viewport { get; set; }
         public bool horizontal { get; set; } = true;
         public bool vertical { get; set; } = true;
         public ScrollRectEvent onValueChanged { get; set; } = new ScrollRectEvent();
@@ -34,7 +33,7 @@ namespace UnityEngine.UI
 
         RectTransform ViewRect
         {
-            get { return viewport != null ? viewport : (RectTransform)transform; }
+            get { return (RectTransform)transform; }
         }
 
         /// <summary>0 with the content's left edge at the view's left edge, 1 with its right edges

@@ -32,7 +32,7 @@ namespace UnityEngine.UI
 
         public void OnPointerClick(PointerEventData eventData)
         {
-            if (eventData.button == PointerEventData.InputButton.Left && IsActive() && IsInteractable()) onClick.Invoke();
+            if (IsActive() && IsInteractable()) onClick.Invoke();
         }
     }
 
@@ -42,7 +42,7 @@ namespace UnityEngine.UI
 
         public void OnPointerClick(PointerEventData eventData)
         {
-            if (eventData.button == PointerEventData.InputButton.Left && IsActive() && IsInteractable()) isOn = !isOn;
+            if (IsActive() && IsInteractable()) isOn = !isOn;
         }
     }
 }
