@@ -21,7 +21,8 @@ static class Program
 
         EngineHost.LoadScene(GameScene.Build);
         EngineHost.Step(Frame);
-        for (int i = 0; i < 6000 && (LoadingScreen.IS_LOADING_NOW || Time.timeScale == 0); i++)
+        // A new game's time starts once the map is saved; a game resumed in the air waits on the pause screen.
+        for (int i = 0; i < 6000 && (LoadingScreen.IS_LOADING_NOW || Time.timeScale == 0 && !PausePanel.Instance.pauseGO.activeSelf); i++)
             EngineHost.Step(Frame);
         Console.WriteLine(LoadingScreen.IS_LOADING_NOW ? "> still loading" : "> loaded");
 

@@ -1,5 +1,6 @@
 using System.Collections;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 /// <summary>
@@ -7,7 +8,7 @@ using UnityEngine.UI;
 /// caption, the skip button's animation, the player's tap that moves a comic on, and the fade of
 /// panels in and out.
 /// </summary>
-public abstract class AbstractComics : MonoBehaviour
+public abstract class AbstractComics : MonoBehaviour, IPointerClickHandler
 {
     const float FADE_TIME = 0.5f;
 
@@ -22,6 +23,11 @@ public abstract class AbstractComics : MonoBehaviour
     /// Set by a tap, cleared when the next fade ends, so a tap during a fade is not counted.
     /// </summary>
     protected bool tapped;
+
+    public void OnPointerClick(PointerEventData eventData)
+    {
+        tapped = true;
+    }
 
     public abstract void StartComics();
 

@@ -211,6 +211,14 @@ public static class GameScene
         Make("Dot", Make("Counter", frames.counterPrefab));
         frames.scrollRect.gameObject.AddComponent<HorizontalScrollSnap>();
         Get<IngameTutorial>().tutorialArrowForScreen.gameObject.AddComponent<Canvas>();
+        Add(Get<SocialWindowsController>().sticker, typeof(Animation), false);
+        SleepEnergyBuyButton energyBuy = (SleepEnergyBuyButton)Add(Make("SleepEnergyBuyButton", Get<SleepController>().gameObject, true), typeof(SleepEnergyBuyButton), false);
+        energyBuy.gameObject.SetActive(false);
+        Get<SleepController>().SleepEnergyBuyButtons = new[] { energyBuy };
+        // The pause screen, hidden until ShowPause; a finger drawn across it closes it.
+        PausePanel pause = Get<PausePanel>();
+        Make("PauseArea", pause.pauseGO, true).AddComponent<PauseTouchHandler>();
+        pause.pauseGO.SetActive(false);
         PushNotifyController push = Get<PushNotifyController>();
         push.url_ = PushServiceStandIn.Start().Url;
         push.textForComebackNotifies = new[] { "Push.Comeback.1", "Push.Comeback.2" };
@@ -238,10 +246,16 @@ public static class GameScene
         {
             if (c is RaycastDisabler)
                 c.gameObject.AddComponent<CanvasGroup>();
-            if (Window(c.GetType()) && !(c is FrameTutorialWindow))
+            if (Window(c.GetType()))
                 c.gameObject.SetActive(false);
-            if (c is ProgressBarController)
-                c.gameObject.SetActive(false);
+            // A bar shows and hides its own object, hidden until its trigger shows it the first time.
+            ProgressBarController bar = c as ProgressBarController;
+            if (bar != null)
+            {
+                bar.progressBar = bar.gameObject;
+                bar.disableOnStart = false;
+                bar.gameObject.SetActive(false);
+            }
             if (c is BalloonController)
                 ((BalloonController)c).particles.gameObject.AddComponent<ParticleRenderer>();
             if (c is KennelSticker)
@@ -266,7 +280,7 @@ public static class GameScene
     {
         "Bowl", "ChangeStatus", "ChestOpen", "Close", "CloseTurnQuestWindow", "CloudAnim", "CloudAnimReverse",
         "GetItemAnim", "HideByLight", "In", "KeyStickerClickAnim", "Open", "Out", "RespButtonBlink",
-        "SetPartOfTeleportAnim", "Show", "ShowByLight", "Sticker",
+        "SetPartOfTeleportAnim", "Show", "ShowButton", "ShowByLight", "Sticker",
     };
 
     /// <summary>The animator states that the code plays by name; the first is where an animator starts.</summary>
@@ -322,18 +336,44 @@ public static class GameScene
         return (T)held[typeof(T)];
     }
 
-    // A block: a trigger over its cell that the neighbour checks find, and a solid part that the dog
-    // stands on.
+    // A block. A filled one: a trigger over its cell that the neighbour checks find, and a solid part
+    // that the dog stands on. An empty one is open: rays and the checks pass through it. A top one (a
+    // hole in the surface): a trigger over its cell that takes the lid away while the dog is in it, and
+    // the lid at the surface's height, whose edges are made straight when a neighbour is a hole too.
     static T Block<T>(string name) where T : BlockController
     {
-        GameObject go = Prefab(name, typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(T));
-        go.GetComponent<BoxCollider2D>().isTrigger = true;
-        GameObject solid = Make("Collider", go);
-        go.layer = solid.layer = LayerMask.NameToLayer("Map");
+        GameObject go = Prefab(name, typeof(SpriteRenderer), typeof(T));
+        go.layer = LayerMask.NameToLayer("Map");
         T block = go.GetComponent<T>();
+        if (typeof(T) == typeof(EmptyBlockController))
+            return block;
+        go.AddComponent<BoxCollider2D>().isTrigger = true;
         if (block is FilledBlockController)
-            (block as FilledBlockController).collider = solid.AddComponent<BoxCollider2D>();
+            (block as FilledBlockController).collider = Solid("Collider", go, -0.5f, 0.5f, -0.5f, 0.5f);
+        TopBlockController top = block as TopBlockController;
+        if (top != null)
+        {
+            go.AddComponent<TriggerBehaviour>().Target = go;
+            top.leftCollider = Solid("LeftCollider", go, -0.5f, -0.25f, 0.5f, 0.62f);
+            top.rightCollider = Solid("RightCollider", go, 0.25f, 0.5f, 0.5f, 0.62f);
+            top.leftColliderWithoutRotation = Solid("LeftColliderWithoutRotation", go, -0.5f, -0.25f, 0.5f, 0.62f);
+            top.rightColliderWithoutRotation = Solid("RightColliderWithoutRotation", go, 0.25f, 0.5f, 0.5f, 0.62f);
+            top.leftColliderWithoutRotation.gameObject.SetActive(false);
+            top.rightColliderWithoutRotation.gameObject.SetActive(false);
+            top.colliders = new[] { Solid("Lid", go, -0.25f, 0.25f, 0.5f, 0.62f), top.leftCollider, top.rightCollider };
+        }
         return block;
+    }
+
+    // A solid box of a block on the map's layer, from x0 to x1 and y0 to y1 of its cell.
+    static Collider2D Solid(string name, GameObject block, float x0, float x1, float y0, float y1)
+    {
+        GameObject go = Make(name, block);
+        go.layer = block.layer;
+        BoxCollider2D box = go.AddComponent<BoxCollider2D>();
+        box.offset = new Vector2((x0 + x1) / 2, (y0 + y1) / 2);
+        box.size = new Vector2(x1 - x0, y1 - y0);
+        return box;
     }
 
     // An item of the registry that InventoryItemsController loads from Resources "Items".

@@ -86,13 +86,50 @@ public class StartTests
         object dogY = Read(save, "SELECT FloatValue FROM DBParametrData WHERE ParamID = 1000");
         Assert.True(Convert.ToDouble(dogY) < 0.5, "the dog went down into the dug cell");
 
-        string log = Play(save, "wait 1\nquit\n");
+        string log = Play(save, "wait 1\nswipe right\nwait 1\nquit\n");
 
         Assert.DoesNotContain("SAVE FULL MAP", log);
+        Assert.DoesNotContain("Exception", log);
+        Assert.True(Convert.ToDouble(Read(save, "SELECT FloatValue FROM DBParametrData WHERE ParamID = 900")) > 26, "the resumed game runs: the dog dug to the right");
         Assert.Equal(52L * 90, Count(save, "DBDataUBlock"));
         Assert.Equal(0L, Count(save, "DBDataUBlock WHERE PositionX = 25 AND PositionY = 0 AND BlockType = 1"));
         Assert.Equal(dogY, Read(save, "SELECT FloatValue FROM DBParametrData WHERE ParamID = 1000"));
         Assert.Equal(500L, Convert.ToInt64(Read(save, "SELECT IntValue FROM DBParametrData WHERE ParamID = 200")));
+    }
+
+    [Fact]
+    public void SixTapsEndTheIntroComicAndASecondStartSkipsIt()
+    {
+        string save = NewSave();
+        string tap = "tap Comics1(Clone)\nwait 2\n";
+        string log = Play(save, "wait 1\n" + tap + tap + tap + tap + tap + tap + tap + "quit\n");
+
+        Assert.Contains("> nothing named Comics1(Clone)", log);
+        Assert.Contains("\"comics_1\":\"i:1\"", File.ReadAllText(Path.Combine(save, "PlayerPrefs.json")));
+        Assert.Contains("> nothing named Comics1(Clone)", Play(save, "wait 1\ntap Comics1(Clone)\nquit\n"));
+    }
+
+    [Fact]
+    public void AGameResumedInTheAirShowsThePauseThatADragCloses()
+    {
+        string save = NewSave();
+        Play(save, "wait 1\nswipe down\nwait 1\nswipe down\nwait 1\nquit\n");
+        // The dog saved high in the shaft it dug, with nothing under it.
+        using (SqliteConnection db = new SqliteConnection("URI=file:" + Path.Combine(save, "DB.s3db")))
+        {
+            db.Open();
+            using (SqliteCommand cmd = db.CreateCommand())
+            {
+                cmd.CommandText = "UPDATE DBParametrData SET FloatValue = -0.7 WHERE ParamID = 1000";
+                Assert.Equal(1, cmd.ExecuteNonQuery());
+            }
+        }
+
+        string log = Play(save, "wait 1\ndrag PauseArea Dog\nwait 1\nquit\n");
+
+        Assert.DoesNotContain("> nothing to drag", log);
+        Assert.DoesNotContain("Exception", log);
+        Assert.True(Convert.ToDouble(Read(save, "SELECT FloatValue FROM DBParametrData WHERE ParamID = 900")) > 25.5, "time runs and the dog moves");
     }
 
     [Fact]
