@@ -5,12 +5,12 @@ using Mono.Data.Sqlite;
 using Xunit;
 
 /// <summary>
-/// The two jobs of the start, each game in its own process (the example, as the README runs it),
-/// with its typed lines; the result is read back from the save.
+/// The jobs of the start, each game in its own process (the example, as the README runs it), with
+/// its typed lines; the result is read back from the save. The other job tests play through Play too.
 /// </summary>
 public class StartTests
 {
-    static string Play(string save, string lines)
+    internal static string Play(string save, string lines)
     {
         string example = Path.Combine(AppContext.BaseDirectory, "example.dll");
         ProcessStartInfo info = new ProcessStartInfo("dotnet", "\"" + example + "\" \"" + save + "\"")
@@ -31,7 +31,7 @@ public class StartTests
         }
     }
 
-    static object Read(string save, string sql)
+    internal static object Read(string save, string sql)
     {
         using (SqliteConnection db = new SqliteConnection("URI=file:" + Path.Combine(save, "DB.s3db")))
         {
@@ -44,12 +44,26 @@ public class StartTests
         }
     }
 
-    static long Count(string save, string table)
+    internal static long Count(string save, string table)
     {
         return Convert.ToInt64(Read(save, "SELECT COUNT(*) FROM " + table));
     }
 
-    static string NewSave()
+    // Changes the save before a resume, to set a situation up; the count of rows changed.
+    internal static int Write(string save, string sql)
+    {
+        using (SqliteConnection db = new SqliteConnection("URI=file:" + Path.Combine(save, "DB.s3db")))
+        {
+            db.Open();
+            using (SqliteCommand cmd = db.CreateCommand())
+            {
+                cmd.CommandText = sql;
+                return cmd.ExecuteNonQuery();
+            }
+        }
+    }
+
+    internal static string NewSave()
     {
         string save = Path.Combine(Path.GetTempPath(), "digdog-test-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(save);
@@ -115,15 +129,7 @@ public class StartTests
         string save = NewSave();
         Play(save, "wait 1\nswipe down\nwait 1\nswipe down\nwait 1\nquit\n");
         // The dog saved high in the shaft it dug, with nothing under it.
-        using (SqliteConnection db = new SqliteConnection("URI=file:" + Path.Combine(save, "DB.s3db")))
-        {
-            db.Open();
-            using (SqliteCommand cmd = db.CreateCommand())
-            {
-                cmd.CommandText = "UPDATE DBParametrData SET FloatValue = -0.7 WHERE ParamID = 1000";
-                Assert.Equal(1, cmd.ExecuteNonQuery());
-            }
-        }
+        Assert.Equal(1, Write(save, "UPDATE DBParametrData SET FloatValue = -0.7 WHERE ParamID = 1000"));
 
         string log = Play(save, "wait 1\ndrag PauseArea Dog\nwait 1\nquit\n");
 
@@ -136,15 +142,7 @@ public class StartTests
     public void ASaveWithoutTablesGetsThemAndStartsNew()
     {
         string save = NewSave();
-        using (SqliteConnection db = new SqliteConnection("URI=file:" + Path.Combine(save, "DB.s3db")))
-        {
-            db.Open();
-            using (SqliteCommand cmd = db.CreateCommand())
-            {
-                cmd.CommandText = "CREATE TABLE Notes (Text TEXT)";
-                cmd.ExecuteNonQuery();
-            }
-        }
+        Write(save, "CREATE TABLE Notes (Text TEXT)");
 
         string log = Play(save, "quit\n");
 
