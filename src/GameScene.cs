@@ -237,6 +237,47 @@ public static class GameScene
             panel.elements.Add((InventoryElement)Add(Make("Slot" + i, panel.gameObject, true), typeof(InventoryElement), false));
             panel.elements[i].slotNumber = i;
         }
+        PickupsAndSale();
+    }
+
+    // Every kind of item the layers hold beside the bones: a gold coin each, a portal part on every
+    // third layer from the fourth, a scroll on the second; a bone sells for 10 in the trash zone, whose
+    // bar sells the bag.
+    static void PickupsAndSale()
+    {
+        ItemsController items = Get<ItemsController>();
+        ItemBehaviour bone = items.items[0];
+        bone.price = 10;
+        bone.SellAnimationCost = Make("SellAnimationCost", bone.gameObject);
+        Make("Text", bone.SellAnimationCost).AddComponent<TextMesh>();
+        bone.SellAnimationCost.SetActive(false);
+        ItemBehaviour gold = Get<InventoryItemsController>().GoldAsGood;
+        items.items.Add(gold);
+        PortalController portal = Get<PortalController>();
+        for (int i = 1; i <= 3; i++)
+        {
+            ItemBehaviour part = Item("PortalPart" + i, "6f1c2a0e-040" + i + "-4000-8000-00000000040" + i, typeof(PortalPartItem));
+            part.isPortalItem = true;
+            portal.partsPrefabs.Add(part);
+        }
+        items.items.AddRange(portal.partsPrefabs);
+        items.useableItemPrefab = Item("UseableItem", "6f1c2a0e-0006-4000-8000-000000000006").gameObject;
+        ActionScrollBehaviour scroll = Goods<ActionScrollBehaviour>("Scroll", "6f1c2a0e-0107-4000-8000-000000000107");
+        scroll.type = ActionScrollBehaviour.ActionScrollTypes.CRYSTALS;
+        scroll.crystalsCount = 10;
+        GroundLayer[] layers = Get<MapController>().layers;
+        for (int i = 0; i < layers.Length; i++)
+        {
+            List<ItemCountEntry> entries = new List<ItemCountEntry>(layers[i].items) { new ItemCountEntry(gold, 1) };
+            if (i % 3 == 0 && i > 0 && i / 3 <= portal.partsPrefabs.Count)
+                entries.Add(new ItemCountEntry(portal.partsPrefabs[i / 3 - 1], 1));
+            layers[i].items = entries.ToArray();
+        }
+        layers[1].scroll = scroll;
+        // The home's yard, three cells wide, where a walk home ends.
+        Get<TrashTrigger>().GetComponent<BoxCollider2D>().size = new Vector2(3, 1);
+        Get<TrashTrigger>().progressBar.action.AddListener(Get<BagController>().RemoveAllFromBag);
+        Get<ShopWorkerCharacterController>().sounds = new[] { new AudioClip { name = "ShopWorkerSound" } };
     }
 
     // The parts that the scene held set up in their own way, once every field is filled.

@@ -813,12 +813,12 @@ public class ItemBehaviour : MonoBehaviour, IGuidObject
         }
 
 
-        // Portal items skip AddToDeletableList and StopLookOnItem, which the crystal, gold and
-        // ball branches do.
+        // Portal items skip StopLookOnItem, which the crystal, gold and ball branches do.
         if (isPortalItem)
         {
             PortalController.instance.CollectPart(this);
             ifNormal = 0;
+            Singleton<DBController>.Instance.AddToDeletableList(dbData);
             Singleton<ItemsController>.Instance.Items.Remove(this);
             Destroy(gameObject);
             return;

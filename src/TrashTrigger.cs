@@ -26,8 +26,7 @@ public class TrashTrigger : MonoBehaviour
     private void Awake()
     {
         instance = this;
-        // This shift and the one below cancel out inside Awake, so the Start shift leaves the zone
-        // one unit to the left.
+        // This shift and the one below cancel out inside Awake.
         transform.position = new Vector3(transform.position.x + 1f, transform.position.y, transform.position.z);
 
         if (DisableOnSleep)
@@ -47,11 +46,6 @@ public class TrashTrigger : MonoBehaviour
             progressBar.SetProgressBarActive(true);
             progressBar.SetProgressBarValue(0, -1);
         }
-    }
-
-    private void Start()
-    {
-        transform.position = new Vector3(transform.position.x - 1f, transform.position.y, transform.position.z);
     }
 
     public virtual void OnTriggerEnter2D(Collider2D other)

@@ -80,10 +80,11 @@ public class StartTests
         Assert.Equal(52L * 90, Count(save, "DBDataUBlock"));
         foreach (int fossil in new[] { 1600, 1700, 1800, 900, 1000 })
             Assert.Equal(1L, Count(save, "DBParametrData WHERE ParamID = " + fossil));
-        // The scene's 18 layers: 4 + 2 stones, 3 bones, a crystal and a box each, a roll ball every
-        // third, a cell enemy below the third, the key and the chest on the third.
+        // The scene's 18 layers: 4 + 2 stones, 3 bones, a gold coin, a crystal and a box each, a roll
+        // ball every third, a portal part on three, a scroll on one, a cell enemy below the third, the
+        // key and the chest on the third.
         Assert.True(Count(save, "DBDataStone") >= 18 * 6);
-        Assert.Equal(18L * 4 + 6, Count(save, "DBDataItem"));
+        Assert.Equal(18L * 5 + 6 + 3 + 1, Count(save, "DBDataItem"));
         Assert.Equal(1L, Count(save, "DBDataKey"));
         Assert.Equal(18L + 1, Count(save, "DBDataBox"));
         Assert.Equal(15L, Count(save, "DBDataEnemy"));

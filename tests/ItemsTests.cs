@@ -1,0 +1,75 @@
+using System;
+using System.IO;
+using Mono.Data.Sqlite;
+using Xunit;
+
+/// <summary>
+/// Picking items up and selling the bag at home, each game in its own process through the example.
+/// </summary>
+public class ItemsTests
+{
+    const string Bone = "6f1c2a0e-0001-4000-8000-000000000001";
+    const string Gold = "6f1c2a0e-0005-4000-8000-000000000005";
+
+    static long Money(string save)
+    {
+        return Convert.ToInt64(StartTests.Read(save, "SELECT IntValue FROM DBParametrData WHERE ParamID = 200"));
+    }
+
+    // One statement with @v as its value: the count a query finds, else the rows changed.
+    static long Sql(string save, string sql, string value)
+    {
+        using (SqliteConnection db = new SqliteConnection("URI=file:" + Path.Combine(save, "DB.s3db")))
+        {
+            db.Open();
+            using (SqliteCommand cmd = db.CreateCommand())
+            {
+                cmd.CommandText = sql;
+                cmd.Parameters.AddWithValue("@v", value);
+                return sql.StartsWith("SELECT") ? Convert.ToInt64(cmd.ExecuteScalar()) : cmd.ExecuteNonQuery();
+            }
+        }
+    }
+
+    [Fact]
+    public void ThreeBonesInTheBagSellInTheTrashZone()
+    {
+        string save = StartTests.NewSave();
+        // With an empty bag the walk home sells nothing.
+        string log = StartTests.Play(save, "wait 1\nswipe right\nswipe right\nwait 2\nquit\n");
+        Assert.Contains("Have no items", log);
+        long before = Money(save);
+        Assert.Equal(500L, before);
+        // The bag holds three bones, the dog is back at the start.
+        string bone = "<string>" + Bone + "</string>";
+        Assert.Equal(1L, Sql(save, "UPDATE DBParametrData SET ObjectValue = @v, ObjectValueType = 'DBBagData' WHERE ParamID = 2700",
+            "<DBBagData><ItemsInBag>" + bone + bone + bone + "</ItemsInBag></DBBagData>"));
+        StartTests.Write(save, "UPDATE DBParametrData SET FloatValue = 25 WHERE ParamID = 900");
+
+        log = StartTests.Play(save, "wait 1\nswipe right\nswipe right\nwait 6\nquit\n");
+
+        Assert.DoesNotContain("Exception", log);
+        Assert.DoesNotContain(Bone, (string)StartTests.Read(save, "SELECT ObjectValue FROM DBParametrData WHERE ParamID = 2700"));
+        Assert.Equal(before + 3 * 10, Money(save));
+    }
+
+    [Fact]
+    public void DugGoldAddsItsCountToTheMoney()
+    {
+        string save = StartTests.NewSave();
+        StartTests.Play(save, "quit\n");
+        // A gold coin alone in the second cell under the dog's start: two digs down reach it.
+        StartTests.Write(save, "DELETE FROM DBDataStone WHERE PositionX = 25 AND PositionY = 1");
+        StartTests.Write(save, "DELETE FROM DBDataBox WHERE PositionX = 25 AND PositionY > -2 AND PositionY < -1");
+        StartTests.Write(save, "DELETE FROM DBDataItem WHERE PositionX = 25 AND PositionY = -1");
+        Assert.Equal(1L, Sql(save, "UPDATE DBDataItem SET PositionX = 25, PositionY = -1 WHERE OID = (SELECT MIN(OID) FROM DBDataItem WHERE Guid = @v)", Gold));
+        long golds = Sql(save, "SELECT COUNT(*) FROM DBDataItem WHERE Guid = @v", Gold);
+        long before = Money(save);
+
+        string log = StartTests.Play(save, "wait 1\nswipe down\nwait 1\nswipe down\nwait 3\nquit\n");
+
+        Assert.DoesNotContain("Exception", log);
+        Assert.Equal(before + 1, Money(save));
+        Assert.Equal(golds - 1, Sql(save, "SELECT COUNT(*) FROM DBDataItem WHERE Guid = @v", Gold));
+    }
+}
