@@ -26,14 +26,13 @@ public class TrashTrigger : MonoBehaviour
     private void Awake()
     {
         instance = this;
-        // This shift and the one below cancel out inside Awake.
+        // Shifted +1 on x in Awake and back -1 in Start, so the zone ends at its scene position.
         transform.position = new Vector3(transform.position.x + 1f, transform.position.y, transform.position.z);
 
         if (DisableOnSleep)
         {
             sleepController.OnWakeUp += SleepControllerOnOnWakeUp;
         }
-        transform.position = new Vector3(transform.position.x - 1f, transform.position.y, transform.position.z);
     }
 
     private void SleepControllerOnOnWakeUp()
@@ -46,6 +45,11 @@ public class TrashTrigger : MonoBehaviour
             progressBar.SetProgressBarActive(true);
             progressBar.SetProgressBarValue(0, -1);
         }
+    }
+
+    private void Start()
+    {
+        transform.position = new Vector3(transform.position.x - 1f, transform.position.y, transform.position.z);
     }
 
     public virtual void OnTriggerEnter2D(Collider2D other)
