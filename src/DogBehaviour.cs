@@ -1634,8 +1634,7 @@ public class DogBehaviour : EventBehaviour {
             var moveToY = ((up && transform.position.y < _moveToY) || (!up && transform.position.y > _moveToY));
 
             move = epsilonDelta && moveToY;
-            // This compares _moveToY with the x position, not y.
-            if (up && _moveToY < transform.position.x || !up && _moveToY > transform.position.x)
+            if (up && _moveToY < transform.position.y || !up && _moveToY > transform.position.y)
             {
                 move = false;
             }
@@ -1685,6 +1684,8 @@ public class DogBehaviour : EventBehaviour {
             {
                 EnemiesController.Instance.SpawnInCellEnemy(_digObject.Position, EnemyState.Follow);
             }
+            _digObject.gameObject.SetActive(false);
+            AchievementEvents.OnProgressAdd.Call(AchievementConditionTypes.DIG_CELL, 1);
             _digObject.Destroy();
         }
 
@@ -1911,7 +1912,7 @@ public class DogBehaviour : EventBehaviour {
                 }
                 if (downBR == null || downBR.IsEmpty)
                 {
-                    _digObject.SetLeftTopFill(false);
+                    _digObject.SetLeftBottomFill(false);
                 }
                 break;
         }

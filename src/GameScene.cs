@@ -237,6 +237,22 @@ public static class GameScene
             panel.elements.Add((InventoryElement)Add(Make("Slot" + i, panel.gameObject, true), typeof(InventoryElement), false));
             panel.elements[i].slotNumber = i;
         }
+        Dig(world);
+    }
+
+    // The depth meter at the screen's side: it fades in below the surface, its circle and scales
+    // move with the dog's depth (scales 10 points a cell).
+    static void Dig(GameObject world)
+    {
+        GameObject go = Make("DepthMeter", world, true);
+        go.AddComponent<CanvasGroup>();
+        DepthMeter meter = Add<DepthMeter>(go);
+        meter.dogTransform = Get<DogBehaviour>().transform;
+        meter.scalesTransform = (RectTransform)Make("Scales", go, true).transform;
+        meter.countersTransform = (RectTransform)Make("Counters", go, true).transform;
+        meter.scalesTransform.sizeDelta = meter.countersTransform.sizeDelta = new Vector2(40, 900);
+        meter.PanelHeight = 200;
+        meter.PanelHeightWithCircleOffset = 180;
     }
 
     // The parts that the scene held set up in their own way, once every field is filled.
