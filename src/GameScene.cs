@@ -238,6 +238,7 @@ public static class GameScene
             panel.elements[i].slotNumber = i;
         }
         PickupsAndSale();
+        Dig(world);
     }
 
     // Every kind of item the layers hold beside the bones: a gold coin each, a portal part on every
@@ -278,6 +279,21 @@ public static class GameScene
         Get<TrashTrigger>().GetComponent<BoxCollider2D>().size = new Vector2(3, 1);
         Get<TrashTrigger>().progressBar.action.AddListener(Get<BagController>().RemoveAllFromBag);
         Get<ShopWorkerCharacterController>().sounds = new[] { new AudioClip { name = "ShopWorkerSound" } };
+    }
+
+    // The depth meter at the screen's side: it fades in below the surface, its circle and scales
+    // move with the dog's depth (scales 10 points a cell).
+    static void Dig(GameObject world)
+    {
+        GameObject go = Make("DepthMeter", world, true);
+        go.AddComponent<CanvasGroup>();
+        DepthMeter meter = Add<DepthMeter>(go);
+        meter.dogTransform = Get<DogBehaviour>().transform;
+        meter.scalesTransform = (RectTransform)Make("Scales", go, true).transform;
+        meter.countersTransform = (RectTransform)Make("Counters", go, true).transform;
+        meter.scalesTransform.sizeDelta = meter.countersTransform.sizeDelta = new Vector2(40, 900);
+        meter.PanelHeight = 200;
+        meter.PanelHeightWithCircleOffset = 180;
     }
 
     // The parts that the scene held set up in their own way, once every field is filled.
