@@ -57,8 +57,7 @@ public class BillingController : MonoBehaviour {
     }
     void OnDisable()
     {
-        // This unsubscribes from a different event than the one subscribed in OnEnable.
-        Billing.DidFinishProductsRequestEvent -= OnDidFinishProductsRequest;
+        Billing.DidFinishRequestForBillingProductsEvent -= OnDidFinishProductsRequest;
         Billing.DidFinishProductPurchaseEvent -= OnDidFinishTransaction;
     }
 

@@ -129,14 +129,17 @@ public class CrystalController : Singleton<CrystalController>, ICurrencyControll
     }
 
     public event EventHandler<CrystalChangedArgs> CrystalCoroutineChanged;
+    private Coroutine countCoroutine;
 
     public void AddCrystals(int value)
     {
-        // Stops the previous count animation so two never fight over the label; this also stops a
-        // running ad refill timer.
-        StopAllCoroutines();
+        // Stops the previous count animation so two never fight over the label.
+        if (countCoroutine != null)
+        {
+            StopCoroutine(countCoroutine);
+        }
         int nextValue = Crystals + value;
-        StartCoroutine(CurrencyControllerEnumerator.Coroutine(Crystals, nextValue, s =>
+        countCoroutine = StartCoroutine(CurrencyControllerEnumerator.Coroutine(Crystals, nextValue, s =>
         {
             WriteValue(s);
         }, m =>
@@ -210,6 +213,10 @@ public class CrystalController : Singleton<CrystalController>, ICurrencyControll
 
     public void OnShowAD()
     {
+        if (!CanShowDonatAD())
+        {
+            return;
+        }
         adAvailableCount -= 1;
         AddCrystals(CRYSTALS_FOR_AD);
 

@@ -628,6 +628,10 @@ public class DonatPopup : AbstractWindow<DonatPopup>
     }
     public void ShowAd()
     {
+        if (!CrystalController.Instance.CanShowDonatAD())
+        {
+            return;
+        }
         InGameAdController.ShowAd(ResultCallback);
     }
     void ResultCallback(bool showResult)

@@ -60,8 +60,8 @@ public class DonatWindowElement : MonoBehaviour
 
             lbl_name.text = SmartLocalization.LanguageManager.Instance.GetTextValue(item.Name);
             // The localized description is a format string whose first placeholder gets the item's
-            // money amount.
-            lbl_descr.text = string.Format(SmartLocalization.LanguageManager.Instance.GetTextValue(buy.description), (item as CrystalsAsGoods).money);
+            // money amount (a crystal pack's; other goods have none).
+            lbl_descr.text = string.Format(SmartLocalization.LanguageManager.Instance.GetTextValue(buy.description), item is CrystalsAsGoods ? (item as CrystalsAsGoods).money : 0);
         }
     }
 

@@ -237,6 +237,101 @@ public static class GameScene
             panel.elements.Add((InventoryElement)Add(Make("Slot" + i, panel.gameObject, true), typeof(InventoryElement), false));
             panel.elements[i].slotNumber = i;
         }
+        Shop(world);
+    }
+
+    // The shop (DonatPopup, hidden until shown) with a page for each DonatType: the goods' elements, each
+    // with its buy button (a real-money one hidden until the store gives its price), the ad slot, share
+    // and rate on the shop page; unlimited energy, the deal, the day's bonus, the two offers of gold at
+    // the end and the scroll's offer on pages of their own. The store's product list holds the
+    // real-money goods. The Cap, the share's wear, raises the sell price.
+    static void Shop(GameObject world)
+    {
+        DonatPopup shop = Add<DonatPopup>(Make("DonatPopup", world, true));
+        shop.closeButton = (Animator)Add(Make("DonatClose", shop.gameObject, true), typeof(Animator), false);
+        shop.closeButton.gameObject.AddComponent<Button>().onClick.AddListener(shop.Hide);
+        Make("OpenShop", world, true).AddComponent<Button>().onClick.AddListener(shop.Show);
+        Get<WearController>().shareWear.buff = BuffType.SELL_ITEM_GOLD;
+        ActionBehaviour deal = Goods<ActionBehaviour>("Deal", "6f1c2a0e-0107-4000-8000-000000000107");
+        deal.crystalsCount = 10;
+        deal.isEnergy = true;
+        deal.energyDays = 7;
+        List<AbstractItem> goods = new List<AbstractItem>
+        {
+            Sell("Crystals", BuyAbleItem.CurrencyType.Real, 0, "crystals"), Sell("TNT", BuyAbleItem.CurrencyType.Gold, 50),
+            Sell("Beacon", BuyAbleItem.CurrencyType.Gold, 100), Sell("Torch", BuyAbleItem.CurrencyType.Crystal, 2),
+            Sell("Deal", BuyAbleItem.CurrencyType.Real, 0, "deal"),
+        };
+        ((CrystalsAsGoods)goods[0]).money = 10;
+        foreach (GalmeVel.AsingBuffs.UnlimEnergyType type in Enum.GetValues(typeof(GalmeVel.AsingBuffs.UnlimEnergyType)))
+        {
+            Goods<UnlimEnergyBehaviour>("Energy" + type, "6f1c2a0e-011" + (int)type + "-4000-8000-00000000011" + (int)type).type = type;
+            goods.Add(Sell("Energy" + type, BuyAbleItem.CurrencyType.Real, 0, "energy_" + type.ToString().ToLower()));
+        }
+        WireAll();
+        List<string> storeIDs = new List<string>();
+        List<DonatWindowElement> elements = new List<DonatWindowElement>();
+        foreach (AbstractItem item in goods)
+        {
+            DonatWindowElement element = (DonatWindowElement)Add(Make("Element" + item.Name, item is UnlimEnergyBehaviour ? shop.energyContent : shop.donatContent, true), typeof(DonatWindowElement), false);
+            element.item = item;
+            element.customUnlimEnergy = item as UnlimEnergyBehaviour;
+            elements.Add(element);
+            Make("Buy" + item.Name, element.gameObject, true).AddComponent<Button>().onClick.AddListener(element.Buy);
+            WireAll();
+            element.lbl_price.text = item.GetBuyAbleParams().Cost.ToString();
+            if (item.storeID != "")
+            {
+                storeIDs.Add(item.storeID);
+                element.gameObject.SetActive(false);
+            }
+        }
+        shop.items = goods.ToArray();
+        shop.elements = elements.ToArray();
+        // The end's offers of gold for real money.
+        MoneyHelpBehaviour[] offers = new MoneyHelpBehaviour[2];
+        for (int i = 0; i < offers.Length; i++)
+        {
+            MoneyHelpBehaviour offer = offers[i] = Make("BuyHelpDev" + (i + 1), shop.endGameContent, true).AddComponent<MoneyHelpBehaviour>();
+            offer.money = 1000 * (i + 1);
+            offer.storeID = "gold_" + offer.money;
+            storeIDs.Add(offer.storeID);
+            offer.gameObject.AddComponent<Button>().onClick.AddListener(() => shop.BuyHelpDev(offer));
+        }
+        shop.firstPriceObject = offers[0];
+        shop.secondPriceObject = offers[1];
+        VoxelBusters.NativePlugins.NPSettings.Billing.Products = storeIDs.ConvertAll(id => new VoxelBusters.NativePlugins.BillingProduct { ProductIdentifier = id, Price = 0.99f, CurrencySymbol = "$" }).ToArray();
+        // The ad slot: the button while an ad may be watched, the time to the next ones while not.
+        shop.adObject.transform.SetParent(shop.donatContent.transform, false);
+        shop.donatAvailable = new[] { Make("AdAvailable", shop.adObject, true) };
+        Make("DonatAd", shop.donatAvailable[0], true).AddComponent<Button>().onClick.AddListener(shop.ShowAd);
+        shop.donatNotAvailable = new[] { Make("AdNotAvailable", shop.adObject, true) };
+        Add(shop.donatNotAvailable[0], typeof(DonatPopapTimer), false);
+        shop.donatNotEnabled = new[] { Make("AdNotEnabled", shop.adObject, true) };
+        Make("DonatShare", shop.donatContent, true).AddComponent<Button>().onClick.AddListener(shop.Share);
+        Make("DonatRate", shop.donatContent, true).AddComponent<Button>().onClick.AddListener(shop.RateUs);
+        Make("BuyAction", shop.actionContent, true).AddComponent<Button>().onClick.AddListener(shop.BuyAction);
+        Make("BuyScrollAction", shop.scrollActionContent, true).AddComponent<Button>().onClick.AddListener(shop.BuyScrollAction);
+        Make("GetDailyBonus", shop.bonusContent, true).AddComponent<Button>().onClick.AddListener(shop.GetDailyBonus);
+        shop.pbElements = new Image[11];
+        for (int i = 0; i < shop.pbElements.Length; i++)
+            shop.pbElements[i] = Make("BonusDay" + i, shop.bonusContent, true).AddComponent<Image>();
+        WireAll();
+        foreach (Image image in new[] { shop.actionWear, shop.sa_doubleWearImage, shop.dailyBonusItem, Get<InterfaceController>().awardScreen.icon })
+            image.gameObject.AddComponent<AspectRatioFitter>();
+        shop.screenBlocker.SetActive(false);
+        Get<InterfaceController>().awardScreen.gameObject.SetActive(false);
+    }
+
+    // A good for sale: its currency, cost, store product id (a real-money one's), and a slot in the bag
+    // for one bought with gold or crystals.
+    static AbstractItem Sell(string name, BuyAbleItem.CurrencyType currency, int cost, string storeID = "")
+    {
+        AbstractItem item = Resources.Load<GameObject>("Items/" + name).GetComponent<AbstractItem>();
+        item.Buyable = true;
+        item.storeID = storeID;
+        item.BuyAbleParams = new BuyAbleItem { Currency = currency, Cost = cost, puttingInSlot = currency != BuyAbleItem.CurrencyType.Real, description = "Shop." + name };
+        return item;
     }
 
     // The parts that the scene held set up in their own way, once every field is filled.
@@ -289,7 +384,7 @@ public static class GameScene
         "Shown", "Show", "Hide", "Hidden", "Open", "Close", "In", "Out", "CloudAnim", "CloudAnimReverse",
         "universalStatUp", "ScareStatAnim", "DamageStatAnim", "KeyStickerLayoutAnim", "KeyStickerLayoutAnimRevers",
         "KeyStickerClickAnim", "RespButtonBlink", "TutorialTextScale", "TutorialReverseScale", "ShowButton",
-        "ShowBeaconAnim", "HideBeaconAnim",
+        "ShowBeaconAnim", "HideBeaconAnim", "BuyOpen", "BuyClose",
     };
 
     // Half a second, with the events that the code waits for at its start and end.

@@ -1,5 +1,5 @@
 // Stand-in for VoxelBusters NativePlugins' Billing (the store is not here): a product request answers
-// with the products asked for; a purchase ends unpaid (FAILED, not verified).
+// with the products asked for; a purchase ends unpaid (FAILED, not verified) and is logged.
 using UnityEngine;
 
 namespace VoxelBusters.NativePlugins
@@ -24,7 +24,6 @@ namespace VoxelBusters.NativePlugins
     public class Billing
     {
         public static event BillingProductsRequestCompletion DidFinishRequestForBillingProductsEvent;
-        public static event BillingProductsRequestCompletion DidFinishProductsRequestEvent;
         public static event BillingTransactionCompletion DidFinishProductPurchaseEvent;
 
         static Billing()
@@ -49,6 +48,7 @@ namespace VoxelBusters.NativePlugins
             transaction.ProductIdentifier = _product.ProductIdentifier;
             transaction.TransactionState = eBillingTransactionState.FAILED;
             transaction.VerificationState = eBillingTransactionVerificationState.NOTCHECKED;
+            Debug.Log("Billing: the purchase of " + _product.ProductIdentifier + " ends unpaid");
             if (DidFinishProductPurchaseEvent != null)
                 DidFinishProductPurchaseEvent(transaction);
         }

@@ -1,5 +1,5 @@
 // Stand-in for VoxelBusters NativePlugins' NPSettings (the plugin's project settings are not here): the
-// billing product list, empty (no store products are set up here).
+// billing product list, which the start sets to the shop's real-money products.
 namespace VoxelBusters.NativePlugins
 {
     public static class NPSettings

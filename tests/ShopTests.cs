@@ -1,0 +1,66 @@
+using System;
+using System.IO;
+using Xunit;
+
+/// <summary>
+/// The shop and the wear, each game in its own process through the example (see StartTests).
+/// </summary>
+public class ShopTests
+{
+    const string Tnt = "6f1c2a0e-0103-4000-8000-000000000103";
+    const string Cap = "6f1c2a0e-0106-4000-8000-000000000106";
+
+    static long Param(string save, int id)
+    {
+        return Convert.ToInt64(StartTests.Read(save, "SELECT IntValue FROM DBParametrData WHERE ParamID = " + id));
+    }
+
+    [Fact]
+    public void ATntBoughtForGoldLandsInASlotAndTheMoneyFallsByItsCost()
+    {
+        string save = StartTests.NewSave();
+        StartTests.Play(save, "wait 1\ntap OpenShop\nwait 1\ntap BuyTNT\nwait 1\nquit\n");
+
+        Assert.Equal(500L - 50, Param(save, 200));
+        Assert.Contains(Tnt, (string)StartTests.Read(save, "SELECT StringValue FROM DBParametrData WHERE ParamID = 1400"));
+    }
+
+    [Fact]
+    public void ARealMoneyProductReachesTheStoreEndsUnpaidAndGrantsNothing()
+    {
+        string save = StartTests.NewSave();
+        string log = StartTests.Play(save, "wait 1\ntap OpenShop\nwait 1\ntap BuyCrystals\nwait 1\nquit\n");
+
+        Assert.Contains("Billing: the purchase of crystals ends unpaid", log);
+        Assert.Equal(6L, Param(save, 2500));
+    }
+
+    [Fact]
+    public void AnAdGivesOneCrystalTheFourthIsRefusedAndEightHoursLaterTheyComeBack()
+    {
+        string save = StartTests.NewSave();
+        string ad = "tap DonatAd\nwait 1\n";
+        string log = StartTests.Play(save, "wait 1\ntap OpenShop\nwait 1\n" + ad + ad + ad + ad + "quit\n");
+
+        Assert.Contains("> nothing named DonatAd", log);
+        Assert.Equal(6L + 3, Param(save, 2500));
+        Assert.Equal(0L, Param(save, 2600));
+
+        // The first ad's time, as saved, more than eight hours back.
+        StartTests.Write(save, "UPDATE DBParametrData SET DateTimeValue = '2000-01-01 00:00:00' WHERE ParamID = 2600");
+        StartTests.Play(save, "wait 1\ntap OpenShop\nwait 1\n" + ad + "quit\n");
+
+        Assert.Equal(6L + 4, Param(save, 2500));
+        Assert.Equal(2L, Param(save, 2600));
+    }
+
+    [Fact]
+    public void AShareFromTheShopPutsOnTheCap()
+    {
+        string save = StartTests.NewSave();
+        StartTests.Play(save, "wait 1\ntap OpenShop\nwait 1\ntap DonatShare\nwait 1\nquit\n");
+
+        Assert.Equal(Cap, StartTests.Read(save, "SELECT StringValue FROM DBParametrData WHERE ParamID = 5000"));
+        Assert.Contains("\"shareDialog\":\"i:1\"", File.ReadAllText(Path.Combine(save, "PlayerPrefs.json")));
+    }
+}
