@@ -13,7 +13,15 @@ public class AutoEatController : Singleton<AutoEatController>
     public DogBehaviour dogBehaviour;
     public DeathContoller deathController;
     public FoodController foodController;
-    private int price = 10;
+    // The next portion's price, counted as Eat counts it, for the checks whether it can be paid.
+    private int price
+    {
+        get
+        {
+            float max = foodController.Upgrader.GetMaxValue();
+            return (int)Mathf.Max(4, foodController.Value / max <= 0.75f ? max / 4 : max - foodController.Value) * 4;
+        }
+    }
     public SleepController sleepController;
     public ProgressBarController progressBar;
     public InterfaceController interfaceController;
@@ -156,7 +164,7 @@ public class AutoEatController : Singleton<AutoEatController>
             if (!justFood)
             {
                 float increaseValue = 0f;
-                // Shadows the field price; the field (10) is used only for the CanBuy checks.
+                // The portion's price, as the property price counts it for the checks.
                 int price = 0;
                 // Below 75% full a portion is a quarter of the maximum; above it the portion tops
                 // up to the maximum. It never drops below 4.

@@ -1725,6 +1725,7 @@ public class DogBehaviour : EventBehaviour {
 
         inputIgnore = true;
         state = MovementState.Dig;
+        DecreaseFood(RequestFoodDecreaseArgs.RequstType.Dig);
         if (direction == Direction.Left || direction == Direction.Right)
         {
             sideDigAnim.SetActive(true);

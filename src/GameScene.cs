@@ -237,6 +237,55 @@ public static class GameScene
             panel.elements.Add((InventoryElement)Add(Make("Slot" + i, panel.gameObject, true), typeof(InventoryElement), false));
             panel.elements[i].slotNumber = i;
         }
+        Needs();
+    }
+
+    // Energy, sleep and food: the kennel zones know the dog by its collider (the fill had made each a
+    // solid part of its own), the sleep, wake, video, energy and home-eat buttons, the meal's bowl and
+    // gold label, and the needs' settings.
+    static void Needs()
+    {
+        Collider2D dog = Get<DogBehaviour>().GetComponent<Collider2D>();
+        AutoEatController eat = Get<AutoEatController>();
+        AutoSleepController autoSleep = Get<AutoSleepController>();
+        Object.DestroyImmediate(eat.kennelCollider.gameObject);
+        Object.DestroyImmediate(autoSleep.kennelCollider.gameObject);
+        eat.kennelCollider = autoSleep.kennelCollider = dog;
+        // The meal's bar is filled by AutoEatController itself.
+        eat.progressBar.fillInside = false;
+        Get<FoodController>().debugModify = 1;
+        Get<PlayerController>().FoodPerBlock = 1;
+
+        SleepController sleep = Get<SleepController>();
+        sleep.CameraPosition = new Vector2(20, 1.02f);
+        Get<MultipleTrigger>().Animators.Add(Sticker("SleepButton", Get<MultipleTrigger>().gameObject, sleep.SleepFromButton));
+        Object.DestroyImmediate(sleep.sleepADKennel.gameObject);
+        sleep.sleepADKennel = Sticker("SleepVideoButton", sleep.gameObject, sleep.ShowAd);
+        // The wake button is on the countdown, which shows while the dog sleeps.
+        Make("WakeUpButton", Get<EnergyController>().timer.gameObject, true).AddComponent<Button>().onClick.AddListener(sleep.WakeUp);
+        // The energy buy button opens the shop on its energy page.
+        sleep.SleepEnergyBuyButtons[0].gameObject.AddComponent<Button>().onClick.AddListener(() => DonatPopup.Instance.ShowAsEnergy());
+        PlayerController player = Get<PlayerController>();
+        GameObject homeEat = Make("HomeEatButton", Get<MultipleTrigger>().gameObject, true);
+        Animator homeEatAnimator = (Animator)Add(homeEat, typeof(Animator), false);
+        homeEat.AddComponent<Button>().onClick.AddListener(() => player.HomeEat(homeEatAnimator));
+
+        GameObject bowl = Prefab("Bowl", typeof(SpriteRenderer), typeof(Animator));
+        bowl.GetComponent<Animator>().AddState("Bowl", Clip("Bowl"));
+        Make("Soup", bowl).AddComponent<SpriteRenderer>();
+        Get<BowlSpawner>().bowlPrefab = bowl;
+        GameObject label = Prefab("MoneyAnimation");
+        Make("Text", label).AddComponent<TextMesh>();
+        Get<MoneyController>().moneyAnimation = label;
+    }
+
+    // A kennel sticker that is a button, hidden until its code shows it.
+    static KennelSticker Sticker(string name, GameObject parent, UnityEngine.Events.UnityAction click)
+    {
+        GameObject go = Make(name, parent, true);
+        go.AddComponent<Button>().onClick.AddListener(click);
+        go.SetActive(false);
+        return (KennelSticker)Add(go, typeof(KennelSticker), false);
     }
 
     // The parts that the scene held set up in their own way, once every field is filled.
