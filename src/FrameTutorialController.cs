@@ -7,7 +7,7 @@ public class FrameTutorialController : Singleton<FrameTutorialController>
 
     private bool canShowSticker;
 
-    private DBParametrData dbParam;
+    private DBParametrData dbParam = new DBParametrData();
 
     private bool save;
 

@@ -237,6 +237,32 @@ public static class GameScene
             panel.elements.Add((InventoryElement)Add(Make("Slot" + i, panel.gameObject, true), typeof(InventoryElement), false));
             panel.elements[i].slotNumber = i;
         }
+        Tutorials(world);
+    }
+
+    // The frame tutorial: the HUD button that shows it, its window fading as a whole, its pages (a
+    // prefab of a blank picture and two texts) in the scroll's content, the next button.
+    static void Tutorials(GameObject world)
+    {
+        FrameTutorialWindow frames = Get<FrameTutorialWindow>();
+        Make("TutorialButton", world, true).AddComponent<Button>().onClick.AddListener(Get<FrameTutorialController>().ShowFullTutorial);
+        frames.CanvasGroup = frames.gameObject.AddComponent<CanvasGroup>();
+        frames.prefab = Prefab("FrameTutorialPage", typeof(FrameTutorialWindowElement));
+        RectTransform pages = (RectTransform)Make("Pages", frames.scrollRect.gameObject, true).transform;
+        frames.elementsParent = frames.scrollRect.content = pages;
+        // The width that the layout gives the full tutorial's pages, a view's width each: the scroll's
+        // position then tells the page.
+        pages.sizeDelta = new Vector2(14 * 100, 100);
+        HorizontalScrollSnap snap = frames.scrollRect.GetComponent<HorizontalScrollSnap>();
+        snap.scrollRect = frames.scrollRect;
+        snap.scrollParent = pages;
+        snap.speed = 2;
+        frames.nextButton.name = "NextButton";
+        frames.nextButton.AddComponent<Button>().onClick.AddListener(frames.OnNextFrameButtonClick);
+        // The full bag's sign, played as the bag fills just before the BAG hint starts.
+        GameObject bagSign = Make("BagSign", Get<StatsController>().gameObject, true);
+        Get<StatsController>().BagAnimlist.Add((Animator)Add(bagSign, typeof(Animator), false));
+        bagSign.SetActive(false);
     }
 
     // The parts that the scene held set up in their own way, once every field is filled.
