@@ -179,9 +179,6 @@ public class AchievementsController : ExEvent.EventBehaviour
 			AchievementEvents.OnStartNewStage.Call (newAch);
 			AchievementEvents.OnChangeAchievementStageData.Call (newAch);
 			CheckCompletedSticker();
-			// newAch was already added by CreateAchievementStage, so after this line it appears
-			// twice in stages.
-			stages.Add(newAch);
 		}
 	}
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using SmartLocalization.Editor;
 using UnityEngine;
@@ -237,6 +238,115 @@ public static class GameScene
             panel.elements.Add((InventoryElement)Add(Make("Slot" + i, panel.gameObject, true), typeof(InventoryElement), false));
             panel.elements[i].slotNumber = i;
         }
+        Collections(world);
+        Achievements(world);
+    }
+
+    // Two collections of three items each, one item buried in each of the first six layers; their
+    // shelves and the award window; the window's button, and a replay element for each comic.
+    static void Collections(GameObject world)
+    {
+        CollectionController collections = Get<CollectionController>();
+        CollectionsWindow window = Get<CollectionsWindow>();
+        GroundLayer[] layers = Get<MapController>().layers;
+        List<AchivementItemBehaviour> items = new List<AchivementItemBehaviour>();
+        window.shelfs = new CollectionsShelf[2];
+        for (int c = 0; c < 2; c++)
+        {
+            Collection collection = Prefab("Collection" + (c + 1), typeof(GuidForObject), typeof(Collection)).GetComponent<Collection>();
+            collection.GetGuid().ItemGUIDString = "6f1c2a0e-040" + c + "-4000-8000-00000000040" + c;
+            collection.Name = "Collection." + (c + 1);
+            collection.indexInWindow = c;
+            collection.moneyReward = 300;
+            collection.crystalReward = c * 5;
+            CollectionsShelf shelf = (CollectionsShelf)Add(Make("Shelf" + (c + 1), window.gameObject, true), typeof(CollectionsShelf), false);
+            shelf.nameButton = Make("NameButton", shelf.gameObject, true);
+            GameObject claim = Make("CollectionAward" + (c + 1), shelf.nameButton, true);
+            claim.AddComponent<Button>().onClick.AddListener(shelf.TakeAward);
+            shelf.completedButton = claim.transform;
+            shelf.items = new CollectionShelfItem[3];
+            for (int i = 0; i < 3; i++)
+            {
+                int n = c * 3 + i;
+                AchivementItemBehaviour item = (AchivementItemBehaviour)Item("Find" + (n + 1), "6f1c2a0e-041" + n + "-4000-8000-00000000041" + n, typeof(AchivementItemBehaviour));
+                item.AchievmentGroup = collection;
+                item.SpriteRenderer.sprite = new Sprite { name = item.name };
+                items.Add(item);
+                layers[n].items = layers[n].items.Concat(new[] { new ItemCountEntry(item, 1) }).ToArray();
+                shelf.items[i] = (CollectionShelfItem)Add(Make("ShelfItem" + (n + 1), shelf.gameObject, true), typeof(CollectionShelfItem), false);
+            }
+            window.shelfs[c] = shelf;
+        }
+        collections.Items = items.ToArray();
+        Get<ItemsController>().items.AddRange(items.ToArray());
+        collections.sticker.AddComponent<Animation>();
+        collections.sticker.SetActive(false);
+        collections.awardWindow.gameObject.SetActive(false);
+        Make("CollectionAwardTake", collections.awardWindow.gameObject, true).AddComponent<Button>().onClick.AddListener(collections.awardWindow.TakeAward);
+        Make("CollectionsButton", world, true).AddComponent<Button>().onClick.AddListener(window.Open);
+        Make("CollectionsClose", window.gameObject, true).AddComponent<Button>().onClick.AddListener(window.Close);
+        for (int i = 0; i < 5; i++)
+        {
+            GameObject replay = Make("ComicsReplay" + (i + 1), window.gameObject, true);
+            ComicsWindowsElement element = (ComicsWindowsElement)Add(replay, typeof(ComicsWindowsElement), false);
+            element.comicsIndex = i;
+            replay.AddComponent<Button>().onClick.AddListener(element.ClickButton);
+        }
+    }
+
+    // An achievement for each kind of progress that the code raises, of three stages paid in coins;
+    // the window's panels and award window; grandma on the surface, whose bar opens the window; the
+    // dog's run and fall counter.
+    static void Achievements(GameObject world)
+    {
+        AchievementsController achievements = Get<AchievementsController>();
+        AbstractItem coins = Get<InventoryItemsController>().RandomDefaultItem;
+        List<AchievementData> list = new List<AchievementData>();
+        foreach (AchievementConditionTypes type in Enum.GetValues(typeof(AchievementConditionTypes)))
+        {
+            AchievementData data = new AchievementData { Guid = "achievement-" + type, numberInGameCenter = list.Count + 1 };
+            data.conditions = new AchievementData.Condition[3];
+            for (int i = 0; i < 3; i++)
+                data.conditions[i] = new AchievementData.Condition
+                {
+                    type = type, maxProgress = 3 * (int)Math.Pow(10, i), AndroidID = "achievement_" + type + "_" + (i + 1),
+                    award = new[] { new AchivementAwardEntry { item = coins, count = 50 << i } },
+                };
+            list.Add(data);
+        }
+        achievements.achievements = list.ToArray();
+        achievements.sticker.SetActive(false);
+
+        AchievementWindowPanel panel = (AchievementWindowPanel)Add(EngineHost.MarkPrefab(new GameObject("AchievementPanel", typeof(RectTransform))), typeof(AchievementWindowPanel), false);
+        panel.onButton = Make("AchievementClaim", panel.gameObject, true);
+        panel.onButton.AddComponent<Button>().onClick.AddListener(panel.GetAward);
+        panel.medals = new[] { Make("Medal1", panel.gameObject, true), Make("Medal2", panel.gameObject, true), Make("Medal3", panel.gameObject, true) };
+        foreach (GameObject medal in panel.medals)
+            medal.SetActive(false);
+        AchievementWindow window = Get<AchievementWindow>();
+        window.panelPrefab = panel;
+        Make("AchievementsButton", world, true).AddComponent<Button>().onClick.AddListener(achievements.ShowWindow);
+        Make("AchievementsClose", window.gameObject, true).AddComponent<Button>().onClick.AddListener(window.Close);
+        QuestAwardWindow award = Get<QuestAwardWindow>();
+        Image icon = Make("AwardIcon", award.gameObject, true).AddComponent<Image>();
+        award.itemAward = new[] { icon };
+        award.itemAwardGO = new[] { icon.gameObject };
+        award.itemAwardAspect = new[] { icon.gameObject.AddComponent<AspectRatioFitter>() };
+        award.itemAwardCount = new[] { Make("AwardCount", award.gameObject, true).AddComponent<Text>() };
+        Make("AchievementAwardOk", award.gameObject, true).AddComponent<Button>().onClick.AddListener(award.OKButton);
+
+        GrandmaCharacterController grandma = Get<GrandmaCharacterController>();
+        grandma.transform.position = new Vector3(34, 1, 0);
+        Zone(grandma.GrandmaQuestTrigger, 34);
+        Zone(grandma.CharacterAnimator, 34);
+        // Her place is three cells wide, and the dog walks through it.
+        foreach (BoxCollider2D box in grandma.GetComponentsInChildren<BoxCollider2D>(true))
+        {
+            box.isTrigger = true;
+            box.size = new Vector2(3, 1);
+        }
+        grandma.GrandmaQuestTrigger.progressBarAchievement.action.AddListener(achievements.ShowWindow);
+        Add<QuestDogAnalizer>(Get<DogBehaviour>().gameObject);
     }
 
     // The parts that the scene held set up in their own way, once every field is filled.
@@ -289,7 +399,7 @@ public static class GameScene
         "Shown", "Show", "Hide", "Hidden", "Open", "Close", "In", "Out", "CloudAnim", "CloudAnimReverse",
         "universalStatUp", "ScareStatAnim", "DamageStatAnim", "KeyStickerLayoutAnim", "KeyStickerLayoutAnimRevers",
         "KeyStickerClickAnim", "RespButtonBlink", "TutorialTextScale", "TutorialReverseScale", "ShowButton",
-        "ShowBeaconAnim", "HideBeaconAnim",
+        "ShowBeaconAnim", "HideBeaconAnim", "CloseTurnQuestWindow",
     };
 
     // Half a second, with the events that the code waits for at its start and end.

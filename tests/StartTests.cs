@@ -81,9 +81,10 @@ public class StartTests
         foreach (int fossil in new[] { 1600, 1700, 1800, 900, 1000 })
             Assert.Equal(1L, Count(save, "DBParametrData WHERE ParamID = " + fossil));
         // The scene's 18 layers: 4 + 2 stones, 3 bones, a crystal and a box each, a roll ball every
-        // third, a cell enemy below the third, the key and the chest on the third.
+        // third, a cell enemy below the third, the key and the chest on the third; a collection find
+        // in each of the first six.
         Assert.True(Count(save, "DBDataStone") >= 18 * 6);
-        Assert.Equal(18L * 4 + 6, Count(save, "DBDataItem"));
+        Assert.Equal(18L * 4 + 6 + 6, Count(save, "DBDataItem"));
         Assert.Equal(1L, Count(save, "DBDataKey"));
         Assert.Equal(18L + 1, Count(save, "DBDataBox"));
         Assert.Equal(15L, Count(save, "DBDataEnemy"));

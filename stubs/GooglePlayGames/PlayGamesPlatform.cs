@@ -1,6 +1,8 @@
 // Stand-in for Google Play Games' PlayGamesPlatform (the service is not here): sign-in succeeds as a
-// stand-in user; achievement increments are taken while signed in and go nowhere.
+// stand-in user; achievement increments are taken while signed in and kept (Increments, and a line of
+// the log).
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
 
@@ -42,9 +44,17 @@ namespace GooglePlayGames
             callback(true);
         }
 
+        /// <summary>The increments taken, in order: the achievement's id and its steps.</summary>
+        public readonly List<KeyValuePair<string, int>> Increments = new List<KeyValuePair<string, int>>();
+
         /// <summary>The callback says whether the increment was taken (only while signed in).</summary>
         public void IncrementAchievement(string achievementID, int steps, Action<bool> callback)
         {
+            if (user.authenticated)
+            {
+                Increments.Add(new KeyValuePair<string, int>(achievementID, steps));
+                Debug.Log("PlayGames: increment " + achievementID + " by " + steps);
+            }
             callback(user.authenticated);
         }
 

@@ -13,8 +13,8 @@ namespace UnityEngine
     /// (public or [SerializeField], not [NonSerialized], static, readonly or const, of a type Unity
     /// serializes); for the stand-in's own components every instance field below the core classes.
     /// Arrays, List&lt;T&gt; and [Serializable] plain classes are copied deeply; a reference to an
-    /// Object inside the copied hierarchy points at its copy, others are kept. The copy is woken (Awake,
-    /// OnEnable) right away when active.
+    /// Object inside the copied hierarchy (or a listener's target there) points at its copy, others
+    /// are kept. The copy is woken (Awake, OnEnable) right away when active.
     /// </summary>
     internal static class Cloner
     {
@@ -145,6 +145,14 @@ namespace UnityEngine
             }
             Type t = value.GetType();
             if (t.IsPrimitive || t.IsEnum || value is string || depth > 7) return value;
+            // A listener set on an object of the copied hierarchy (a persistent call) calls its copy.
+            Delegate call = value as Delegate;
+            if (call != null)
+            {
+                Object target;
+                return call.Target is Object && map.TryGetValue((Object)call.Target, out target)
+                    ? Delegate.CreateDelegate(t, target, call.Method) : value;
+            }
             if (t.IsArray && t.GetArrayRank() == 1)
             {
                 Array a = (Array)value, b = Array.CreateInstance(t.GetElementType(), a.Length);
