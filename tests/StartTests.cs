@@ -82,9 +82,9 @@ public class StartTests
             Assert.Equal(1L, Count(save, "DBParametrData WHERE ParamID = " + fossil));
         // The scene's 18 layers: 4 + 2 stones, 3 bones, a gold coin, a crystal and a box each, a roll
         // ball every third, a portal part on three, a scroll on one, a cell enemy below the third, the
-        // key and the chest on the third.
+        // key and the chest on the third; a collection find in each of the first six.
         Assert.True(Count(save, "DBDataStone") >= 18 * 6);
-        Assert.Equal(18L * 5 + 6 + 3 + 1, Count(save, "DBDataItem"));
+        Assert.Equal(18L * 5 + 6 + 3 + 1 + 6, Count(save, "DBDataItem"));
         Assert.Equal(1L, Count(save, "DBDataKey"));
         Assert.Equal(18L + 1, Count(save, "DBDataBox"));
         Assert.Equal(15L, Count(save, "DBDataEnemy"));
