@@ -33,8 +33,9 @@ public class CollectionsTests
     {
         string save = StartTests.NewSave();
         StartTests.Play(save, "quit\n");
-        // The first collection's three finds, buried in the row that the dog digs to the right.
-        Assert.Equal(3, StartTests.Write(save, "UPDATE DBDataItem SET PositionX = 26 + CAST(substr(Guid, 13, 1) AS INTEGER), PositionY = 0 "
+        // The first collection's three finds, buried in the row that the dog digs to the right from the
+        // bottom of its shaft.
+        Assert.Equal(3, StartTests.Write(save, "UPDATE DBDataItem SET PositionX = 26 + CAST(substr(Guid, 13, 1) AS INTEGER), PositionY = -3 "
             + "WHERE Guid LIKE '6f1c2a0e-041%' AND CAST(substr(Guid, 13, 1) AS INTEGER) < 3"));
 
         string log = StartTests.Play(save, "wait 1\nswipe down\nwait 1\nswipe right\nwait 2\nswipe right\nwait 3\n"
@@ -45,8 +46,8 @@ public class CollectionsTests
         Assert.DoesNotContain("Exception", log);
         string data = (string)StartTests.Read(save, "SELECT ObjectValue FROM DBParametrData WHERE ParamID = 4500");
         Assert.Matches("<CollectionCollected>(\\s*<string>6f1c2a0e-041[012][^<]*</string>){3}\\s*</CollectionCollected>", data);
-        Assert.Matches("000000000400</Guid>\\s*<state>Awarded<", data);
-        Assert.Matches("000000000401</Guid>\\s*<state>NotCompleted<", data);
+        Assert.Matches("000000000500</Guid>\\s*<state>Awarded<", data);
+        Assert.Matches("000000000501</Guid>\\s*<state>NotCompleted<", data);
         Assert.Equal(800L, Convert.ToInt64(StartTests.Read(save, Money)));
     }
 
