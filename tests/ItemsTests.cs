@@ -1,6 +1,4 @@
 using System;
-using System.IO;
-using Mono.Data.Sqlite;
 using Xunit;
 
 /// <summary>
@@ -8,7 +6,7 @@ using Xunit;
 /// </summary>
 public class ItemsTests
 {
-    const string Bone = "6f1c2a0e-0001-4000-8000-000000000001";
+    internal const string Bone = "6f1c2a0e-0001-4000-8000-000000000001";
     const string Gold = "6f1c2a0e-0005-4000-8000-000000000005";
 
     static long Money(string save)
@@ -16,19 +14,15 @@ public class ItemsTests
         return Convert.ToInt64(StartTests.Read(save, "SELECT IntValue FROM DBParametrData WHERE ParamID = 200"));
     }
 
-    // One statement with @v as its value: the count a query finds, else the rows changed.
-    static long Sql(string save, string sql, string value)
+    // The bag holds count of the item, and the dog stands at the start again, for a resume.
+    internal static void FillBag(string save, string guid, int count)
     {
-        using (SqliteConnection db = new SqliteConnection("URI=file:" + Path.Combine(save, "DB.s3db")))
-        {
-            db.Open();
-            using (SqliteCommand cmd = db.CreateCommand())
-            {
-                cmd.CommandText = sql;
-                cmd.Parameters.AddWithValue("@v", value);
-                return sql.StartsWith("SELECT") ? Convert.ToInt64(cmd.ExecuteScalar()) : cmd.ExecuteNonQuery();
-            }
-        }
+        string items = "";
+        for (int i = 0; i < count; i++)
+            items += "<string>" + guid + "</string>";
+        Assert.Equal(1, StartTests.Write(save, "UPDATE DBParametrData SET ObjectValue = @v, ObjectValueType = 'DBBagData' WHERE ParamID = 2700",
+            "<DBBagData><ItemsInBag>" + items + "</ItemsInBag></DBBagData>"));
+        StartTests.Write(save, "UPDATE DBParametrData SET FloatValue = 25 WHERE ParamID = 900");
     }
 
     [Fact]
@@ -40,11 +34,7 @@ public class ItemsTests
         Assert.Contains("Have no items", log);
         long before = Money(save);
         Assert.Equal(500L, before);
-        // The bag holds three bones, the dog is back at the start.
-        string bone = "<string>" + Bone + "</string>";
-        Assert.Equal(1L, Sql(save, "UPDATE DBParametrData SET ObjectValue = @v, ObjectValueType = 'DBBagData' WHERE ParamID = 2700",
-            "<DBBagData><ItemsInBag>" + bone + bone + bone + "</ItemsInBag></DBBagData>"));
-        StartTests.Write(save, "UPDATE DBParametrData SET FloatValue = 25 WHERE ParamID = 900");
+        FillBag(save, Bone, 3);
 
         log = StartTests.Play(save, "wait 1\nswipe right\nswipe right\nwait 6\nquit\n");
 
@@ -62,14 +52,14 @@ public class ItemsTests
         StartTests.Write(save, "DELETE FROM DBDataStone WHERE PositionX = 25 AND PositionY = 1");
         StartTests.Write(save, "DELETE FROM DBDataBox WHERE PositionX = 25 AND PositionY > -2 AND PositionY < -1");
         StartTests.Write(save, "DELETE FROM DBDataItem WHERE PositionX = 25 AND PositionY = -1");
-        Assert.Equal(1L, Sql(save, "UPDATE DBDataItem SET PositionX = 25, PositionY = -1 WHERE OID = (SELECT MIN(OID) FROM DBDataItem WHERE Guid = @v)", Gold));
-        long golds = Sql(save, "SELECT COUNT(*) FROM DBDataItem WHERE Guid = @v", Gold);
+        Assert.Equal(1, StartTests.Write(save, "UPDATE DBDataItem SET PositionX = 25, PositionY = -1 WHERE OID = (SELECT MIN(OID) FROM DBDataItem WHERE Guid = @v)", Gold));
+        long golds = Convert.ToInt64(StartTests.Read(save, "SELECT COUNT(*) FROM DBDataItem WHERE Guid = @v", Gold));
         long before = Money(save);
 
         string log = StartTests.Play(save, "wait 1\nswipe down\nwait 1\nswipe down\nwait 3\nquit\n");
 
         Assert.DoesNotContain("Exception", log);
         Assert.Equal(before + 1, Money(save));
-        Assert.Equal(golds - 1, Sql(save, "SELECT COUNT(*) FROM DBDataItem WHERE Guid = @v", Gold));
+        Assert.Equal(golds - 1, Convert.ToInt64(StartTests.Read(save, "SELECT COUNT(*) FROM DBDataItem WHERE Guid = @v", Gold)));
     }
 }

@@ -55,12 +55,17 @@ public class ShopTests
     }
 
     [Fact]
-    public void AShareFromTheShopPutsOnTheCap()
+    public void AShareFromTheShopPutsOnTheCapWhichSellsForHalfAsMuchAgain()
     {
         string save = StartTests.NewSave();
         StartTests.Play(save, "wait 1\ntap OpenShop\nwait 1\ntap DonatShare\nwait 1\nquit\n");
 
         Assert.Equal(Cap, StartTests.Read(save, "SELECT StringValue FROM DBParametrData WHERE ParamID = 5000"));
         Assert.Contains("\"shareDialog\":\"i:1\"", File.ReadAllText(Path.Combine(save, "PlayerPrefs.json")));
+
+        ItemsTests.FillBag(save, ItemsTests.Bone, 2);
+        StartTests.Play(save, "wait 1\nswipe right\nswipe right\nwait 6\nquit\n");
+
+        Assert.Equal(500L + 2 * 10 * 3 / 2, Param(save, 200));
     }
 }

@@ -31,7 +31,8 @@ public class StartTests
         }
     }
 
-    internal static object Read(string save, string sql)
+    // One statement on the save, with @v bound to value where the statement names it.
+    static T Sql<T>(string save, string sql, string value, Func<SqliteCommand, T> run)
     {
         using (SqliteConnection db = new SqliteConnection("URI=file:" + Path.Combine(save, "DB.s3db")))
         {
@@ -39,9 +40,16 @@ public class StartTests
             using (SqliteCommand cmd = db.CreateCommand())
             {
                 cmd.CommandText = sql;
-                return cmd.ExecuteScalar();
+                if (value != null)
+                    cmd.Parameters.AddWithValue("@v", value);
+                return run(cmd);
             }
         }
+    }
+
+    internal static object Read(string save, string sql, string value = null)
+    {
+        return Sql(save, sql, value, cmd => cmd.ExecuteScalar());
     }
 
     internal static long Count(string save, string table)
@@ -50,17 +58,9 @@ public class StartTests
     }
 
     // Changes the save before a resume, to set a situation up; the count of rows changed.
-    internal static int Write(string save, string sql)
+    internal static int Write(string save, string sql, string value = null)
     {
-        using (SqliteConnection db = new SqliteConnection("URI=file:" + Path.Combine(save, "DB.s3db")))
-        {
-            db.Open();
-            using (SqliteCommand cmd = db.CreateCommand())
-            {
-                cmd.CommandText = sql;
-                return cmd.ExecuteNonQuery();
-            }
-        }
+        return Sql(save, sql, value, cmd => cmd.ExecuteNonQuery());
     }
 
     internal static string NewSave()
