@@ -245,6 +245,7 @@ public static class GameScene
         Tutorials(world);
         Collections(world);
         Achievements(world);
+        Social();
     }
 
     // Every kind of item the layers hold beside the bones: a gold coin each, a portal part on every
@@ -574,6 +575,30 @@ public static class GameScene
         }
         grandma.GrandmaQuestTrigger.progressBarAchievement.action.AddListener(achievements.ShowWindow);
         Add<QuestDogAnalizer>(Get<DogBehaviour>().gameObject);
+    }
+
+    // The comeback reminders' days; the social sticker (hidden until its countdown ends) and the social
+    // window's share, rate and cancel buttons, each of which closes the window first; the achievements
+    // window's button to the Play Games panel.
+    static void Social()
+    {
+        Get<PushNotifyController>().daysForNotify = new[] { 1, 3, 7 };
+        SocialWindowsController social = Get<SocialWindowsController>();
+        DonatPopup shop = Get<DonatPopup>();
+        social.sticker.name = "SocialSticker";
+        social.sticker.AddComponent<Button>().onClick.AddListener(social.OnStickerClick);
+        social.sticker.SetActive(false);
+        UniversalSocialWindow window = social.window;
+        Button share = Make("SocialShare", window.fbContent, true).AddComponent<Button>();
+        Button rate = Make("SocialRate", window.rateContent, true).AddComponent<Button>();
+        Button cancel = Make("SocialCancel", window.gameObject, true).AddComponent<Button>();
+        foreach (Button button in new[] { share, rate, cancel })
+            button.onClick.AddListener(() => window.gameObject.SetActive(false));
+        share.onClick.AddListener(shop.Share);
+        rate.onClick.AddListener(shop.RateUs);
+        cancel.onClick.AddListener(social.WindowCancel);
+        window.gameObject.SetActive(false);
+        Make("PlayGamesAchievements", Get<AchievementWindow>().gameObject, true).AddComponent<Button>().onClick.AddListener(Get<GameCenterController>().ShowAchievementsPanel);
     }
 
     // The parts that the scene held set up in their own way, once every field is filled.

@@ -1,6 +1,6 @@
 // Stand-in for Google Play Games' PlayGamesPlatform (the service is not here): sign-in succeeds as a
 // stand-in user; achievement increments are taken while signed in and kept (Increments, and a line of
-// the log).
+// the log); the achievements panel is a line of the log.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -60,6 +60,7 @@ namespace GooglePlayGames
 
         public void ShowAchievementsUI()
         {
+            Debug.Log("PlayGames: the achievements panel is shown");
         }
     }
 

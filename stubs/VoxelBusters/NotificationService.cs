@@ -1,7 +1,8 @@
 // Stand-in for VoxelBusters NativePlugins' NotificationService (the device is not here): keeps the
 // local notifications scheduled until they are cancelled, and answers a remote registration with this
-// device's token through DidFinishRegisterForRemoteNotificationEvent; nothing is delivered, so the
-// launch and receive events are never raised.
+// device's token through DidFinishRegisterForRemoteNotificationEvent; each scheduled notification is
+// logged with its fire time and text, as the device would show it; nothing is delivered, so the launch
+// and receive events are never raised.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -58,6 +59,7 @@ namespace VoxelBusters.NativePlugins
         public void ScheduleLocalNotification(CrossPlatformNotification _notification)
         {
             ScheduledNotifications.Add(_notification);
+            Debug.Log("Notification at " + _notification.FireDate.ToString("yyyy-MM-dd HH:mm:ss") + ": " + _notification.AlertBody);
         }
 
         public void CancelAllLocalNotification()
