@@ -69,15 +69,9 @@ public class SocialSaveTests
     // a line it does not know makes it print the lines' help once those before are played.
     static object ReadWhileRunning(string save, string lines, string sql)
     {
-        string example = Path.Combine(AppContext.BaseDirectory, "example.dll");
-        ProcessStartInfo info = new ProcessStartInfo("dotnet", "\"" + example + "\" \"" + save + "\"")
+        using (Process game = StartTests.Start(save))
         {
-            RedirectStandardInput = true,
-            RedirectStandardOutput = true,
-            WorkingDirectory = AppContext.BaseDirectory,
-        };
-        using (Process game = Process.Start(info))
-        {
+            var error = game.StandardError.ReadToEndAsync();
             game.StandardInput.Write(lines + "help\n");
             game.StandardInput.Flush();
             string line;

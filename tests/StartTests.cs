@@ -10,17 +10,22 @@ using Xunit;
 /// </summary>
 public class StartTests
 {
-    internal static string Play(string save, string lines)
+    // The example on the save folder, reading its typed lines from the test.
+    internal static Process Start(string save)
     {
         string example = Path.Combine(AppContext.BaseDirectory, "example.dll");
-        ProcessStartInfo info = new ProcessStartInfo("dotnet", "\"" + example + "\" \"" + save + "\"")
+        return Process.Start(new ProcessStartInfo("dotnet", "\"" + example + "\" \"" + save + "\"")
         {
             RedirectStandardInput = true,
             RedirectStandardOutput = true,
             RedirectStandardError = true,
             WorkingDirectory = AppContext.BaseDirectory,
-        };
-        using (Process game = Process.Start(info))
+        });
+    }
+
+    internal static string Play(string save, string lines)
+    {
+        using (Process game = Start(save))
         {
             game.StandardInput.Write(lines);
             game.StandardInput.Close();
