@@ -49,6 +49,8 @@ public class ChestController : Singleton<ChestController>
         GameObject clone = Instantiate(prefab.gameObject);
         clone.transform.position = block.Position;
         clone.SetActive(true);
+        // The chest's block is not dug, and nothing else is placed in it.
+        block.IsDigable = false;
         ChestBehaviour chest = clone.GetComponent<ChestBehaviour>();
         data.IsClosed = isClosed;
         chest.data = data;

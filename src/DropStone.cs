@@ -160,9 +160,6 @@ public class DropStoneBehaviour : BreakableMonoBehaviour
 
         fbc.gameObject.SetActive(false);
 
-        // Along with the call in ShakeAndDrop, a stone that does not come from generation is
-        // counted twice.
-        AchievementEvents.OnProgressAdd.Call(AchievementConditionTypes.DROP_STONE, 1f);
         SetToDropState();
     }
 

@@ -94,7 +94,7 @@ public static class GameScene
     {
         GameObject go = Make("Dog", world);
         Add<Rigidbody2D>(go).gravityScale = 1;
-        Add<BoxCollider2D>(go).size = new Vector2(0.8f, 0.8f);
+        Add<CircleCollider2D>(go).radius = 0.4f;
         Add<PlayerController>(go).startPosition = new Vector3(25, 1.5f, 0);
         DogBehaviour dog = Add<DogBehaviour>(go);
         dog.DigSpeed = 2;
@@ -245,6 +245,7 @@ public static class GameScene
         Tutorials(world);
         Collections(world);
         Achievements(world);
+        StonesAndChests();
     }
 
     // Every kind of item the layers hold beside the bones: a gold coin each, a portal part on every
@@ -574,6 +575,27 @@ public static class GameScene
         }
         grandma.GrandmaQuestTrigger.progressBarAchievement.action.AddListener(achievements.ShowWindow);
         Add<QuestDogAnalizer>(Get<DogBehaviour>().gameObject);
+    }
+
+    // A round stone falls through a dug cell without touching the blocks beside it. The chest's trigger
+    // reaches the dog standing in the room above the chest; its bar is a copy of the controller's, made
+    // when first shown; its cloud is a part of its own, shown while the dog is there without the key. A
+    // box stays in its block until digging wakes it.
+    static void StonesAndChests()
+    {
+        Get<StonesController>().RoundStone.GetComponent<CircleCollider2D>().radius = 0.45f;
+        ChestBehaviour chest = Get<ChestController>().chestsPrefabs[0];
+        ChestProgressBarTrigger trigger = chest.progressBarTrigger;
+        trigger.ChestBehaviour = chest;
+        Object.DestroyImmediate(trigger.progressBar.gameObject);
+        trigger.progressBar = null;
+        BoxCollider2D zone = trigger.gameObject.AddComponent<BoxCollider2D>();
+        zone.isTrigger = true;
+        zone.offset = new Vector2(0, 1);
+        chest.CloudAnimation = (Animator)Add(Make("Cloud", chest.gameObject), typeof(Animator), false);
+        chest.CloudAnimation.gameObject.SetActive(false);
+        foreach (BoxBehaviour box in Get<ChestController>().boxesPrefabs)
+            box.GetComponent<Rigidbody2D>().isKinematic = true;
     }
 
     // The parts that the scene held set up in their own way, once every field is filled.
