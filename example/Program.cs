@@ -42,6 +42,11 @@ static class Program
                 case "drag":
                     GameObject from = EventSystemHost.Find(w[1]), onto = w.Length > 2 ? EventSystemHost.Find(w[2]) : null;
                     if (from == null || onto == null) { Console.WriteLine("> nothing to drag: " + line); break; }
+                    // A finger on an object that can't be dragged presses what is drawn over it: its
+                    // last part that can (a slot's icon).
+                    IDragHandler[] parts = from.GetComponentsInChildren<IDragHandler>();
+                    if (from.GetComponentInParent<IDragHandler>() == null && parts.Length > 0)
+                        from = ((Component)parts[parts.Length - 1]).gameObject;
                     EventSystemHost.Drag(from, EventSystemHost.ScreenPosition(from), EventSystemHost.ScreenPosition(onto), 5, Frame, onto);
                     break;
                 case "wait":

@@ -35,8 +35,9 @@ public abstract class AbstractChestDropSlot : SlotContainer, IDropHandler {
             tr.localScale = currentItem.item.item.scaleInChest;
         }
         else {
-            // The same item type is already here, so the stacks are merged rather than swapped.
-            if (currentItem != null && currentItem.item.item == ChestWindowDraggableObject.draggableItem.item.item) {
+            // The same item type is already here (a shown icon: an emptied slot hides its last one),
+            // so the stacks are merged rather than swapped.
+            if (currentItem != null && currentItem.gameObject.activeSelf && currentItem.item.item == ChestWindowDraggableObject.draggableItem.item.item) {
                 int draggableItemSlotNumber = ChestWindowDraggableObject.draggableItem.slot.slotNumber;
                 int addedCount = (ChestWindowDraggableObject.draggableItem.item.count + (this is ChestWindowBagSlot
                     ? InventoryItemsController.Instance.GetItemsCountInInventory(slotNumber)

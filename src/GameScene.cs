@@ -245,6 +245,7 @@ public static class GameScene
         Tutorials(world);
         Collections(world);
         Achievements(world);
+        Inventory();
     }
 
     // Every kind of item the layers hold beside the bones: a gold coin each, a portal part on every
@@ -576,6 +577,54 @@ public static class GameScene
         Add<QuestDogAnalizer>(Get<DogBehaviour>().gameObject);
     }
 
+    // The bag's slots in the item panel, each a button that uses its item or asks to unlock it (a lock
+    // shown while locked), the unlock prices; the kennel chest window with a slot for each bag and chest
+    // place, opened by its kennel sticker and closed by its button.
+    static void Inventory()
+    {
+        ItemPanelController panel = Get<ItemPanelController>();
+        foreach (InventoryElement element in panel.elements)
+        {
+            element.gameObject.AddComponent<Button>().onClick.AddListener(() => panel.OnClick(element));
+            element.blockGO = new[] { Make("Lock", element.gameObject, true) };
+        }
+        Get<InventoryItemsController>().crystalsForUnlockBlock = new[] { 0, 0, 0, 5, 10, 15 };
+        ChestWindow window = Get<ChestController>().chestWindow;
+        window.bagSlots = Slots<ChestWindowBagSlot>("Bag", InventoryItemsController.MAX_ITEMS_IN_INVENTORY, window);
+        window.chestSlots = Slots<ChestWindowElement>("Chest", InventoryItemsController.MAX_ITEMS_IN_CHEST, window);
+        Get<MultipleTrigger>().Animators.Add(Sticker("KennelChest", Get<MultipleTrigger>().gameObject, window.Show));
+        Make("KennelChestClose", window.gameObject, true).AddComponent<Button>().onClick.AddListener(() => window.gameObject.SetActive(false));
+        window.gameObject.SetActive(false);
+    }
+
+    // The chest window's slots of one side, each showing its item's icon (the prefab's copy) that is
+    // dragged from it; the count label sits in a box that the slot removes.
+    static T[] Slots<T>(string side, int count, ChestWindow window) where T : AbstractChestDropSlot
+    {
+        GameObject icon = EngineHost.MarkPrefab(new GameObject(side + "Item", typeof(RectTransform), typeof(CanvasGroup)));
+        ((ChestWindowDraggableObject)Add(icon, typeof(ChestWindowDraggableObject), false)).parentForDrag = window.transform;
+        T[] slots = new T[count];
+        for (int i = 0; i < count; i++)
+        {
+            T slot = slots[i] = (T)Add(Make(side + "Slot" + i, window.gameObject, true), typeof(T), false);
+            slot.slotNumber = i;
+            // The bag's places in a row, the chest's in rows of five above it.
+            slot.transform.localPosition = slot is ChestWindowBagSlot ? new Vector3(i, 0, 0) : new Vector3(i % 5, 1 + i / 5, 0);
+            slot.lbl_count = Make("Count", Make("CountBox", slot.gameObject, true), true).AddComponent<Text>();
+            if (slot is ChestWindowBagSlot)
+                slot.blockGO = new[] { Make("Lock", slot.gameObject, true) };
+            slot.itemPrefab = icon;
+        }
+        // A slot gets its icon when an item comes in.
+        WireAll();
+        foreach (T slot in slots)
+        {
+            Object.DestroyImmediate(slot.currentItem.gameObject);
+            slot.currentItem = null;
+        }
+        return slots;
+    }
+
     // The parts that the scene held set up in their own way, once every field is filled.
     static void Parts()
     {
@@ -626,7 +675,7 @@ public static class GameScene
         "Shown", "Show", "Hide", "Hidden", "Open", "Close", "In", "Out", "CloudAnim", "CloudAnimReverse",
         "universalStatUp", "ScareStatAnim", "DamageStatAnim", "KeyStickerLayoutAnim", "KeyStickerLayoutAnimRevers",
         "KeyStickerClickAnim", "RespButtonBlink", "TutorialTextScale", "TutorialReverseScale", "ShowButton",
-        "ShowBeaconAnim", "HideBeaconAnim", "BuyOpen", "BuyClose", "CloseTurnQuestWindow",
+        "ShowBeaconAnim", "HideBeaconAnim", "BuyOpen", "BuyClose", "CloseTurnQuestWindow", "AddItem",
     };
 
     // Half a second, with the events that the code waits for at its start and end.

@@ -36,14 +36,14 @@ public class ItemPanelController : MonoBehaviour
         return opened;
     }
 
-    /// <summary> With immediately the panel hides at once instead of playing its close animation. </summary>
+    /// <summary> With immediately the panel takes its closed pose at once instead of playing its close animation. </summary>
     public void Close(bool immediately = false)
     {
         opened = false;
         blockAnything = false;
         if (immediately)
         {
-            gameObject.SetActive(false);
+            animator.Play("Close", 0, 1f);
         }
         else
         {
