@@ -132,11 +132,11 @@ public class DailyBonusController : MonoBehaviour
 
             needSave = true;
             data.BoolValue = false;
-            Item1Data = null;
             if (Item1Data != null)
             {
                 DBController.Instance.AddToDeletableList(Item1Data);
             }
+            Item1Data = null;
         }
     }
 
@@ -145,11 +145,11 @@ public class DailyBonusController : MonoBehaviour
         data.IntValue = 0;
         data.DateTimeValue = DateTime.Now;
         data.BoolValue = false;
-        Item1Data = null;
         if (Item1Data != null)
         {
             DBController.Instance.AddToDeletableList(Item1Data);
         }
+        Item1Data = null;
 
         needSave = true;
     }
@@ -229,10 +229,13 @@ public class DailyBonusController : MonoBehaviour
                 if (item == null && Award[day].beacon)
                 {
                     item = InventoryItemsController.Instance.GetNotSoldBeacons();
-                    Item1Data.StringValue = item.ItemGUID.ToString();
-                    // A beacon reward always has a count of 1, whatever Award[day].count holds.
-                    Item1Data.IntValue = 1;
-                    return;
+                    if (item != null)
+                    {
+                        Item1Data.StringValue = item.ItemGUID.ToString();
+                        // A beacon reward always has a count of 1, whatever Award[day].count holds.
+                        Item1Data.IntValue = 1;
+                        return;
+                    }
                 }
                 
                 if(item == null)

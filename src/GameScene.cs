@@ -204,7 +204,6 @@ public static class GameScene
             hints.Add(new IngameTutorailEntry { type = hint, text = "Tutorial." + hint, arrow = arrow });
         }
         Get<IngameTutorial>().tutorial = hints.ToArray();
-        Get<DailyBonusController>().coordinates = new[] { new Vector2(2, 20), new Vector2(30, 48) };
         LightController light = Get<LightController>();
         light.gameObject.AddComponent<Image>();
         light.uilightGO.AddComponent<Image>();
@@ -245,6 +244,7 @@ public static class GameScene
         Tutorials(world);
         Collections(world);
         Achievements(world);
+        BonusAndRoll(world);
     }
 
     // Every kind of item the layers hold beside the bones: a gold coin each, a portal part on every
@@ -576,6 +576,74 @@ public static class GameScene
         Add<QuestDogAnalizer>(Get<DogBehaviour>().gameObject);
     }
 
+    // The daily bonus: a chest on the surface by the kennel or at the home's door (never where the dog
+    // stands), whose zone's bar opens it; its opening clip shows the shop's bonus page, whose button
+    // gives the day's award: eleven days of coins and goods, then gold. The roll: its zone (x 12), open
+    // once a ball was found, opens the roll window, whose Roll button shows the winning slot's prize on
+    // the award screen; the prize is given as the screen closes, after its show clip lets it close. A
+    // video gives a free ball.
+    static void BonusAndRoll(GameObject world)
+    {
+        InventoryItemsController inventory = Get<InventoryItemsController>();
+        AbstractItem coins = inventory.RandomDefaultItem, crystals = inventory.crystalItem;
+        AbstractItem tnt = Resources.Load<GameObject>("Items/TNT").GetComponent<AbstractItem>();
+        inventory.GoldAsGood.useableItem = coins;
+        DailyBonusController daily = Get<DailyBonusController>();
+        daily.coordinates = new[] { new Vector2(21.5f, 22.5f), new Vector2(24.5f, 25.5f) };
+        daily.transform.position = new Vector3(0, 1, 0);
+        Zone(daily.trigger, 0);
+        daily.trigger.progressBar.action.AddListener(daily.Open);
+        daily.Award = new DailyBonusAwrdEntry[DailyBonusController.MAX_DAY];
+        for (int day = 0; day < daily.Award.Length; day++)
+            daily.Award[day] = new DailyBonusAwrdEntry { item = day % 2 == 0 ? coins : crystals, count = day % 2 == 0 ? 100 + 50 * day : 1 + day / 4 };
+        daily.Award[1].item = tnt;
+        // A beacon while one is not had, a wear with the sell buff while it is not had.
+        daily.Award[3].beacon = true;
+        daily.Award[5].wear = true;
+        daily.Award[5].wearBuff = BuffType.SELL_ITEM_GOLD;
+        daily.goldCountAfterMAXDAY = 1000;
+        AnimationClip open = new AnimationClip("ChestOpen", 0.5f);
+        open.AddEvent(new AnimationEvent { functionName = "ChangeIcon", time = 0.5f });
+        daily.animator.AddClip(open, "ChestOpen");
+        daily.animator.clip = open;
+        daily.animator.playAutomatically = false;
+
+        RollController roll = Get<RollController>();
+        roll.sticker.SetActive(false);
+        AbstractItem[] prizes = { coins, crystals, tnt };
+        int[] counts = { 50, 1, 1 }, borders = { 0, 50, 80, 100 };
+        RollWindowController window = Add<RollWindowController>(Make("RollWindow", world, true));
+        window.slotIcons = new Image[prizes.Length];
+        window.slotCounts = new Text[prizes.Length];
+        for (int i = 0; i < prizes.Length; i++)
+        {
+            int n = counts[i];
+            // The prize grows with the dog's level (the mean of its upgrades, 0 to 4).
+            roll.slotContent.Add(new SlotAllContentEntry
+            {
+                itemsByLevel = Enumerable.Repeat(prizes[i], 5).ToArray(), countByLevel = Enumerable.Range(1, 5).Select(level => n * level).ToArray(),
+                winProbabilityMinBorder = borders[i], winProbabilityMaxBorder = borders[i + 1],
+            });
+            window.slotIcons[i] = Make("SlotIcon" + i, window.gameObject, true).AddComponent<Image>();
+            window.slotCounts[i] = Make("SlotCount" + i, window.gameObject, true).AddComponent<Text>();
+        }
+        window.rollButton = Make("Roll", window.gameObject, true).AddComponent<Button>();
+        window.rollButton.onClick.AddListener(window.Roll);
+        Make("RollVideo", window.gameObject, true).AddComponent<Button>().onClick.AddListener(window.ShowVideo);
+        Make("RollClose", window.gameObject, true).AddComponent<Button>().onClick.AddListener(() => window.gameObject.SetActive(false));
+        window.gameObject.SetActive(false);
+        RollTrigger trigger = (RollTrigger)Add(Make("RollTrigger", world), typeof(RollTrigger), false);
+        Zone(trigger, 12);
+        WireAll();
+        trigger.progressBar.action.AddListener(() => window.gameObject.SetActive(true));
+        // The award screen's show clip: at its start it closes the screen (once closing was cleared, as
+        // the clip plays backwards to close), at its end it clears closing.
+        AnimationClip show = new AnimationClip("Show", 0.5f);
+        show.AddEvent(new AnimationEvent { functionName = "Close", time = 0 });
+        show.AddEvent(new AnimationEvent { functionName = "ChangeClosing", time = 0.5f });
+        Get<InterfaceController>().awardScreen.animator.AddClip(show, "Show");
+    }
+
     // The parts that the scene held set up in their own way, once every field is filled.
     static void Parts()
     {
@@ -600,7 +668,8 @@ public static class GameScene
             Animation animation = c as Animation;
             if (animation != null)
                 foreach (string clip in Clips)
-                    animation.AddClip(Clip(clip), clip);
+                    if (animation[clip] == null)
+                        animation.AddClip(Clip(clip), clip);
             Animator animator = c as Animator;
             if (animator != null)
             {

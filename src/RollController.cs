@@ -91,9 +91,7 @@ public class RollController : MonoBehaviour, ISaveObjectOnPause
         if (countData == null)
             countData = new DBParametrData(2200);
 
-        // When neither value changed, it returns before the video time check, so a pending video
-        // time save waits for the next change.
-        if (countData.IntValue == count && countData.BoolValue == wasOpened)
+        if (countData.IntValue == count && countData.BoolValue == wasOpened && !needSave)
             return;
 
         countData.IntValue = count;

@@ -43,6 +43,35 @@ public class RollWindowController : Singleton<RollWindowController>
         }
     }
 
+    /// <summary>
+    /// The roll button: the award screen shows the prize of the slot that this roll wins; it is granted
+    /// (and a ball spent) as the screen closes.
+    /// </summary>
+    public void Roll()
+    {
+        SlotContentEntry win = content[winSlot];
+        InterfaceController.instance.awardScreen.Show(win.item.GetIcon(), win.count);
+    }
+
+    /// <summary>
+    /// The video button: a video watched to the end gives a free ball, at most once in 4 hours.
+    /// </summary>
+    public void ShowVideo()
+    {
+        if (!RollController.instance.CanShowVideo())
+            return;
+
+        InGameAdController.ShowAd(finished =>
+        {
+            if (!finished)
+                return;
+            RollController.instance.OnShowVideoFinish();
+            RollController.instance.OnGetBall();
+            InterfaceController.instance.awardScreen.ShowAsGetBall();
+            UpdateInfo();
+        });
+    }
+
     public void UpdateWinSlot()
     {
         winSlot = RollController.instance.GetWinSlot();
