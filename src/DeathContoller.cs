@@ -210,7 +210,7 @@ public class DeathContoller : Singleton<DeathContoller>
 
     private int GetCurrentCrystalReviveCount()
     {
-        return isDeathData.IntValue;
+        return isDeathData == null ? 0 : isDeathData.IntValue;
     }
 
     /// <summary>
@@ -225,13 +225,13 @@ public class DeathContoller : Singleton<DeathContoller>
             return 0;
         }
         int x = 0;
-        if (isDeathData.IntValue >= RevivePrice.Length)
+        if (GetCurrentCrystalReviveCount() >= RevivePrice.Length)
         {
             x = 12;
         }
         else
         {
-            x = RevivePrice[isDeathData.IntValue];
+            x = RevivePrice[GetCurrentCrystalReviveCount()];
         }
 
         // Example: base 4 and 1800 s left gives 4 * 1800 / 3600 = 2 crystals. With 1000 s left it
@@ -391,7 +391,7 @@ public class DeathContoller : Singleton<DeathContoller>
             }            
         }
         else
-         if (CrystalController.instance.Crystals < respCrystalPrice &&
+         if (CrystalController.instance.Crystals < price &&
              !InterfaceController.instance.noGoldCloud.gameObject.activeSelf)//если мало кристалов
         {
             DonatPopup.instance.ForceShow(DonatType.DONAT);
@@ -521,7 +521,7 @@ public class DeathContoller : Singleton<DeathContoller>
 
         TimeText.text =
             (hours != 0 ? hours.ToString() + ":" : string.Empty)                       +             // hours exists and not equel zero?
-            (mins != 0 ? minsText +  ":" : string.Empty) + secsText;  
+            (mins != 0 || hours != 0 ? minsText +  ":" : string.Empty) + secsText;  
     }
 
     /// <summary>

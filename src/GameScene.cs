@@ -72,7 +72,7 @@ public static class GameScene
     /// <summary>The scene's controllers, one object each.</summary>
     static readonly Type[] Controllers =
     {
-        typeof(Map), typeof(MapController), typeof(StonesController), typeof(ItemsController), typeof(ChestController),
+        typeof(SoundsController), typeof(Map), typeof(MapController), typeof(StonesController), typeof(ItemsController), typeof(ChestController),
         typeof(EnemiesController), typeof(NorbeLor.Tunnel.TunnelsController), typeof(UseableItemController),
         typeof(AdminWallController), typeof(CellPathfind), typeof(SaveController),
         typeof(FoodController), typeof(EnergyController), typeof(HealthController), typeof(SleepController),
@@ -82,7 +82,7 @@ public static class GameScene
         typeof(InventoryItemsController), typeof(CollectionController), typeof(RollController),
         typeof(DailyBonusController), typeof(PortalController), typeof(AchievementsController),
         typeof(FrameTutorialController), typeof(ActionsController), typeof(WearController), typeof(IngameTutorial),
-        typeof(SoundsController), typeof(InterfaceController), typeof(SocialWindowsController),
+        typeof(InterfaceController), typeof(SocialWindowsController),
         typeof(LanguageController), typeof(ComicsController), typeof(StatsController),
         typeof(BillingController), typeof(BowlSpawner), typeof(DustSpawner), typeof(PushNotifyController),
         typeof(SlowDogController), typeof(TrashTrigger), typeof(GrandmaCharacterController), typeof(PausePanel),
@@ -245,6 +245,7 @@ public static class GameScene
         Tutorials(world);
         Collections(world);
         Achievements(world);
+        Death();
     }
 
     // Every kind of item the layers hold beside the bones: a gold coin each, a portal part on every
@@ -574,6 +575,23 @@ public static class GameScene
         }
         grandma.GrandmaQuestTrigger.progressBarAchievement.action.AddListener(achievements.ShowWindow);
         Add<QuestDogAnalizer>(Get<DogBehaviour>().gameObject);
+    }
+
+    // The death screen: the revive button with its price, the countdown and the heal screen, hidden
+    // until the countdown shows them; the revive's base price in crystals by the paid revives so far.
+    static void Death()
+    {
+        DeathContoller death = Get<DeathContoller>();
+        death.Button.name = "ReviveButton";
+        death.Button.gameObject.AddComponent<Button>().onClick.AddListener(death.InstantRessurect);
+        death.respCost.transform.SetParent(death.Button.transform, false);
+        death.TimeText.transform.SetParent(death.timerResp.transform, false);
+        death.Button.gameObject.SetActive(false);
+        death.timerResp.gameObject.SetActive(false);
+        death.healScreen.gameObject.SetActive(false);
+        death.RevivePrice = new[] { 4, 6, 8, 10 };
+        // The no-gold cloud is shown by its code: while it shows, a revive that can't be paid opens no shop.
+        Get<InterfaceController>().noGoldCloud.gameObject.SetActive(false);
     }
 
     // The parts that the scene held set up in their own way, once every field is filled.
