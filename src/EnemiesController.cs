@@ -249,6 +249,7 @@ public class EnemiesController : MonoBehaviour
         b.transform.SetParent(transform);
         b.GetComponent<LineOfLineEnemy>().Init(size, new Vector2(xStart, y), data);
         lines.Add(b.GetComponent<LineOfLineEnemy>());
+        lineEnemies.Add(b.GetComponent<LineOfLineEnemy>().enemy);
     }
 
     public void SpawnLine(Vector2 start, int size, DBDataEnemy data)
@@ -257,6 +258,7 @@ public class EnemiesController : MonoBehaviour
         b.transform.SetParent(transform);
         b.GetComponent<LineOfLineEnemy>().Init(size, start, data);
         lines.Add(b.GetComponent<LineOfLineEnemy>());
+        lineEnemies.Add(b.GetComponent<LineOfLineEnemy>().enemy);
     }
 
     public bool IsEnemyBlock(Vector2 pos)
@@ -406,6 +408,7 @@ public class EnemiesController : MonoBehaviour
 			// A line enemy is tracked through its LineOfLineEnemy, so that container and its saved
 			// data are removed and destroyed.
 			lines.Remove(((LineEnemyBehaviour)enemy).line);
+			lineEnemies.Remove((LineEnemyBehaviour)enemy);
 			DBController.Instance.AddToDeletableList(((LineEnemyBehaviour)enemy).line.data);
 			Destroy(((LineEnemyBehaviour)enemy).line.gameObject);
         }

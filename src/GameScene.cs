@@ -245,6 +245,7 @@ public static class GameScene
         Tutorials(world);
         Collections(world);
         Achievements(world);
+        Enemies(world);
     }
 
     // Every kind of item the layers hold beside the bones: a gold coin each, a portal part on every
@@ -574,6 +575,141 @@ public static class GameScene
         }
         grandma.GrandmaQuestTrigger.progressBarAchievement.action.AddListener(achievements.ShowWindow);
         Add<QuestDogAnalizer>(Get<DogBehaviour>().gameObject);
+    }
+
+    // Enemies and traps. An in-cell enemy (one in a block of each layer below the third) wakes as the
+    // dog digs it out, chases the dog and bites as the trigger round it meets the dog; a bite of any
+    // enemy costs 10 health. The enemies' bodies are small enough to reach the points of their paths,
+    // which lie 0.3 above the middles of the cells.
+    static void Enemies(GameObject world)
+    {
+        EnemiesController enemies = Get<EnemiesController>();
+        IncellEnemyBehaviour cell = enemies.cellEnemyPrefab.GetComponent<IncellEnemyBehaviour>();
+        cell.speed = 1.5f;
+        cell.AttackDamage = 10;
+        cell.GetComponent<BoxCollider2D>().size = new Vector2(0.4f, 0.4f);
+        Trigger(cell.attackTrigger, cell, "Attack", 0.8f);
+
+        // A shell enemy sleeps in its shell in a cell dug for it (one a layer below the third): the
+        // dog coming near wakes it, the shell's jump raises the event that lets the body out.
+        GameObject shell = Prefab("ShellEnemy", typeof(BoxCollider2D), typeof(Rigidbody2D), typeof(ShellEnemyAnimator), typeof(ShellEnemyBehaviour));
+        ShellEnemyBehaviour shellEnemy = shell.GetComponent<ShellEnemyBehaviour>();
+        shellEnemy.AttackDamage = 10;
+        BoxCollider2D shellBody = shell.GetComponent<BoxCollider2D>();
+        shellBody.size = new Vector2(0.4f, 0.4f);
+        shellBody.offset = new Vector2(0, 0.25f);
+        enemies.shellEnemyPrefa = shell;
+        foreach (GroundLayer layer in Get<MapController>().layers)
+            layer.ShellEnemyCount = layer.startDepth > 10 ? 1 : 0;
+        WireAll();
+        Trigger(shellEnemy.AttackTrigger, shellEnemy, "Attack", 0.8f);
+        Trigger(shellEnemy.awakeTrigger, shellEnemy, "", 1f);
+        Spine.Unity.SkeletonAnimation shellAnimation = ((ShellEnemyAnimator)shellEnemy.animator).shellAnimation;
+        shellAnimation.skeletonDataAsset = new Spine.Unity.SkeletonDataAsset();
+        shellAnimation.skeletonDataAsset.GetSkeletonData(true).AddAnimation("Jump(Shell)", 1).AddEvent("Jump", 0.5f);
+        ((ShellBehaviour)Add(shellAnimation.gameObject, typeof(ShellBehaviour), false)).enemy = shellEnemy;
+        CircleCollider2D shellTrigger = shellAnimation.gameObject.AddComponent<CircleCollider2D>();
+        shellTrigger.isTrigger = true;
+        shellTrigger.radius = 1;
+
+        // A line enemy crawls to and fro along a run of template cells ('L': the room over the chest,
+        // three cells): seven cells of which the run's are shown, a zone round them that wakes it as
+        // the dog enters and lulls it as the dog leaves, and its bite.
+        LineOfLineEnemy line = Prefab("LineEnemy", typeof(BoxCollider2D), typeof(LineOfLineEnemy)).GetComponent<LineOfLineEnemy>();
+        line.GetComponent<BoxCollider2D>().isTrigger = true;
+        line.cells = new GameObject[7];
+        for (int i = 0; i < line.cells.Length; i++)
+        {
+            line.cells[i] = Make("Cell" + i, line.gameObject);
+            line.cells[i].transform.localPosition = new Vector3(i, 0, 0);
+            line.cells[i].AddComponent<SpriteRenderer>();
+            Make("End", line.cells[i]).SetActive(false);
+        }
+        line.cellMargin = 0.5f;
+        line.enemy = (LineEnemyBehaviour)Add(Make("Enemy", line.gameObject), typeof(LineEnemyBehaviour), false);
+        Add(line.enemy.gameObject, typeof(LineEnemyAnimator), false);
+        line.enemy.transform.localPosition = new Vector3(line.cells.Length / 2, 0, 0);
+        line.enemy.line = line;
+        line.enemy.AttackDamage = 10;
+        Trigger((EnemyTrigger)Add(line.gameObject, typeof(EnemyTrigger), false), line.enemy, "WakeUp", 0).OnExitMethod = "Sleep";
+        Trigger((EnemyTrigger)Add(Make("AttackTrigger", line.enemy.gameObject), typeof(EnemyTrigger), false), line.enemy, "Attack", 0.6f);
+        enemies.lineprefab = line.gameObject;
+        GenerateTemplate room = Get<MapController>().layers[2].chestTemplate;
+        for (int x = 0; x < room.SizeX; x++)
+            room.SetTileValue(x, 0, GenerateTemplateDesignations.L);
+        Traps(world);
+    }
+
+    // The traps that the scene held. Under the east end, three cells down: an idol (x 50) that shoots
+    // poison arrows to the left every 10 s (the ground stops them until the dog digs the row open), and
+    // one (x 47) whose cloud poisons the cells round it at times. At the west end of the surface: a
+    // block going up and down at x 5.5 that bars the way while down, and a stone that rolls from x 1.5
+    // to 4.5 again and again and hurts the dog it hits.
+    static void Traps(GameObject world)
+    {
+        NorbeLor.EnemyObject.Idol.PoisonArrowIdol arrows = Add<NorbeLor.EnemyObject.Idol.PoisonArrowIdol>(Make("PoisonArrowIdol", world));
+        arrows.transform.position = new Vector3(50, -3, 0);
+        arrows.shootPoint = Make("ShootPoint", arrows.gameObject).transform;
+        arrows.shootPoint.localPosition = new Vector3(-0.8f, 0, 0);
+        arrows.SetOption(new Dictionary<string, object> { { "graphicVector", NorbeLor.EnemyObject.Idol.GraphicVector.left }, { "moveVector", Bullet.BulletMoveVector.left } });
+        PoisonBullet arrow = Prefab("PoisonArrow", typeof(Rigidbody2D), typeof(CircleCollider2D), typeof(PoisonBullet)).GetComponent<PoisonBullet>();
+        arrow.GetComponent<Rigidbody2D>().isKinematic = true;
+        arrow.GetComponent<CircleCollider2D>().isTrigger = true;
+        arrow.GetComponent<CircleCollider2D>().radius = 0.15f;
+        arrow.timeActive = 3;
+        arrow.timeDeltaDamage = 1;
+        arrow.damageValue = 2;
+        arrows.prefab = arrow.gameObject;
+
+        NorbeLor.EnemyObject.Idol.PoisonCloudIdol cloud = Add<NorbeLor.EnemyObject.Idol.PoisonCloudIdol>(Make("PoisonCloudIdol", world));
+        cloud.transform.position = new Vector3(47, -3, 0);
+        cloud.damageValue = 2;
+        cloud.damageRegion = (TriggerHelper)Add(Make("DamageRegion", cloud.gameObject), typeof(TriggerHelper), false);
+        cloud.boxCollider2D = cloud.damageRegion.gameObject.AddComponent<BoxCollider2D>();
+        cloud.boxCollider2D.isTrigger = true;
+        cloud.boxCollider2D.size = new Vector2(3, 1);
+        WireAll();
+        cloud.textActive.SetActive(false);
+
+        NorbeLor.EnemyObject.MoveBlock.MoveBlock gate = Add<NorbeLor.EnemyObject.MoveBlock.MoveBlock>(Make("MoveBlock", world));
+        gate.startPoint = new Vector2(5.5f, 2.6f);
+        gate.endPoint = new Vector2(5.5f, 1.1f);
+        gate.transform.position = gate.startPoint;
+        gate.speedMove = 1;
+        Add<Rigidbody2D>(gate.gameObject).gravityScale = 0;
+        Add<BoxCollider2D>(gate.gameObject).size = new Vector2(0.9f, 0.9f);
+
+        NorbeLor.EnemyObject.BlockGenerator.BlockGenerator generator = Add<NorbeLor.EnemyObject.BlockGenerator.BlockGenerator>(Make("BlockGenerator", world));
+        generator.startBlock = Make("StartBlock", generator.gameObject).transform;
+        generator.startBlock.position = new Vector3(1.5f, 1.05f, 0);
+        generator.endBlock = Make("EndBlock", generator.gameObject).transform;
+        generator.endBlock.position = new Vector3(4.5f, 1.02f, 0);
+        GameObject stone = Make("RollStone", generator.gameObject);
+        stone.transform.position = generator.startBlock.position;
+        Add<Rigidbody2D>(stone);
+        Add<CircleCollider2D>(stone).radius = 0.4f;
+        NorbeLor.EnemyObject.BlockGenerator.MoveBlock roll = Add<NorbeLor.EnemyObject.BlockGenerator.MoveBlock>(stone);
+        roll.startPoint = generator.startBlock;
+        roll.endPoint = generator.endBlock;
+        roll.speedMove = 2;
+        roll.torqueSpeed = 10;
+        roll.damageValue = 10;
+        generator.rollStone = stone.transform;
+    }
+
+    // An enemy's trigger that calls the enemy's method as the dog enters: a circle round its object
+    // (radius 0: the object's own collider).
+    static EnemyTrigger Trigger(EnemyTrigger trigger, AbstractEnemyBehaviour enemy, string method, float radius)
+    {
+        if (radius > 0)
+        {
+            CircleCollider2D circle = trigger.gameObject.AddComponent<CircleCollider2D>();
+            circle.isTrigger = true;
+            circle.radius = radius;
+        }
+        trigger.enemy = enemy;
+        trigger.method = method;
+        return trigger;
     }
 
     // The parts that the scene held set up in their own way, once every field is filled.

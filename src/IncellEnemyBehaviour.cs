@@ -217,7 +217,7 @@ public class IncellEnemyBehaviour : AbstractEnemyBehaviour
 
         Debug.DrawRay(rigidBody.worldCenterOfMass, -raz);
 
-        Collider2D col = Physics2D.Raycast(rigidBody.worldCenterOfMass, -raz, _mapLayerMask).collider;
+        Collider2D col = Physics2D.Raycast(rigidBody.worldCenterOfMass, -raz, raz.magnitude, _mapLayerMask).collider;
         if (col != null)
         {
             return true;
@@ -227,7 +227,7 @@ public class IncellEnemyBehaviour : AbstractEnemyBehaviour
 
         Debug.DrawRay(rigidBody.worldCenterOfMass, -raz);
 
-        col = Physics2D.Raycast(rigidBody.worldCenterOfMass, -raz, _mapLayerMask).collider;
+        col = Physics2D.Raycast(rigidBody.worldCenterOfMass, -raz, raz.magnitude, _mapLayerMask).collider;
         if (col != null)
         {
             return true;
@@ -237,7 +237,7 @@ public class IncellEnemyBehaviour : AbstractEnemyBehaviour
 
         Debug.DrawRay(rigidBody.worldCenterOfMass, -raz);
 
-        col = Physics2D.Raycast(rigidBody.worldCenterOfMass, -raz, _mapLayerMask).collider;
+        col = Physics2D.Raycast(rigidBody.worldCenterOfMass, -raz, raz.magnitude, _mapLayerMask).collider;
         if (col != null)
         {
             return true;

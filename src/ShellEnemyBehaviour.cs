@@ -473,10 +473,8 @@ public class ShellEnemyBehaviour : AbstractEnemyBehaviour
     public bool CheckObtacle()
     {
         Vector2 raz = Rigidbody2D.worldCenterOfMass - (Vector2)(Singleton<PlayerController>.Instance.transform.position + new Vector3(0, -0.4f));
-        // This overload takes _mapLayerMask as the distance argument and uses the default layer
-        // mask.
         Collider2D otherObject = Physics2D.Raycast(Rigidbody2D.worldCenterOfMass,
-                                                   raz,
+                                                   raz, raz.magnitude,
                                                    _mapLayerMask).collider;
 
         if (otherObject != null)
@@ -485,7 +483,7 @@ public class ShellEnemyBehaviour : AbstractEnemyBehaviour
 
         raz.y -= 0.2f;
         otherObject = Physics2D.Raycast(Rigidbody2D.worldCenterOfMass,
-                                       raz,
+                                       raz, raz.magnitude,
                                        _mapLayerMask).collider;
 
         if (otherObject != null)
@@ -493,7 +491,7 @@ public class ShellEnemyBehaviour : AbstractEnemyBehaviour
 
         raz.y += 0.4f;
         otherObject = Physics2D.Raycast(Rigidbody2D.worldCenterOfMass,
-                                       raz,
+                                       raz, raz.magnitude,
                                        _mapLayerMask).collider;
 
         if (otherObject != null)

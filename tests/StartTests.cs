@@ -81,13 +81,14 @@ public class StartTests
         foreach (int fossil in new[] { 1600, 1700, 1800, 900, 1000 })
             Assert.Equal(1L, Count(save, "DBParametrData WHERE ParamID = " + fossil));
         // The scene's 18 layers: 4 + 2 stones, 3 bones, a gold coin, a crystal and a box each, a roll
-        // ball every third, a portal part on three, a scroll on one, a cell enemy below the third, the
-        // key and the chest on the third; a collection find in each of the first six.
+        // ball every third, a portal part on three, a scroll on one, a cell enemy and a shell enemy below
+        // the third, the key and the chest on the third (a line enemy over it); a collection find in each
+        // of the first six.
         Assert.True(Count(save, "DBDataStone") >= 18 * 6);
         Assert.Equal(18L * 5 + 6 + 3 + 1 + 6, Count(save, "DBDataItem"));
         Assert.Equal(1L, Count(save, "DBDataKey"));
         Assert.Equal(18L + 1, Count(save, "DBDataBox"));
-        Assert.Equal(15L, Count(save, "DBDataEnemy"));
+        Assert.Equal(15L * 2 + 1, Count(save, "DBDataEnemy"));
         Assert.Equal(25.0, Convert.ToDouble(Read(save, "SELECT FloatValue FROM DBParametrData WHERE ParamID = 900")), 2);
         Assert.InRange(Convert.ToDouble(Read(save, "SELECT FloatValue FROM DBParametrData WHERE ParamID = 1000")), 0.5, 1.5);
     }
