@@ -228,7 +228,6 @@ public static class GameScene
         tunnels.prefab = Prefab("Tunnel", typeof(SpriteRenderer), typeof(GuidForObject), typeof(NorbeLor.Tunnel.TunnelBehaviour));
         tunnels.prefab.GetComponent<GuidForObject>().ItemGUIDString = "6f1c2a0e-0201-4000-8000-000000000201";
         WireAll();
-        Zone(tunnels.Spawn(8, 1).GetComponent<NorbeLor.Tunnel.TunnelBehaviour>().playerChecker, 8);
         Zone(Get<TrashTrigger>(), 30);
         Zone(Get<AutoEatController>(), 18);
         Zone(Get<AutoSleepController>(), 21);
@@ -245,6 +244,8 @@ public static class GameScene
         Tutorials(world);
         Collections(world);
         Achievements(world);
+        Portal();
+        Tunnels();
     }
 
     // Every kind of item the layers hold beside the bones: a gold coin each, a portal part on every
@@ -574,6 +575,45 @@ public static class GameScene
         }
         grandma.GrandmaQuestTrigger.progressBarAchievement.action.AddListener(achievements.ShowWindow);
         Add<QuestDogAnalizer>(Get<DogBehaviour>().gameObject);
+    }
+
+    // The portal at x 44: its bar places the parts in the bag on their ground slots (one a part, in the
+    // order of the prefabs), the full portal hidden until the last one; the sticker that shows a part in
+    // the bag; the portal comics' keys and frames (a picture, caption and voice each).
+    static void Portal()
+    {
+        PortalController portal = Get<PortalController>();
+        portal.transform.position = new Vector3(44, 1, 0);
+        Get<PortalTrigger>().progressBar.action.AddListener(portal.OnTrigger);
+        portal.PartsOnGround = new GameObject[portal.partsPrefabs.Count];
+        for (int i = 0; i < portal.PartsOnGround.Length; i++)
+            portal.PartsOnGround[i] = Make("PortalPlace" + (i + 1), portal.gameObject);
+        portal.fullPortalSprite.SetActive(false);
+        portal.sticker = (Animation)Add(Make("PortalSticker", portal.gameObject, true), typeof(Animation), false);
+        portal.sticker.gameObject.SetActive(false);
+        for (int n = 3; n <= 5; n++)
+        {
+            UniversalComics comics = Resources.Load<GameObject>(ComicsController.COMICSES_PATH + "/" + n + "/ComicsPrefab").GetComponent<UniversalComics>();
+            comics.key = "comics_" + n;
+            comics.frames = new UniversalComics.Frame[3];
+            for (int i = 0; i < comics.frames.Length; i++)
+                comics.frames[i] = new UniversalComics.Frame { sprite = comics.images[i], text = "Comics." + n + "." + (i + 1), voiceSound = comics.clips[i] };
+        }
+    }
+
+    // The tunnel: a pair of gates of one type on the surface at x 8 and x 48, registered (a resumed game
+    // loads the saved pair instead), each with a zone three cells wide at the dog's standing height;
+    // standing in one fills the manager's bar, which buys the type the first time (100 gold) and then
+    // sends the dog to the other gate.
+    static void Tunnels()
+    {
+        NorbeLor.Tunnel.TunnelsController tunnels = Get<NorbeLor.Tunnel.TunnelsController>();
+        BoxCollider2D zone = tunnels.prefab.GetComponent<NorbeLor.Tunnel.TunnelBehaviour>().playerChecker.gameObject.AddComponent<BoxCollider2D>();
+        zone.isTrigger = true;
+        zone.size = new Vector2(3, 1);
+        tunnels.price = 100;
+        foreach (float x in new[] { 8f, 48f })
+            tunnels.AddGate(tunnels.Spawn(x, 1.02f).GetComponent<NorbeLor.Tunnel.TunnelBehaviour>());
     }
 
     // The parts that the scene held set up in their own way, once every field is filled.

@@ -16,6 +16,7 @@ namespace NorbeLor.Tunnel
         public ProgressBarController progressBar;
 
         public GameObject prefab;
+        public int price;
 
         void Start()
         {
@@ -33,8 +34,8 @@ namespace NorbeLor.Tunnel
         }
         public void EnterGate(TunnelBehaviour gateEnter)
         {
-            // With no gate of this type listed, the type is recorded as bought rather than used.
-            if (!_gateList.Exists(x=>x.tunnelType == gateEnter.tunnelType))
+            // A type not bought yet goes to the buy branch.
+            if (!byedType.Exists(x=>x == gateEnter.tunnelType))
             {
                 ShowGuiBye(gateEnter);
                 return;
@@ -62,7 +63,11 @@ namespace NorbeLor.Tunnel
 
         private void ByeItem(TunnelType byeTunnelType)
         {
+            if (!MoneyController.Instance.CanBuy(price))
+                return;
+            MoneyController.Instance.Buy(price);
             byedType.Add(byeTunnelType);
+            Save();
         }
 
         public void Save()
@@ -70,17 +75,17 @@ namespace NorbeLor.Tunnel
             if (_data == null)
             {
                 _data = new DBDataTunnel();
-                // Types are joined as integers with ";", e.g. [2, 5] becomes "2;5".
-                string byedTypeS = string.Empty;
-                for (int i = 0; i < byedType.Count; i++)
-                {
-                    if(i !=0)
-                        byedTypeS += ";";
-                    byedTypeS += (int)byedType[i];
-                }
-                _data.byedTypes = byedTypeS;
                 _data.tunnelClass = DBDataTunnel.TunnelClass.manager;
             }
+            // Types are joined as integers with ";", e.g. [2, 5] becomes "2;5".
+            string byedTypeS = string.Empty;
+            for (int i = 0; i < byedType.Count; i++)
+            {
+                if(i !=0)
+                    byedTypeS += ";";
+                byedTypeS += (int)byedType[i];
+            }
+            _data.byedTypes = byedTypeS;
             // The manager record goes first, then each gate's own record.
             DBController.Instance.AddObject<DBDataTunnel>(_data);
             _gateList.ForEach(x=>x.Save());
@@ -88,12 +93,15 @@ namespace NorbeLor.Tunnel
 
         public void Load()
         {
+            // The saved gates take the place of the scene's.
+            _gateList.ForEach(x => Destroy(x.gameObject));
             _gateList.Clear();
             foreach (var data in DBController.Instance.GetObjects<DBDataTunnel>())
             {
                 switch (data.tunnelClass)
                 {
                     case DBDataTunnel.TunnelClass.manager:
+                        _data = data;
                         byedType.Clear();
                         // An empty string loads no types instead of failing in int.Parse.
                         var savedTypes = string.IsNullOrEmpty(data.byedTypes) ? new string[0] : data.byedTypes.Split(';');
