@@ -12,14 +12,6 @@ public class BonusRollTests
     const string Tnt = "6f1c2a0e-0103-4000-8000-000000000103";
     const string Beacon = "6f1c2a0e-0104-4000-8000-000000000104";
 
-    static string NewGame(string lines)
-    {
-        string save = StartTests.NewSave();
-        File.WriteAllText(Path.Combine(save, "PlayerPrefs.json"), "{\"comics_1\":\"i:1\"}");
-        StartTests.Play(save, lines);
-        return save;
-    }
-
     static long Param(string save, int id)
     {
         return Convert.ToInt64(StartTests.Read(save, "SELECT IntValue FROM DBParametrData WHERE ParamID = " + id));
@@ -40,7 +32,7 @@ public class BonusRollTests
     public void TheDogWalksIntoTheDailyBonusAndGetsTheDaysAwardOnceThatDay()
     {
         // A new game's chest lies by the kennel, a swipe to the left: the first day gives 100 coins.
-        string save = NewGame("wait 1\nswipe left\nwait 2\ntap GetDailyBonus\nwait 1\nquit\n");
+        string save = StartTests.NewGame("wait 1\nswipe left\nwait 2\ntap GetDailyBonus\nwait 1\nquit\n");
         Assert.Equal(500L + 100, Param(save, 200));
         Assert.Equal(1L, Convert.ToInt64(StartTests.Read(save, "SELECT BoolValue FROM DBParametrData WHERE ParamID = 2300")));
 
@@ -54,7 +46,7 @@ public class BonusRollTests
     public void AnUnclaimedRewardIsDroppedOnTheNextDayAndABeaconDayGivesItsItemWhenTheBeaconIsHad()
     {
         // The beacon bought, the first day's chest opened and its shop page closed unclaimed.
-        string save = NewGame("wait 1\ntap OpenShop\nwait 1\ntap BuyBeacon\nwait 1\ntap DonatClose\nwait 1\n"
+        string save = StartTests.NewGame("wait 1\ntap OpenShop\nwait 1\ntap BuyBeacon\nwait 1\ntap DonatClose\nwait 1\n"
             + "swipe left\nwait 2\ntap DonatClose\nwait 1\nquit\n");
         Assert.Equal(500L - 100, Param(save, 200));
         Assert.Equal(1L, StartTests.Count(save, "DBParametrData WHERE ParamID = 2400"));
@@ -80,7 +72,7 @@ public class BonusRollTests
     // Two balls found (2200: the count, and the roll opened), the dog a swipe from the roll (x 12).
     static string Balls(int count)
     {
-        string save = NewGame("quit\n");
+        string save = StartTests.NewGame();
         StartTests.Write(save, "INSERT INTO DBParametrData (Level, ParamID, FloatValue, DateTimeValue, StringValue, IntValue, BoolValue, ObjectValue, ObjectValueType)"
             + " VALUES (0, 2200, 0, '0001-01-01 00:00:00', '', " + count + ", 1, '', '')");
         StartTests.Write(save, "UPDATE DBParametrData SET FloatValue = 15 WHERE ParamID = 900");

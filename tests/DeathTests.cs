@@ -7,19 +7,6 @@ using Xunit;
 /// </summary>
 public class DeathTests
 {
-    static string NewGame(string lines)
-    {
-        string save = StartTests.NewSave();
-        File.WriteAllText(Path.Combine(save, "PlayerPrefs.json"), "{\"comics_1\":\"i:1\"}");
-        StartTests.Play(save, lines);
-        return save;
-    }
-
-    static double Param(string save, int id, string column = "FloatValue")
-    {
-        return Convert.ToDouble(StartTests.Read(save, "SELECT " + column + " FROM DBParametrData WHERE ParamID = " + id));
-    }
-
     // A parameter's row as the game writes it (empty texts, not nulls).
     static void Insert(string save, int id, string date, int intValue, int boolValue)
     {
@@ -31,7 +18,7 @@ public class DeathTests
     public void ADogLowOnHealthDiesOfAFallAndItsFirstReviveIsFreeAtTheKennel()
     {
         // A shaft of 8 cells under the start (x 25); the dog is put back on the surface over it with 5 health.
-        string save = NewGame("wait 1\nswipe down\nwait 1\nswipe down\nwait 1\nquit\n");
+        string save = StartTests.NewGame("wait 1\nswipe down\nwait 1\nswipe down\nwait 1\nquit\n");
         StartTests.Write(save, "UPDATE DBParametrData SET FloatValue = 5 WHERE ParamID = 800");
         StartTests.Write(save, "UPDATE DBParametrData SET FloatValue = 1.02 WHERE ParamID = 1000");
 
@@ -41,12 +28,12 @@ public class DeathTests
 
         Assert.DoesNotContain("> nothing named ReviveButton", log);
         Assert.DoesNotContain("NullReferenceException", log);
-        Assert.Equal(1.0, Param(save, 3000, "BoolValue"));
-        Assert.Equal(0.0, Param(save, 500, "BoolValue"));
-        Assert.Equal(6.0, Param(save, 2500, "IntValue"));
-        Assert.Equal(100.0, Param(save, 800));
-        Assert.InRange(Param(save, 900), 19.5, 20.5);
-        Assert.InRange(Param(save, 1000), 0.9, 1.1);
+        Assert.Equal(1.0, StartTests.Param(save, 3000, "BoolValue"));
+        Assert.Equal(0.0, StartTests.Param(save, 500, "BoolValue"));
+        Assert.Equal(6.0, StartTests.Param(save, 2500, "IntValue"));
+        Assert.Equal(100.0, StartTests.Param(save, 800));
+        Assert.InRange(StartTests.Param(save, 900), 19.5, 20.5);
+        Assert.InRange(StartTests.Param(save, 1000), 0.9, 1.1);
     }
 
     [Fact]
@@ -54,7 +41,7 @@ public class DeathTests
     {
         // Dead for half an hour of the hour, the free revive and one paid revive used: the next one's
         // base price is 6 crystals, half of it for the half hour left.
-        string save = NewGame("quit\n");
+        string save = StartTests.NewGame();
         Insert(save, 500, "'0001-01-01 00:00:00'", 1, 1);
         Insert(save, 3000, "'0001-01-01 00:00:00'", 0, 1);
         Insert(save, 300, "datetime('now', '+1800 seconds')", 0, 0);
@@ -64,14 +51,14 @@ public class DeathTests
         string log = StartTests.Play(save, "wait 1\ntap ReviveButton\nwait 1.5\ntap DonatClose\nwait 1\nquit\n");
 
         Assert.DoesNotContain("> nothing named DonatClose", log);
-        Assert.Equal(2.0, Param(save, 2500, "IntValue"));
-        Assert.Equal(1.0, Param(save, 500, "BoolValue"));
+        Assert.Equal(2.0, StartTests.Param(save, 2500, "IntValue"));
+        Assert.Equal(1.0, StartTests.Param(save, 500, "BoolValue"));
 
         StartTests.Write(save, "UPDATE DBParametrData SET IntValue = 5 WHERE ParamID = 2500");
         StartTests.Play(save, "wait 1\ntap ReviveButton\nwait 2\nquit\n");
 
-        Assert.Equal(2.0, Param(save, 2500, "IntValue"));
-        Assert.Equal(0.0, Param(save, 500, "BoolValue"));
-        Assert.Equal(2.0, Param(save, 500, "IntValue"));
+        Assert.Equal(2.0, StartTests.Param(save, 2500, "IntValue"));
+        Assert.Equal(0.0, StartTests.Param(save, 500, "BoolValue"));
+        Assert.Equal(2.0, StartTests.Param(save, 500, "IntValue"));
     }
 }

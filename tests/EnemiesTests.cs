@@ -8,14 +8,6 @@ using Xunit;
 /// </summary>
 public class EnemiesTests
 {
-    static string NewGame(string lines)
-    {
-        string save = StartTests.NewSave();
-        File.WriteAllText(Path.Combine(save, "PlayerPrefs.json"), "{\"comics_1\":\"i:1\"}");
-        StartTests.Play(save, lines);
-        return save;
-    }
-
     static double Health(string save)
     {
         return Convert.ToDouble(StartTests.Read(save, "SELECT FloatValue FROM DBParametrData WHERE ParamID = 800"));
@@ -35,7 +27,7 @@ public class EnemiesTests
     public void AnEnemyDugOutOfItsBlockChasesTheDogAndBitesForItsDamage()
     {
         // The dog digs down to row 3; the block to its right holds a sleeping enemy.
-        string save = NewGame("wait 1\nswipe down\nwait 1\nquit\n");
+        string save = StartTests.NewGame("wait 1\nswipe down\nwait 1\nquit\n");
         Assert.InRange(Convert.ToDouble(StartTests.Read(save, "SELECT FloatValue FROM DBParametrData WHERE ParamID = 1000")), -3.2, -3);
         PlainGround(save, 24, 31, 3);
         StartTests.Write(save, "UPDATE DBDataUBlock SET BlockType = 1, IsDigable = 1 WHERE PositionX BETWEEN 26 AND 31 AND PositionY = -3");
@@ -54,7 +46,7 @@ public class EnemiesTests
     public void AnIdolsArrowHitsTheDogInItsRowAndPoisonsIt()
     {
         // The dog stands in the arrows' row (3) beside the idol at x 50, its own cell dug.
-        string save = NewGame("quit\n");
+        string save = StartTests.NewGame();
         PlainGround(save, 48, 50, 4);
         StartTests.Write(save, "UPDATE DBDataUBlock SET BlockType = 0, IsDigable = 0 WHERE PositionX = 49 AND PositionY = -3");
         StartTests.Write(save, "UPDATE DBParametrData SET FloatValue = 49 WHERE ParamID = 900");

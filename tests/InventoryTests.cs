@@ -13,14 +13,6 @@ public class InventoryTests
     const string Beacon = "6f1c2a0e-0104-4000-8000-000000000104";
     const string Torch = "6f1c2a0e-0105-4000-8000-000000000105";
 
-    static string NewGame(string lines)
-    {
-        string save = StartTests.NewSave();
-        File.WriteAllText(Path.Combine(save, "PlayerPrefs.json"), "{\"comics_1\":\"i:1\"}");
-        StartTests.Play(save, lines);
-        return save;
-    }
-
     // The items of the bag (1400) or the chest (1300) as saved: place -> guid.
     static Dictionary<int, string> Places(string save, int id)
     {
@@ -36,7 +28,7 @@ public class InventoryTests
     [Fact]
     public void ABagItemDraggedIntoTheKennelChestIsSavedThereAndGoneFromTheBag()
     {
-        string save = NewGame("wait 1\ntap OpenShop\nwait 1\ntap BuyTorch\ntap BuyTorch\ntap BuyBeacon\nwait 1\nquit\n");
+        string save = StartTests.NewGame("wait 1\ntap OpenShop\nwait 1\ntap BuyTorch\ntap BuyTorch\ntap BuyBeacon\nwait 1\nquit\n");
         StartTests.Write(save, "UPDATE DBParametrData SET FloatValue = 23 WHERE ParamID = 900");
 
         StartTests.Play(save, "wait 1\nswipe left\nwait 1\ntap KennelChest\nwait 1\ndrag BagSlot0 ChestSlot0\nwait 1\nquit\n");
@@ -58,7 +50,7 @@ public class InventoryTests
     public void ATntUsedFromASlotEmptiesTheBlocksAroundTheDogAndLeavesTheBag()
     {
         // Four cells down, the TNT set, the jetpack out of its way; a second tap finds the slot empty.
-        string save = NewGame("wait 1\ntap OpenShop\nwait 1\ntap BuyTNT\nwait 1\ntap DonatClose\nwait 1\n"
+        string save = StartTests.NewGame("wait 1\ntap OpenShop\nwait 1\ntap BuyTNT\nwait 1\ntap DonatClose\nwait 1\n"
             + "swipe down\nwait 1\ntap Slot0\nswipe up\nwait 3\ntap Slot0\nwait 1\nquit\n");
 
         Assert.Empty(Places(save, 1400));
@@ -69,7 +61,7 @@ public class InventoryTests
     [Fact]
     public void ABeaconUsedFromASlotIsSetAtTheDogAndSaved()
     {
-        string save = NewGame("wait 1\ntap OpenShop\nwait 1\ntap BuyBeacon\nwait 1\ntap DonatClose\nwait 1\ntap Slot0\nwait 1\nquit\n");
+        string save = StartTests.NewGame("wait 1\ntap OpenShop\nwait 1\ntap BuyBeacon\nwait 1\ntap DonatClose\nwait 1\ntap Slot0\nwait 1\nquit\n");
 
         Assert.Empty(Places(save, 1400));
         Assert.Equal(1L, StartTests.Count(save, "DBDataUseableItem WHERE Guid = '" + Beacon + "' AND PositionX = 25"));
@@ -78,7 +70,7 @@ public class InventoryTests
     [Fact]
     public void ALockedSlotIsUnlockedForItsCrystalsAndWithTooFewTheShopOpensAndTheSlotsStay()
     {
-        string save = NewGame("wait 1\ntap Slot3\nwait 1\ntap Slot4\nwait 1.5\ntap BuyTNT\ntap DonatClose\nwait 1\ntap Slot0\nwait 1\nquit\n");
+        string save = StartTests.NewGame("wait 1\ntap Slot3\nwait 1\ntap Slot4\nwait 1.5\ntap BuyTNT\ntap DonatClose\nwait 1\ntap Slot0\nwait 1\nquit\n");
 
         Assert.Equal("000011", StartTests.Read(save, "SELECT StringValue FROM DBParametrData WHERE ParamID = 1450"));
         Assert.Equal(6L - 5, StartTests.Read(save, "SELECT IntValue FROM DBParametrData WHERE ParamID = 2500"));

@@ -8,71 +8,58 @@ using Xunit;
 /// </summary>
 public class NeedsJobTests
 {
-    static string NewGame(string lines)
-    {
-        string save = StartTests.NewSave();
-        File.WriteAllText(Path.Combine(save, "PlayerPrefs.json"), "{\"comics_1\":\"i:1\"}");
-        StartTests.Play(save, lines);
-        return save;
-    }
-
-    static double Param(string save, int id, string column = "FloatValue")
-    {
-        return Convert.ToDouble(StartTests.Read(save, "SELECT " + column + " FROM DBParametrData WHERE ParamID = " + id));
-    }
-
     [Fact]
     public void ADogLowOnEnergySleepsAndTheWakeButtonWakesItAtTheKennelWithTheSleepCredited()
     {
-        string save = NewGame("quit\n");
+        string save = StartTests.NewGame();
         StartTests.Write(save, "UPDATE DBParametrData SET FloatValue = 5 WHERE ParamID = 600");
         StartTests.Write(save, "UPDATE DBParametrData SET FloatValue = 23 WHERE ParamID = 900");
 
         // The dog runs to the kennel (x 20) and falls asleep when the finger is lifted.
         StartTests.Play(save, "wait 1\nswipe left\nwait 2\nquit\n");
-        Assert.Equal(1.0, Param(save, 1100, "BoolValue"));
-        Assert.InRange(Param(save, 900), 19.5, 20.5);
+        Assert.Equal(1.0, StartTests.Param(save, 1100, "BoolValue"));
+        Assert.InRange(StartTests.Param(save, 900), 19.5, 20.5);
 
         // Two hours asleep (the saved time of the sleep set back) credit 15 energy on the resume.
         StartTests.Write(save, "UPDATE DBParametrData SET DateTimeValue = datetime(DateTimeValue, '-2 hours') WHERE ParamID = 1100");
         string log = StartTests.Play(save, "wait 1\ntap WakeUpButton\nwait 1\nquit\n");
 
         Assert.DoesNotContain("> nothing named WakeUpButton", log);
-        Assert.Equal(0.0, Param(save, 1100, "BoolValue"));
-        Assert.InRange(Param(save, 600), 19.5, 20.5);
-        Assert.InRange(Param(save, 900), 19.5, 20.5);
+        Assert.Equal(0.0, StartTests.Param(save, 1100, "BoolValue"));
+        Assert.InRange(StartTests.Param(save, 600), 19.5, 20.5);
+        Assert.InRange(StartTests.Param(save, 900), 19.5, 20.5);
     }
 
     [Fact]
     public void AHungryDogAtTheBowlEatsAPortionForItsPriceAndNotWithoutIt()
     {
-        string save = NewGame("quit\n");
+        string save = StartTests.NewGame();
         StartTests.Write(save, "UPDATE DBParametrData SET FloatValue = 75 WHERE ParamID = 700");
         StartTests.Write(save, "UPDATE DBParametrData SET FloatValue = 18 WHERE ParamID = 900");
 
         StartTests.Play(save, "wait 8\nquit\n");
 
         // A quarter of the maximum (25) for 4 gold a unit; at 95% the meal ends.
-        Assert.Equal(400.0, Param(save, 200, "IntValue"));
-        Assert.InRange(Param(save, 700), 90, 100);
+        Assert.Equal(400.0, StartTests.Param(save, 200, "IntValue"));
+        Assert.InRange(StartTests.Param(save, 700), 90, 100);
 
         // With less gold than the next portion costs (100), the dog does not eat.
         StartTests.Write(save, "UPDATE DBParametrData SET FloatValue = 60 WHERE ParamID = 700");
         StartTests.Write(save, "UPDATE DBParametrData SET IntValue = 50 WHERE ParamID = 200");
         StartTests.Play(save, "wait 8\nquit\n");
 
-        Assert.Equal(50.0, Param(save, 200, "IntValue"));
-        Assert.True(Param(save, 700) < 60, "no food without its price");
+        Assert.Equal(50.0, StartTests.Param(save, 200, "IntValue"));
+        Assert.True(StartTests.Param(save, 700) < 60, "no food without its price");
     }
 
     [Fact]
     public void DiggingSpendsFoodAndEnergy()
     {
-        string save = NewGame("wait 1\nswipe down\nwait 1\nquit\n");
+        string save = StartTests.NewGame("wait 1\nswipe down\nwait 1\nquit\n");
 
-        Assert.True(Param(save, 1000) < 0.5, "the dog dug down");
+        Assert.True(StartTests.Param(save, 1000) < 0.5, "the dog dug down");
         // Standing the run's 4 seconds costs 0.04 energy and under 3 food; the dug block 0.5 and 2.
-        Assert.True(Param(save, 600) < 99.6, "energy");
-        Assert.True(Param(save, 700) < 96, "food");
+        Assert.True(StartTests.Param(save, 600) < 99.6, "energy");
+        Assert.True(StartTests.Param(save, 700) < 96, "food");
     }
 }

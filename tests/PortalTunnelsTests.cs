@@ -10,14 +10,6 @@ public class PortalTunnelsTests
 {
     const string Part = "6f1c2a0e-040{0}-4000-8000-00000000040{0}";
 
-    static string NewGame()
-    {
-        string save = StartTests.NewSave();
-        File.WriteAllText(Path.Combine(save, "PlayerPrefs.json"), "{\"comics_1\":\"i:1\"}");
-        StartTests.Play(save, "wait 1\nquit\n");
-        return save;
-    }
-
     static string Taps(int comics)
     {
         string tap = "tap Comics" + comics + "(Clone)\nwait 2\n";
@@ -27,7 +19,7 @@ public class PortalTunnelsTests
     [Fact]
     public void PartsInTheBagArePlacedAtThePortalAndTheLastOneShowsTheFullPortal()
     {
-        string save = NewGame();
+        string save = StartTests.NewGame("wait 1\nquit\n");
         StartTests.Write(save, "UPDATE DBParametrData SET FloatValue = 41 WHERE ParamID = 900");
         StartTests.Write(save, "INSERT INTO DBParametrData (Level, ParamID, FloatValue, DateTimeValue, StringValue, IntValue, BoolValue, ObjectValue, ObjectValueType) "
             + "VALUES (0, 4900, 0, '0001-01-01 00:00:00', '', 0, 0, '<DBDataPortal><level>0</level><OID>-1</OID><PARTS_IN_BAG_PARAM_ID><string>"
@@ -57,7 +49,7 @@ public class PortalTunnelsTests
     [Fact]
     public void TheDogBuysTheTunnelGoesThroughItStandsAtThePairAndThePairIsSaved()
     {
-        string save = NewGame();
+        string save = StartTests.NewGame("wait 1\nquit\n");
         StartTests.Write(save, "UPDATE DBParametrData SET FloatValue = 11 WHERE ParamID = 900");
 
         // The first stay in the gate at x 8 buys its type (100 gold); out and in again, the dog comes out at x 48.

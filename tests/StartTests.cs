@@ -68,6 +68,21 @@ public class StartTests
         return Sql(save, sql, value, cmd => cmd.ExecuteNonQuery());
     }
 
+    // A new game whose intro comic is over (while it runs the needs stand still), played with the lines.
+    internal static string NewGame(string lines = "quit\n")
+    {
+        string save = NewSave();
+        File.WriteAllText(Path.Combine(save, "PlayerPrefs.json"), "{\"comics_1\":\"i:1\"}");
+        Play(save, lines);
+        return save;
+    }
+
+    // A parameter of the save (its FloatValue, or the column named).
+    internal static double Param(string save, int id, string column = "FloatValue")
+    {
+        return Convert.ToDouble(Read(save, "SELECT " + column + " FROM DBParametrData WHERE ParamID = " + id));
+    }
+
     internal static string NewSave()
     {
         string save = Path.Combine(Path.GetTempPath(), "digdog-test-" + Guid.NewGuid().ToString("N"));

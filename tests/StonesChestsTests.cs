@@ -10,19 +10,6 @@ using Xunit;
 /// </summary>
 public class StonesChestsTests
 {
-    static string NewGame()
-    {
-        string save = StartTests.NewSave();
-        File.WriteAllText(Path.Combine(save, "PlayerPrefs.json"), "{\"comics_1\":\"i:1\"}");
-        StartTests.Play(save, "quit\n");
-        return save;
-    }
-
-    static double Param(string save, int id, string column = "FloatValue")
-    {
-        return Convert.ToDouble(StartTests.Read(save, "SELECT " + column + " FROM DBParametrData WHERE ParamID = " + id));
-    }
-
     // The example, its lines typed once the game has loaded and 3 s of the clock have passed since:
     // a stone shakes 3 s of the clock (DateTime.UtcNow), not of game time, before it falls.
     static string PlayAfterTheShake(string save, string lines)
@@ -45,7 +32,7 @@ public class StonesChestsTests
     [Fact]
     public void AStoneUnderminedOverTheDogFallsOnItAndBreaks()
     {
-        string save = NewGame();
+        string save = StartTests.NewGame();
         // A round stone resting in the ground (its y saved negated) over a plain cell with ground under it.
         string stone = (string)StartTests.Read(save, "SELECT CAST(s.PositionX AS INTEGER) || ' ' || CAST(s.PositionY AS INTEGER) FROM DBDataStone s "
             + "JOIN DBDataUBlock a ON a.PositionX = s.PositionX AND a.PositionY = -s.PositionY - 1 AND a.BlockType = 1 AND a.IsDigable = 1 "
@@ -66,8 +53,8 @@ public class StonesChestsTests
         Assert.DoesNotContain("Exception", log);
         Assert.Equal(0L, StartTests.Count(save, "DBDataStone WHERE PositionX = " + x + " AND PositionY = " + -y));
         // (0.45 + 0.4) * 15 for the two radii, then what the dog heals underground in 2 s.
-        Assert.InRange(Param(save, 800), 100 - 12.75, 100 - 12.75 + 3);
-        Assert.InRange(Param(save, 1000), y - 1.2, y - 1);
+        Assert.InRange(StartTests.Param(save, 800), 100 - 12.75, 100 - 12.75 + 3);
+        Assert.InRange(StartTests.Param(save, 1000), y - 1.2, y - 1);
         // Each stone that fell (and broke) counts once.
         object counted = StartTests.Read(save, "SELECT Progress FROM DBAchievementData WHERE AchievementGuid = 'achievement-DROP_STONE'");
         Assert.Equal(stones - StartTests.Count(save, "DBDataStone"), Convert.ToInt64(counted));
@@ -76,7 +63,7 @@ public class StonesChestsTests
     [Fact]
     public void TheDogWithTheChestsKeyOpensItAndGetsTheAward()
     {
-        string save = NewGame();
+        string save = StartTests.NewGame();
         string key = (string)StartTests.Read(save, "SELECT Guid FROM DBDataKey");
         // The key among the dog's keys; the dog in the room above the chest that the layer's template dug.
         StartTests.Write(save, "UPDATE DBParametrData SET StringValue = '<?xml version=\"1.0\" encoding=\"utf-16\"?><ArrayOfSaveItemData>"
@@ -91,6 +78,6 @@ public class StonesChestsTests
         Assert.Equal(0L, Convert.ToInt64(StartTests.Read(save, "SELECT IsClosed FROM DBDataBox WHERE Guid <> ''")));
         Assert.DoesNotContain(key, (string)StartTests.Read(save, "SELECT StringValue FROM DBParametrData WHERE ParamID = 1500"));
         // The chest's award: a coin.
-        Assert.Equal(501.0, Param(save, 200, "IntValue"));
+        Assert.Equal(501.0, StartTests.Param(save, 200, "IntValue"));
     }
 }
