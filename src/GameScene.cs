@@ -55,6 +55,8 @@ public static class GameScene
         Zone(Add<PortalTrigger>(Make("Portal", world)), 44);
 
         Dog(world);
+        // The map wakes after the dog: a resumed game's LoadMap starts the dog's body in MapController.Awake.
+        Add<MapController>(Make("MapController", world));
         WireAll();
         Settings(world);
         WireAll();
@@ -72,7 +74,7 @@ public static class GameScene
     /// <summary>The scene's controllers, one object each.</summary>
     static readonly Type[] Controllers =
     {
-        typeof(SoundsController), typeof(Map), typeof(MapController), typeof(StonesController), typeof(ItemsController), typeof(ChestController),
+        typeof(SoundsController), typeof(Map), typeof(StonesController), typeof(ItemsController), typeof(ChestController),
         typeof(EnemiesController), typeof(NorbeLor.Tunnel.TunnelsController), typeof(UseableItemController),
         typeof(AdminWallController), typeof(CellPathfind), typeof(SaveController),
         typeof(FoodController), typeof(EnergyController), typeof(HealthController), typeof(SleepController),
@@ -215,9 +217,13 @@ public static class GameScene
         SleepEnergyBuyButton energyBuy = (SleepEnergyBuyButton)Add(Make("SleepEnergyBuyButton", Get<SleepController>().gameObject, true), typeof(SleepEnergyBuyButton), false);
         energyBuy.gameObject.SetActive(false);
         Get<SleepController>().SleepEnergyBuyButtons = new[] { energyBuy };
-        // The pause screen, hidden until ShowPause; a finger drawn across it closes it.
+        // The pause screen and its touch area, hidden until ShowPause: a finger drawn across the area
+        // closes the pause, and the area passes the finger on to the touch area until it is lifted.
         PausePanel pause = Get<PausePanel>();
-        Make("PauseArea", pause.pauseGO, true).AddComponent<PauseTouchHandler>();
+        pause.touchGO.name = "PauseArea";
+        pause.touchGO.AddComponent<PauseTouchHandler>();
+        Add(pause.touchGO, typeof(PauseTouchBehaviour), false);
+        pause.touchGO.SetActive(false);
         pause.pauseGO.SetActive(false);
         PushNotifyController push = Get<PushNotifyController>();
         push.url_ = PushServiceStandIn.Start().Url;

@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// What lies on one side of the dog: the block and the stone that an overlap finds there. A side
-/// where nothing was found has a null block.
+/// What lies on one side of the dog: the block and the stone that an overlap finds there, or the
+/// dug cell's empty block in the map. A side where nothing was found has a null block.
 /// </summary>
 public class Neighbour
 {
@@ -76,6 +76,11 @@ public class Neighbour
         if (block != null)
         {
             neighbour.BC = block.GetComponentInParent<BlockController>();
+        }
+        else
+        {
+            // A dug cell's empty block lets rays and the overlap through: it is taken from the map.
+            neighbour.BC = Singleton<Map>.Instance.GetBlockController(Mathf.RoundToInt(point.x), -Mathf.RoundToInt(point.y)) as EmptyBlockController;
         }
         Collider2D stone = Physics2D.OverlapCircle(point, OverlapRadius, layerMask & stonesMask);
         if (stone != null)

@@ -2,13 +2,14 @@ using System.Collections;
 using UnityEngine;
 
 /// <summary>
-/// The pause screen: ShowPause stops game time and shows pauseGO; Close hides it and brings time
-/// back, raising the speed over half a second while SpeedRaiseUp allows it (a frame tutorial that
+/// The pause screen: ShowPause stops game time and shows pauseGO with its touch area, touchGO; Close
+/// hides pauseGO and brings time back (the touch area hides itself when the finger is lifted), raising the speed over half a second while SpeedRaiseUp allows it (a frame tutorial that
 /// freezes time turns it off).
 /// </summary>
 public class PausePanel : Singleton<PausePanel>
 {
     public GameObject pauseGO;
+    public GameObject touchGO;
     public static bool SpeedRaiseUp = true;
 
     public PausePanel()
@@ -19,6 +20,7 @@ public class PausePanel : Singleton<PausePanel>
     public void ShowPause(bool withSound)
     {
         pauseGO.SetActive(true);
+        touchGO.SetActive(true);
         Time.timeScale = 0;
         InterfaceController.instance.OnPause(true);
         PauseButtonController.change = true;

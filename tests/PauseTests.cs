@@ -40,8 +40,9 @@ public class PauseTests
             pause.pauseGO = new GameObject("Pause", typeof(RectTransform));
             pause.pauseGO.transform.SetParent(pause.transform, false);
             pauseArea = new GameObject("PauseArea", typeof(RectTransform));
-            pauseArea.transform.SetParent(pause.pauseGO.transform, false);
+            pauseArea.transform.SetParent(pause.transform, false);
             pauseArea.AddComponent<PauseTouchHandler>();
+            pause.touchGO = pauseArea;
             pause.pauseGO.SetActive(false);
         });
 

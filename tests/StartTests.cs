@@ -146,18 +146,23 @@ public class StartTests
     }
 
     [Fact]
-    public void AGameResumedInTheAirShowsThePauseThatADragCloses()
+    public void AGameResumedInTheAirShowsThePauseThatADragClosesAndTheDogFallsToTheShaftsBottom()
     {
         string save = NewSave();
         Play(save, "wait 1\nswipe down\nwait 1\nswipe down\nwait 1\nquit\n");
-        // The dog saved high in the shaft it dug, with nothing under it.
-        Assert.Equal(1, Write(save, "UPDATE DBParametrData SET FloatValue = -0.7 WHERE ParamID = 1000"));
+        // The dog saved in the air in the shaft of 8 cells it dug, with nothing under it.
+        Assert.Equal(1, Write(save, "UPDATE DBParametrData SET FloatValue = -2.36 WHERE ParamID = 1000"));
 
-        string log = Play(save, "wait 1\ndrag PauseArea Dog\nwait 1\nquit\n");
+        string log = Play(save, "wait 1\ndrag PauseArea Dog\nwait 3\nquit\n");
 
         Assert.DoesNotContain("> nothing to drag", log);
         Assert.DoesNotContain("Exception", log);
-        Assert.True(Convert.ToDouble(Read(save, "SELECT FloatValue FROM DBParametrData WHERE ParamID = 900")) > 25.5, "time runs and the dog moves");
+        // Time runs: the dog falls to the bottom (no side cell dug in the air, no sinking through the
+        // blocks below) for the fall's damage (35), and stops there once the finger is lifted.
+        Assert.InRange(Param(save, 1000), -7.2, -7.0);
+        Assert.InRange(Param(save, 900), 24.9, 25.1);
+        Assert.Equal(0L, Count(save, "DBDataUBlock WHERE BlockType = 0 AND PositionX BETWEEN 23 AND 27 AND PositionX <> 25 AND PositionY > -9"));
+        Assert.InRange(Param(save, 800), 60, 70);
     }
 
     [Fact]
