@@ -361,9 +361,11 @@ public class DeathContoller : Singleton<DeathContoller>
             this.leftTime < FREE_LEFT_SECONDS)
         {
             // Crystals are charged only when neither free condition applies. isDeathData counts
-            // the paid revives, which raises the next price.
+            // the paid revives, which raises the next price. NewSave first stores the dead state
+            // (building isDeathData), so the next save, alive, writes the raised count.
             if (!RestIsFree() && this.leftTime >= FREE_LEFT_SECONDS)
             {
+                NewSave();
                 CrystalController.instance.AddCrystals(-price);
                 isDeathData.IntValue++;
             }

@@ -34,6 +34,16 @@ public class DeathTests
         Assert.Equal(100.0, StartTests.Param(save, 800));
         Assert.InRange(StartTests.Param(save, 900), 19.5, 20.5);
         Assert.InRange(StartTests.Param(save, 1000), 0.9, 1.1);
+
+        // Back over the shaft with 5 health, it dies again; this revive is paid (a base of 4 for the
+        // full hour) with no row 500 yet, and the quit is the first save since the death.
+        StartTests.Write(save, "UPDATE DBParametrData SET FloatValue = CASE ParamID WHEN 800 THEN 5 ELSE 25 END WHERE ParamID IN (800, 900)");
+        log = StartTests.Play(save, "wait 1\nswipe down\nwait 2\ntap ReviveButton\nwait 2\nquit\n");
+
+        Assert.DoesNotContain("NullReferenceException", log);
+        Assert.Equal(1.0, StartTests.Param(save, 500, "IntValue"));
+        Assert.Equal(2.0, StartTests.Param(save, 2500, "IntValue"));
+        Assert.Equal(100.0, StartTests.Param(save, 800));
     }
 
     [Fact]
