@@ -257,6 +257,15 @@ public static class GameScene
         Enemies(world);
         Portal();
         Tunnels();
+        // The counters and stickers that found items fly to stand at the top of the screen, which
+        // follows the dog.
+        Component[] hud = { Get<MoneyController>().FlyGoldTarget, Get<CrystalController>().FlyCrystalTarget, Get<RollController>().sticker.transform,
+            Get<PortalController>().sticker, Get<InventoryItemsController>().keySticker };
+        for (int i = 0; i < hud.Length; i++)
+        {
+            hud[i].transform.SetParent(Get<Camera>().transform, false);
+            hud[i].transform.localPosition = new Vector3(i - 2, 4.5f, 0);
+        }
     }
 
     // Every kind of item the layers hold beside the bones: a gold coin each, a portal part on every

@@ -44,11 +44,12 @@ public class ItemsTests
     }
 
     [Fact]
-    public void DugGoldAddsItsCountToTheMoney()
+    public void GoldDugInAHeldSwipeAddsItsCountToTheMoneyInThatSwipe()
     {
         string save = StartTests.NewSave();
         StartTests.Play(save, "quit\n");
-        // A gold coin alone in the second cell under the dog's start: two digs down reach it.
+        // A gold coin alone in the second cell under the dog's start: the first swipe digs through it,
+        // and the coin flies to the money on the screen, which follows the dog, within a second.
         StartTests.Write(save, "DELETE FROM DBDataStone WHERE PositionX = 25 AND PositionY = 1");
         StartTests.Write(save, "DELETE FROM DBDataBox WHERE PositionX = 25 AND PositionY > -2 AND PositionY < -1");
         StartTests.Write(save, "DELETE FROM DBDataItem WHERE PositionX = 25 AND PositionY = -1");
@@ -56,7 +57,7 @@ public class ItemsTests
         long golds = Convert.ToInt64(StartTests.Read(save, "SELECT COUNT(*) FROM DBDataItem WHERE Guid = @v", Gold));
         long before = Money(save);
 
-        string log = StartTests.Play(save, "wait 1\nswipe down\nwait 1\nswipe down\nwait 3\nquit\n");
+        string log = StartTests.Play(save, "wait 1\nswipe down\nwait 1\nquit\n");
 
         Assert.DoesNotContain("Exception", log);
         Assert.Equal(before + 1, Money(save));
