@@ -206,6 +206,10 @@ public class DonatPopup : AbstractWindow<DonatPopup>
         }
         base.Hide();
         closeButton.Play("Out");
+        if(animation.state == null)
+        {
+            animation.Initialize(true);
+        }
         animation.state.ClearTrack(0);
         animation.state.SetAnimation(0, "Out_big", false);
         // Deactivation is delayed one second so "Out_big" can play; Disable then runs OnHide.

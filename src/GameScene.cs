@@ -319,6 +319,12 @@ public static class GameScene
         shop.closeButton = (Animator)Add(Make("DonatClose", shop.gameObject, true), typeof(Animator), false);
         shop.closeButton.gameObject.AddComponent<Button>().onClick.AddListener(shop.Hide);
         Make("OpenShop", world, true).AddComponent<Button>().onClick.AddListener(shop.Show);
+        // The alert for a purchase that can't be made: its OK button plays "Out", whose end disables it.
+        UniversalAlertWindow alert = Get<InterfaceController>().UniversalAlertWindow;
+        Make("AlertOk", alert.gameObject, true).AddComponent<Button>().onClick.AddListener(alert.Buy);
+        AnimationClip alertOut = Clip("Out");
+        alertOut.AddEvent(new AnimationEvent { functionName = "Disable", time = 0.5f });
+        alert.animation.AddClip(alertOut, "Out");
         Get<WearController>().shareWear.buff = BuffType.SELL_ITEM_GOLD;
         ActionBehaviour deal = Goods<ActionBehaviour>("Deal", "6f1c2a0e-0108-4000-8000-000000000108");
         deal.crystalsCount = 10;
@@ -425,8 +431,9 @@ public static class GameScene
         sleep.sleepADKennel = Sticker("SleepVideoButton", sleep.gameObject, sleep.ShowAd);
         // The wake button is on the countdown, which shows while the dog sleeps.
         Make("WakeUpButton", Get<EnergyController>().timer.gameObject, true).AddComponent<Button>().onClick.AddListener(sleep.WakeUp);
-        // The energy buy button opens the shop on its energy page.
+        // The energy buy button and the unlimited-energy sticker open the shop on its energy page.
         sleep.SleepEnergyBuyButtons[0].gameObject.AddComponent<Button>().onClick.AddListener(() => DonatPopup.Instance.ShowAsEnergy());
+        sleep.UnlimEnergyButton.gameObject.AddComponent<Button>().onClick.AddListener(() => DonatPopup.Instance.ShowAsEnergy());
         PlayerController player = Get<PlayerController>();
         GameObject homeEat = Make("HomeEatButton", Get<MultipleTrigger>().gameObject, true);
         Animator homeEatAnimator = (Animator)Add(homeEat, typeof(Animator), false);

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Text.RegularExpressions;
 using Xunit;
 
 /// <summary>
@@ -23,6 +24,13 @@ public class ShopTests
 
         Assert.Equal(500L - 50, Param(save, 200));
         Assert.Contains(Tnt, (string)StartTests.Read(save, "SELECT StringValue FROM DBParametrData WHERE ParamID = 1400"));
+
+        // Short of gold the alert shows; its OK button closes it, so a second tap finds nothing.
+        StartTests.Write(save, "UPDATE DBParametrData SET IntValue = 40 WHERE ParamID = 200");
+        string log = StartTests.Play(save, "wait 1\ntap OpenShop\nwait 1\ntap BuyTNT\nwait 1\ntap AlertOk\nwait 1\ntap AlertOk\nquit\n");
+
+        Assert.Single(Regex.Matches(log, "> nothing named AlertOk"));
+        Assert.Equal(40L, Param(save, 200));
     }
 
     [Fact]

@@ -51,6 +51,8 @@ public class SocialSaveTests
         string log = StartTests.Play(save, "wait 7\ntap SocialSticker\nwait 1\ntap SocialShare\nwait 1\nquit\n");
 
         Assert.DoesNotContain("> nothing named", log);
+        // The shop was never opened: closing it after the share throws nothing.
+        Assert.DoesNotContain("Exception", log);
         Assert.Equal("6f1c2a0e-0106-4000-8000-000000000106", StartTests.Read(save, "SELECT StringValue FROM DBParametrData WHERE ParamID = 5000"));
         Assert.Equal(1.0, Convert.ToDouble(StartTests.Read(save, "SELECT Progress FROM DBAchievementData WHERE AchievementGuid = 'achievement-FBSHARE'")));
     }
