@@ -143,7 +143,10 @@ public static class GameScene
         Goods<LighterBehaviour>("Torch", "6f1c2a0e-0105-4000-8000-000000000105");
         WearController wear = Get<WearController>();
         wear.shareWear = Goods<WearBehaviour>("Cap", "6f1c2a0e-0106-4000-8000-000000000106");
-        wear.wears = new[] { wear.shareWear };
+        // Beside the Cap (the share's), one plain wear for each other buff: the daily bonus and the collections give them.
+        wear.wears = new[] { wear.shareWear, Wear("Boots", 1, BuffType.DOG_SPEED), Wear("Parachute", 2, BuffType.NO_DAMAGE_BY_STOP_FLY),
+            Wear("Bib", 3, BuffType.DOG_FOOD_DEGREES), Wear("Headlamp", 4, BuffType.DOG_LIGHT), Wear("Backpack", 5, BuffType.BAG_MAX),
+            Wear("Gloves", 6, BuffType.TNT_PRICE), Wear("Helmet", 7, BuffType.NO_DAMAGE_BY_STONE_AND_TNT), Wear("Mask", 8, BuffType.FRIGHTEN_BLUE_ENEMY) };
         Comics<StartGameComics>(1);
         Comics<CollectionComics>(2);
         for (int i = 3; i <= 5; i++)
@@ -475,8 +478,9 @@ public static class GameScene
         bagSign.SetActive(false);
     }
 
-    // Two collections of three items each, one item buried in each of the first six layers; their
-    // shelves and the award window; the window's button, and a replay element for each comic.
+    // Two collections of three items each, one item buried in each of the first six layers, awarding a
+    // wear (the Helmet, the Mask); their shelves and the award window; the window's button, and a
+    // replay element for each comic.
     static void Collections(GameObject world)
     {
         CollectionController collections = Get<CollectionController>();
@@ -492,6 +496,7 @@ public static class GameScene
             collection.indexInWindow = c;
             collection.moneyReward = 300;
             collection.crystalReward = c * 5;
+            collection.wear = Get<WearController>().wears[7 + c];
             CollectionsShelf shelf = (CollectionsShelf)Add(Make("Shelf" + (c + 1), window.gameObject, true), typeof(CollectionsShelf), false);
             shelf.nameButton = Make("NameButton", shelf.gameObject, true);
             GameObject claim = Make("CollectionAward" + (c + 1), shelf.nameButton, true);
@@ -514,6 +519,7 @@ public static class GameScene
         Get<ItemsController>().items.AddRange(items.ToArray());
         collections.sticker.AddComponent<Animation>();
         collections.sticker.SetActive(false);
+        collections.awardWindow.ItemRewardImage.gameObject.AddComponent<AspectRatioFitter>();
         collections.awardWindow.gameObject.SetActive(false);
         Make("CollectionAwardTake", collections.awardWindow.gameObject, true).AddComponent<Button>().onClick.AddListener(collections.awardWindow.TakeAward);
         Make("CollectionsButton", world, true).AddComponent<Button>().onClick.AddListener(window.Open);
@@ -696,10 +702,14 @@ public static class GameScene
         for (int day = 0; day < daily.Award.Length; day++)
             daily.Award[day] = new DailyBonusAwrdEntry { item = day % 2 == 0 ? coins : crystals, count = day % 2 == 0 ? 100 + 50 * day : 1 + day / 4 };
         daily.Award[1].item = tnt;
-        // A beacon while one is not had, a wear with the sell buff while it is not had.
+        // A beacon while one is not had; on the fifth to tenth days a wear while it is not had (Boots,
+        // Parachute, Bib, Headlamp, Backpack, Gloves), else the day's coins or crystals.
         daily.Award[3].beacon = true;
-        daily.Award[5].wear = true;
-        daily.Award[5].wearBuff = BuffType.SELL_ITEM_GOLD;
+        for (int day = 4; day < 10; day++)
+        {
+            daily.Award[day].wear = true;
+            daily.Award[day].wearBuff = Get<WearController>().wears[day - 3].buff;
+        }
         daily.goldCountAfterMAXDAY = 1000;
         AnimationClip open = new AnimationClip("ChestOpen", 0.5f);
         open.AddEvent(new AnimationEvent { functionName = "ChangeIcon", time = 0.5f });
@@ -1081,6 +1091,14 @@ public static class GameScene
         item.Name = name;
         Resources.Register("Items/" + name, go);
         return item;
+    }
+
+    // A plain wear (no art) with its buff.
+    static WearBehaviour Wear(string name, int n, BuffType buff)
+    {
+        WearBehaviour wear = Goods<WearBehaviour>(name, "6f1c2a0e-060" + n + "-4000-8000-00000000060" + n);
+        wear.buff = buff;
+        return wear;
     }
 
     static void Comics<T>(int folder) where T : AbstractComics

@@ -11,6 +11,7 @@ public class BonusRollTests
 {
     const string Tnt = "6f1c2a0e-0103-4000-8000-000000000103";
     const string Beacon = "6f1c2a0e-0104-4000-8000-000000000104";
+    const string Parachute = "6f1c2a0e-0602-4000-8000-000000000602";
 
     static long Param(string save, int id)
     {
@@ -67,6 +68,22 @@ public class BonusRollTests
         Assert.Equal(6L + 1, Param(save, 2500));
         Assert.Equal(3L, Param(save, 2300));
         Assert.Contains(Beacon, Bag(save));
+    }
+
+    [Fact]
+    public void TheSixthDayPutsOnTheParachuteAndAFallAfterAFlightCostsNoHealth()
+    {
+        // The first day's chest opened unclaimed; the fifth day (a streak of 4) was yesterday.
+        string save = StartTests.NewGame("wait 1\nswipe left\nwait 2\ntap DonatClose\nwait 1\nquit\n");
+        NextDay(save);
+        StartTests.Write(save, "UPDATE DBParametrData SET IntValue = 4 WHERE ParamID = 2300");
+
+        // The README's shaft of 8 cells, flown up and fallen back: 35 health without the Parachute.
+        StartTests.Play(save, "wait 1\nswipe right\nwait 2\ntap GetDailyBonus\nwait 1\ntap DonatClose\nwait 1\n"
+            + "swipe down\nwait 1\nswipe down\nwait 1\nswipe up\nwait 2\nquit\n");
+
+        Assert.Equal(Parachute, StartTests.Read(save, "SELECT StringValue FROM DBParametrData WHERE ParamID = 5000"));
+        Assert.Equal(100.0, StartTests.Param(save, 800));
     }
 
     // Two balls found (2200: the count, and the roll opened), the dog a swipe from the roll (x 12).

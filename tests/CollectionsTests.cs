@@ -48,7 +48,9 @@ public class CollectionsTests
         Assert.Matches("<CollectionCollected>(\\s*<string>6f1c2a0e-041[012][^<]*</string>){3}\\s*</CollectionCollected>", data);
         Assert.Matches("000000000500</Guid>\\s*<state>Awarded<", data);
         Assert.Matches("000000000501</Guid>\\s*<state>NotCompleted<", data);
-        Assert.Equal(800L, Convert.ToInt64(StartTests.Read(save, Money)));
+        // Its award is its wear, the Helmet, put on; the money stays.
+        Assert.Equal("6f1c2a0e-0607-4000-8000-000000000607", StartTests.Read(save, "SELECT StringValue FROM DBParametrData WHERE ParamID = 5000"));
+        Assert.Equal(500L, Convert.ToInt64(StartTests.Read(save, Money)));
     }
 
     [Fact]
