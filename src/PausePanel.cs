@@ -3,8 +3,9 @@ using UnityEngine;
 
 /// <summary>
 /// The pause screen: ShowPause stops game time and shows pauseGO with its touch area, touchGO; Close
-/// hides pauseGO and brings time back (the touch area hides itself when the finger is lifted), raising the speed over half a second while SpeedRaiseUp allows it (a frame tutorial that
-/// freezes time turns it off).
+/// hides pauseGO and brings time back (the touch area hides itself when the finger is lifted),
+/// raising the speed over half a second while SpeedRaiseUp allows it (a frame tutorial that freezes
+/// time turns it off).
 /// </summary>
 public class PausePanel : Singleton<PausePanel>
 {
