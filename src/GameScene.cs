@@ -452,6 +452,7 @@ public static class GameScene
         // The energy buy button and the unlimited-energy sticker open the shop on its energy page.
         sleep.SleepEnergyBuyButtons[0].gameObject.AddComponent<Button>().onClick.AddListener(() => DonatPopup.Instance.ShowAsEnergy());
         sleep.UnlimEnergyButton.gameObject.AddComponent<Button>().onClick.AddListener(() => DonatPopup.Instance.ShowAsEnergy());
+        sleep.UnlimEnergyButton.gameObject.SetActive(false);
         PlayerController player = Get<PlayerController>();
         GameObject homeEat = Make("HomeEatButton", Get<MultipleTrigger>().gameObject, true);
         Animator homeEatAnimator = (Animator)Add(homeEat, typeof(Animator), false);

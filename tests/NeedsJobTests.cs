@@ -16,7 +16,7 @@ public class NeedsJobTests
         StartTests.Write(save, "UPDATE DBParametrData SET FloatValue = 23 WHERE ParamID = 900");
 
         // The dog runs to the kennel (x 20) and falls asleep when the finger is lifted.
-        StartTests.Play(save, "wait 1\nswipe left\nwait 2\nquit\n");
+        Assert.Contains("> nothing named UnlimEnergyButton", StartTests.Play(save, "wait 1\ntap UnlimEnergyButton\nswipe left\nwait 2\nquit\n"));
         Assert.Equal(1.0, StartTests.Param(save, 1100, "BoolValue"));
         Assert.InRange(StartTests.Param(save, 900), 19.5, 20.5);
 
