@@ -78,9 +78,10 @@ public class AchievementsController : ExEvent.EventBehaviour
 
             foreach (var dbAchievementData in allData)
             {
-                // FirstOrDefault yields null if a saved record has no matching achievement, and
-                // that null is passed on to the stage.
+                // A saved record with no matching achievement is passed over.
                 var achievementData = achievements.FirstOrDefault(data => data.Guid == dbAchievementData.achievementGuid);
+                if (achievementData == null)
+                    continue;
                 CreateAchievementStage(achievementData, dbAchievementData.currentStageIndex, dbAchievementData.progress, dbAchievementData.status);
                 achievementsData.Add(dbAchievementData.achievementGuid, dbAchievementData);
                

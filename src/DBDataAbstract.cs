@@ -23,6 +23,7 @@ public class DBDataAbstract
 
     public DBDataAbstract(int level)
     {
+        this.level = level;
     }
 
     public virtual void Fill(SqliteDataReader reader)

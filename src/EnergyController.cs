@@ -367,9 +367,9 @@ public class EnergyController : Singleton<EnergyController>
             TimeSpan t =
             DateTime.UtcNow - data.DateTimeValue;
 
-            // Adds one point per minute away on top of the saved value, capped at the maximum.
-            // AddEnergy also clips the result. Example: 30 saved and 20 minutes away adds 50.
-            float add = Mathf.Min(this.Upgrader.GetMaxValue(), (float)t.TotalSeconds / 60f + data.FloatValue);            
+            // Adds one point per minute away to the energy that Awake restored, capped at the
+            // maximum. AddEnergy also clips the result. Example: 30 saved and 20 minutes away gives 50.
+            float add = Mathf.Min(this.Upgrader.GetMaxValue(), (float)t.TotalSeconds / 60f);            
 
             AddEnergy(add, false);
         }        

@@ -434,7 +434,7 @@ public class InventoryItemsController : Singleton<InventoryItemsController> {
     /// without raising an event.
     /// </summary>
     public void SetItemToSlot(AbstractItem item, bool onlyInventory, int count = -1) {
-        int slot = GetSlotForBuy(item.ItemGUID, onlyInventory);
+        int slot = GetSlotForBuy(item == null ? Guid.Empty : item.ItemGUID, onlyInventory);
         // Relies on GetSlotForBuy just above having set changeInventory for the container it
         // chose.
         if (changeInventory) {
@@ -494,7 +494,7 @@ public class InventoryItemsController : Singleton<InventoryItemsController> {
     /// empties the slot without raising an event.
     /// </summary>
     public void SetItemToChestSlot(AbstractItem item, int slot) {
-
+        chestChanged = true;
         if (item == null) {
             if (this.chestItems.ContainsKey(slot)) {
                 this.chestItems.Remove(slot);
@@ -522,6 +522,7 @@ public class InventoryItemsController : Singleton<InventoryItemsController> {
             inv = inventoryItems;
         }
         else {
+            this.chestChanged = true;
             inv = chestItems;
         }
 
@@ -729,8 +730,8 @@ public class InventoryItemsController : Singleton<InventoryItemsController> {
         }
         _chestItems = Singleton<DBController>.Instance.GetParamData(1300);
         invData = (List<SaveItemData>)DBController.DeserializeObject<List<SaveItemData>>(_inventoryItems.StringValue);
-        chestData = (List<SaveItemData>)DBController.DeserializeObject<List<SaveItemData>>(_chestItems.StringValue);
-        keysData = (List<SaveItemData>)DBController.DeserializeObject<List<SaveItemData>>(_keys.StringValue);
+        chestData = _chestItems == null ? new List<SaveItemData>() : (List<SaveItemData>)DBController.DeserializeObject<List<SaveItemData>>(_chestItems.StringValue);
+        keysData = _keys == null ? new List<SaveItemData>() : (List<SaveItemData>)DBController.DeserializeObject<List<SaveItemData>>(_keys.StringValue);
 
         chestItems = new Dictionary<int, ItemData>();
         chestData.ForEach(pair => {

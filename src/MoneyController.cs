@@ -223,10 +223,10 @@ public class MoneyController : Singleton<MoneyController>, ICurrencyController
     }
 
     /// <summary>
-    /// Calls itself, so any call never returns and overflows the stack.
+    /// Reads the balance from the save again, as Awake does.
     /// </summary>
     public void Load()
     {
-        Load();
+        Awake();
     }
 }

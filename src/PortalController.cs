@@ -259,8 +259,8 @@ public class PortalController : MonoBehaviour
         {
             if (data.CREATED_PARTS_PARAM_ID != null)
             {
-                // CreatePart adds to createdParts, which is never assigned in this branch; the
-                // list must already exist.
+                // CreatePart adds each part to the new list.
+                createdParts = new List<ItemBehaviour>();
                 data.CREATED_PARTS_PARAM_ID.ToList().ForEach(CreatePart);
             }
             else
