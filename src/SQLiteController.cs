@@ -102,6 +102,7 @@ public class SQLiteController : Singleton<SQLiteController>
     {
         try
         {
+            WaitForCommit();
             // Only one transaction at a time; further calls while one is open do nothing.
             if (transaction == null)
             {
@@ -156,6 +157,18 @@ public class SQLiteController : Singleton<SQLiteController>
         Commiting = false;
     }
 
+    /// <summary>
+    /// Waits for a background commit, which closes the connection at its end, before the
+    /// connection or its transaction is used again.
+    /// </summary>
+    static void WaitForCommit()
+    {
+        if (currentThread != null && Commiting)
+        {
+            currentThread.Join();
+        }
+    }
+
     void OnDisable()
     {
         // Waits for the background commit so the connection isn't closed underneath it.
@@ -171,6 +184,7 @@ public class SQLiteController : Singleton<SQLiteController>
     {
         try
         {
+            WaitForCommit();
             if (dbcon.State != ConnectionState.Open)
                 dbcon.Open();
             
@@ -203,6 +217,7 @@ public class SQLiteController : Singleton<SQLiteController>
 		string str = string.Empty;
 		int i = -1;
 		try {
+			WaitForCommit();
 			if (dbcon.State != ConnectionState.Open)
 				dbcon.Open();
 
@@ -245,6 +260,7 @@ public class SQLiteController : Singleton<SQLiteController>
 
         try
         {
+            WaitForCommit();
             if (dbcon.State != ConnectionState.Open)
                 dbcon.Open();
 
@@ -273,6 +289,7 @@ public class SQLiteController : Singleton<SQLiteController>
     {
         try
         {
+            WaitForCommit();
             if (dbcon.State != ConnectionState.Open)
                 dbcon.Open();
 
@@ -294,6 +311,7 @@ public class SQLiteController : Singleton<SQLiteController>
 	{
 		try
 		{
+			WaitForCommit();
 			if (dbcon.State != ConnectionState.Open)
 				dbcon.Open();
 
@@ -307,6 +325,7 @@ public class SQLiteController : Singleton<SQLiteController>
 				{
 					DBParametrData entity = new DBParametrData();
 					entity.Fill(reader);
+					reader.Dispose();
 					return entity;
 				}
 				reader.Dispose();
@@ -323,6 +342,7 @@ public class SQLiteController : Singleton<SQLiteController>
 	{
 		try
 		{
+			WaitForCommit();
 			if (dbcon.State != ConnectionState.Open)
 				dbcon.Open();
 
