@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Mono.Data.Sqlite;
 using Sqo.Attributes;
 
@@ -45,7 +46,7 @@ public class DBAchievementData : DBDataAbstract
         get
         {
             // The status enum is written as an int so that Fill can cast it back.
-            return string.Format(ReadyToFillParamsStringQueryPart, level, achievementGuid, currentStageIndex, progress,
+            return string.Format(CultureInfo.InvariantCulture, ReadyToFillParamsStringQueryPart, level, achievementGuid, currentStageIndex, progress,
                 (int) status);
         }
     }
@@ -64,7 +65,7 @@ public class DBAchievementData : DBDataAbstract
         get
         {
             // This base fragment already ends with a comma, so this list starts straight after it.
-            return string.Format(base.ParamsFillListStringQueryPart + "'{0}', {1}, {2}, {3}",
+            return string.Format(CultureInfo.InvariantCulture, base.ParamsFillListStringQueryPart + "'{0}', {1}, {2}, {3}",
                 achievementGuid, currentStageIndex, progress, (int) status);
         }
     }

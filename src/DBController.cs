@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Xml.Serialization;
@@ -1021,7 +1022,7 @@ public class DBDataTunnel: DBDataAbstract
     {
         get
         {
-			return string.Format(ReadyToFillParamsStringQueryPart, this.level, (int)((byte)tunnelType), positionX, positionY, (int)tunnelClass, EscapeQuotes(byedTypes));
+			return string.Format(CultureInfo.InvariantCulture, ReadyToFillParamsStringQueryPart, this.level, (int)((byte)tunnelType), positionX, positionY, (int)tunnelClass, EscapeQuotes(byedTypes));
         }
     }
 
@@ -1037,7 +1038,7 @@ public class DBDataTunnel: DBDataAbstract
     {
         get
         {
-            return string.Format(base.ParamsFillListStringQueryPart + "{0}, {1}, {2}, {3}, '{4}'", (int)((byte)tunnelType), positionX, positionY, (int)tunnelClass, EscapeQuotes(byedTypes));
+            return string.Format(CultureInfo.InvariantCulture, base.ParamsFillListStringQueryPart + "{0}, {1}, {2}, {3}, '{4}'", (int)((byte)tunnelType), positionX, positionY, (int)tunnelClass, EscapeQuotes(byedTypes));
         }
     }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Mono.Data.Sqlite;
 using Sqo.Attributes;
 
@@ -54,7 +55,7 @@ public class DBDataBox : DBDataAbstract
         get
         {
             // Booleans are written as 1 or 0 and read back with GetBoolean.
-            return string.Format(ReadyToFillParamsStringQueryPart, level, PositionX, PositionY, Guid, IsClosed ? 1 : 0, (int)type, _inGround ? 1 : 0);
+            return string.Format(CultureInfo.InvariantCulture, ReadyToFillParamsStringQueryPart, level, PositionX, PositionY, Guid, IsClosed ? 1 : 0, (int)type, _inGround ? 1 : 0);
         }
     }
 
@@ -70,7 +71,7 @@ public class DBDataBox : DBDataAbstract
     {
         get
         {
-            return string.Format(base.ParamsFillListStringQueryPart + "{0}, {1}, '{2}', {3}, {4}, {5}", 
+            return string.Format(CultureInfo.InvariantCulture, base.ParamsFillListStringQueryPart + "{0}, {1}, '{2}', {3}, {4}, {5}", 
                 PositionX, PositionY, Guid, IsClosed ? 1 : 0, (int)type, _inGround ? 1 : 0);
         }
     }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Mono.Data.Sqlite;
 
 
@@ -48,7 +49,7 @@ public class DBDataEnemy : DBDataAbstract
     {
         get
         {
-            return string.Format(ReadyToFillParamsStringQueryPart, level, PositionX, PositionY, 
+            return string.Format(CultureInfo.InvariantCulture, ReadyToFillParamsStringQueryPart, level, PositionX, PositionY, 
                 (int)state, StartPositionX, StartPositionY, FloatValue, (int)Type);
         }
     }
@@ -66,7 +67,7 @@ public class DBDataEnemy : DBDataAbstract
     {
         get
         {
-            return string.Format(base.ParamsFillListStringQueryPart + "{0}, {1}, {2}, {3}, {4}, {5}, {6}",
+            return string.Format(CultureInfo.InvariantCulture, base.ParamsFillListStringQueryPart + "{0}, {1}, {2}, {3}, {4}, {5}, {6}",
                 PositionX, PositionY, (int)state, StartPositionX, StartPositionY, FloatValue, (int)Type);
         }
     }

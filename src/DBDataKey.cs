@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Mono.Data.Sqlite;
 
 
@@ -37,7 +38,7 @@ public class DBDataKey : DBDataAbstract
     {
         get
         {
-            return string.Format(ReadyToFillParamsStringQueryPart, level, PositionX, PositionY, Guid);
+            return string.Format(CultureInfo.InvariantCulture, ReadyToFillParamsStringQueryPart, level, PositionX, PositionY, Guid);
         }
     }
 
@@ -53,7 +54,7 @@ public class DBDataKey : DBDataAbstract
     {
         get
         {
-            return string.Format(base.ParamsFillListStringQueryPart + "{0}, {1}, '{2}'", PositionX, PositionY, Guid);
+            return string.Format(CultureInfo.InvariantCulture, base.ParamsFillListStringQueryPart + "{0}, {1}, '{2}'", PositionX, PositionY, Guid);
         }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Mono.Data.Sqlite;
 
 
@@ -36,7 +37,7 @@ public class DBDataScroll : DBDataAbstract
     {
         get
         {
-            return string.Format(ReadyToFillParamsStringQueryPart, level, PositionX, PositionY, Guid);
+            return string.Format(CultureInfo.InvariantCulture, ReadyToFillParamsStringQueryPart, level, PositionX, PositionY, Guid);
         }
     }
 
@@ -52,7 +53,7 @@ public class DBDataScroll : DBDataAbstract
     {
         get
         {
-            return string.Format(base.ParamsFillListStringQueryPart + "{0}, {1}, '{2}'", PositionX, PositionY, Guid);
+            return string.Format(CultureInfo.InvariantCulture, base.ParamsFillListStringQueryPart + "{0}, {1}, '{2}'", PositionX, PositionY, Guid);
         }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Mono.Data.Sqlite;
 
 
@@ -44,7 +45,7 @@ public class DBDataStone : DBDataAbstract
     {
         get
         {
-            return string.Format(ReadyToFillParamsStringQueryPart, level, PositionX, PositionY, Circle ? 1 : 0, Sprite, IsAdmin ? 1 : 0);
+            return string.Format(CultureInfo.InvariantCulture, ReadyToFillParamsStringQueryPart, level, PositionX, PositionY, Circle ? 1 : 0, Sprite, IsAdmin ? 1 : 0);
         }
     }
 
@@ -60,7 +61,7 @@ public class DBDataStone : DBDataAbstract
     {
         get
         {
-            return string.Format(base.ParamsFillListStringQueryPart + "{0}, {1}, {2}, '{3}', {4}", 
+            return string.Format(CultureInfo.InvariantCulture, base.ParamsFillListStringQueryPart + "{0}, {1}, {2}, '{3}', {4}", 
                 PositionX, PositionY, Circle ? 1 : 0, Sprite, IsAdmin ? 1 : 0);
         }
     }

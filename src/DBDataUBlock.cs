@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Mono.Data.Sqlite;
 using Sqo.Attributes;
 
@@ -49,7 +50,7 @@ public class DBDataUBlock : DBDataAbstract
     {
         get
         {
-            return string.Format(ReadyToFillParamsStringQueryPart, level, PositionX, PositionY,
+            return string.Format(CultureInfo.InvariantCulture, ReadyToFillParamsStringQueryPart, level, PositionX, PositionY,
                 IsDigable ? 1 : 0, (int)BlockType, Flags, RndSprites);
         }
     }
@@ -67,7 +68,7 @@ public class DBDataUBlock : DBDataAbstract
     {
         get
         {
-            return string.Format(base.ParamsFillListStringQueryPart + "{0}, {1}, {2}, {3}, '{4}', '{5}'",
+            return string.Format(CultureInfo.InvariantCulture, base.ParamsFillListStringQueryPart + "{0}, {1}, {2}, {3}, '{4}', '{5}'",
                  PositionX, PositionY, IsDigable ? 1 : 0, (int)BlockType, Flags, RndSprites);
         }
     }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Mono.Data.Sqlite;
 
 
@@ -45,7 +46,7 @@ public class DBDataUseableItem : DBDataAbstract
     {
         get
         {
-            return string.Format(ReadyToFillParamsStringQueryPart, level, PositionX, PositionY, Guid, (int)Type,
+            return string.Format(CultureInfo.InvariantCulture, ReadyToFillParamsStringQueryPart, level, PositionX, PositionY, Guid, (int)Type,
                 BoolValue ? 1 : 0, IntValue);
         }
     }
@@ -62,7 +63,7 @@ public class DBDataUseableItem : DBDataAbstract
     {
         get
         {
-            return string.Format(base.ParamsFillListStringQueryPart + "{0}, {1}, '{2}', {3}, {4}, {5}",
+            return string.Format(CultureInfo.InvariantCulture, base.ParamsFillListStringQueryPart + "{0}, {1}, '{2}', {3}, {4}, {5}",
                 PositionX, PositionY, Guid, (int)Type, BoolValue ? 1 : 0, IntValue);
         }
     }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Mono.Data.Sqlite;
 
 
@@ -44,7 +45,7 @@ public class DBDateItem : DBDataAbstract
     {
         get
         {
-            return string.Format(ReadyToFillParamsStringQueryPart, level, PositionX, PositionY, Guid, (int)ItemType, (int)State);
+            return string.Format(CultureInfo.InvariantCulture, ReadyToFillParamsStringQueryPart, level, PositionX, PositionY, Guid, (int)ItemType, (int)State);
         }
     }
 
@@ -61,7 +62,7 @@ public class DBDateItem : DBDataAbstract
         get
         {
             // The values follow the column order PositionX, PositionY, Guid, ItemType, State.
-            return string.Format(base.ParamsFillListStringQueryPart + "{0},{1},'{2}',{3}, {4}", PositionX, PositionY, 
+            return string.Format(CultureInfo.InvariantCulture, base.ParamsFillListStringQueryPart + "{0},{1},'{2}',{3}, {4}", PositionX, PositionY, 
                 Guid, (int)ItemType, (int)State);
         }
     }

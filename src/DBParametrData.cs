@@ -1,6 +1,7 @@
 using Mono.Data.Sqlite;
 using Sqo.Attributes;
 using System;
+using System.Globalization;
 using System.Data;
 using System.Text;
 using UnityEngine;
@@ -94,7 +95,7 @@ public class DBParametrData : DBDataAbstract
         {
             // A null value formats as an empty string, so a missing object is stored as '' rather
             // than NULL, which Fill then treats as no object.
-            return string.Format(ReadyToFillParamsStringQueryPart, level, paramid, FloatValue, SerializedDate, EscapeSql(StringValue), IntValue, BoolValue ? 1 : 0, ObjectValue == null || ObjectValueType == null ? null : EscapeSql(DBController.SerializeObject(ObjectValue, Type.GetType(ObjectValueType))), ObjectValueType);
+            return string.Format(CultureInfo.InvariantCulture, ReadyToFillParamsStringQueryPart, level, paramid, FloatValue, SerializedDate, EscapeSql(StringValue), IntValue, BoolValue ? 1 : 0, ObjectValue == null || ObjectValueType == null ? null : EscapeSql(DBController.SerializeObject(ObjectValue, Type.GetType(ObjectValueType))), ObjectValueType);
         }
     }
 
@@ -109,7 +110,7 @@ public class DBParametrData : DBDataAbstract
         {
             // StringValue is quoted here by hand because the {3} slot has no quotes of its own,
             // unlike the update template.
-            return string.Format(base.ParamsFillListStringQueryPart + "{0}, {1}, {2}, {3}, {4}, {5}, '{6}', '{7}'", paramid, FloatValue, SerializedDate, "'" + EscapeSql(StringValue) + "'", IntValue, BoolValue ? 1 : 0, ObjectValue == null || ObjectValueType == null ? null : EscapeSql(DBController.SerializeObject(ObjectValue, Type.GetType(ObjectValueType))), ObjectValueType);
+            return string.Format(CultureInfo.InvariantCulture, base.ParamsFillListStringQueryPart + "{0}, {1}, {2}, {3}, {4}, {5}, '{6}', '{7}'", paramid, FloatValue, SerializedDate, "'" + EscapeSql(StringValue) + "'", IntValue, BoolValue ? 1 : 0, ObjectValue == null || ObjectValueType == null ? null : EscapeSql(DBController.SerializeObject(ObjectValue, Type.GetType(ObjectValueType))), ObjectValueType);
         }
     }
 
