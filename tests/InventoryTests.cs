@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
+using UnityEngine;
 using Xunit;
 
 /// <summary>
@@ -30,6 +31,8 @@ public class InventoryTests
     {
         string save = StartTests.NewGame("wait 1\ntap OpenShop\nwait 1\ntap BuyTorch\ntap BuyTorch\ntap BuyBeacon\nwait 1\nquit\n");
         StartTests.Write(save, "UPDATE DBParametrData SET FloatValue = 23 WHERE ParamID = 900");
+        // A save whose empty chest and keys were never written loads the bag all the same.
+        Assert.Equal(2, StartTests.Write(save, "DELETE FROM DBParametrData WHERE ParamID IN (1300, 1500)"));
 
         StartTests.Play(save, "wait 1\nswipe left\nwait 1\ntap KennelChest\nwait 1\ndrag BagSlot0 ChestSlot0\nwait 1\nquit\n");
 
@@ -44,6 +47,41 @@ public class InventoryTests
         Assert.DoesNotContain("> nothing", log);
         Assert.Equal(new Dictionary<int, string> { { 0, Beacon } }, Places(save, 1300));
         Assert.Equal(new Dictionary<int, string> { { 1, Torch } }, Places(save, 1400));
+    }
+
+    // A chest place set (as a first run's defaults are) or cleared is written by the next save of what
+    // changed; a null item given to SetItemToSlot changes nothing.
+    [Fact]
+    public void AChestPlaceSetOrClearedIsSavedByTheNextSave()
+    {
+        EngineHost.Reset();
+        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "inventory-test-" + System.Guid.NewGuid());
+        Directory.CreateDirectory(Application.persistentDataPath);
+        InventoryItemsController inventory = null;
+        AbstractItem torch = null;
+        EngineHost.LoadScene(() =>
+        {
+            GameObject db = new GameObject("DB");
+            db.AddComponent<SQLiteController>().Init();
+            db.AddComponent<DBController>();
+            GameObject go = new GameObject("Torch");
+            go.AddComponent<GuidForObject>().ItemGUIDString = Torch;
+            torch = go.AddComponent<LighterBehaviour>();
+            inventory = new GameObject("Inventory").AddComponent<InventoryItemsController>();
+            inventory.resourcePath = "Items";
+        });
+
+        inventory.SetItemToChestSlot(torch, 0);
+        inventory.Save(false);
+        Assert.Contains(Torch, DBController.Instance.GetParamData(1300).StringValue);
+
+        inventory.ClearSlot(false, 0);
+        inventory.Save(false);
+        Assert.DoesNotContain(Torch, DBController.Instance.GetParamData(1300).StringValue);
+
+        inventory.SetItemToSlot(torch, true);
+        inventory.SetItemToSlot(null, true);
+        Assert.Equal(new[] { 0 }, inventory.inventoryItems.Keys);
     }
 
     [Fact]

@@ -8,6 +8,7 @@ public class ItemsTests
 {
     internal const string Bone = "6f1c2a0e-0001-4000-8000-000000000001";
     const string Gold = "6f1c2a0e-0005-4000-8000-000000000005";
+    const string Part = "6f1c2a0e-0401-4000-8000-000000000401";
 
     static long Money(string save)
     {
@@ -54,6 +55,11 @@ public class ItemsTests
         StartTests.Write(save, "DELETE FROM DBDataBox WHERE PositionX = 25 AND PositionY > -2 AND PositionY < -1");
         StartTests.Write(save, "DELETE FROM DBDataItem WHERE PositionX = 25 AND PositionY = -1");
         Assert.Equal(1, StartTests.Write(save, "UPDATE DBDataItem SET PositionX = 25, PositionY = -1 WHERE OID = (SELECT MIN(OID) FROM DBDataItem WHERE Guid = @v)", Gold));
+        // A portal part in the cell under it goes to the portal's bag, in a save that keeps the created
+        // parts' list (empty).
+        Assert.Equal(1, StartTests.Write(save, "UPDATE DBDataItem SET PositionX = 25, PositionY = -2 WHERE Guid = @v", Part));
+        StartTests.Write(save, "INSERT INTO DBParametrData (Level, ParamID, FloatValue, DateTimeValue, StringValue, IntValue, BoolValue, ObjectValue, ObjectValueType) "
+            + "VALUES (0, 4900, 0, '0001-01-01 00:00:00', '', 0, 0, '<DBDataPortal><CREATED_PARTS_PARAM_ID /></DBDataPortal>', 'DBDataPortal')");
         long golds = Convert.ToInt64(StartTests.Read(save, "SELECT COUNT(*) FROM DBDataItem WHERE Guid = @v", Gold));
         long before = Money(save);
 
@@ -62,5 +68,6 @@ public class ItemsTests
         Assert.DoesNotContain("Exception", log);
         Assert.Equal(before + 1, Money(save));
         Assert.Equal(golds - 1, Convert.ToInt64(StartTests.Read(save, "SELECT COUNT(*) FROM DBDataItem WHERE Guid = @v", Gold)));
+        Assert.Contains("<PARTS_IN_BAG_PARAM_ID>\n    <string>" + Part + "</string>", (string)StartTests.Read(save, "SELECT ObjectValue FROM DBParametrData WHERE ParamID = 4900"));
     }
 }

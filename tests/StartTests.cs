@@ -121,6 +121,8 @@ public class StartTests
         Assert.Equal(0L, Count(save, "DBDataUBlock WHERE PositionX = 25 AND PositionY = 0 AND BlockType = 1"));
         object dogY = Read(save, "SELECT FloatValue FROM DBParametrData WHERE ParamID = 1000");
         Assert.True(Convert.ToDouble(dogY) < 0.5, "the dog went down into the dug cell");
+        // A saved achievement that the game no longer has is passed over.
+        Write(save, "INSERT INTO DBAchievementData (Level, AchievementGuid, CurrentStageIndex, Progress, Status) VALUES (0, 'achievement-GONE', 0, 0, 0)");
 
         string log = Play(save, "wait 1\nswipe right\nwait 1\nquit\n");
 
