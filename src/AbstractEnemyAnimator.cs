@@ -93,8 +93,8 @@ public abstract class AbstractEnemyAnimator : MonoBehaviour
         {
             if (trackEntry.Animation.Name.Equals(ANIM_DIG_DOWN) || trackEntry.Animation.Name.Equals(ANIM_DIG_SIDE))
             {
-                // The head chosen after a dig is the opposite of isAgressive.
-                if (isAgressive)
+                // The head chosen after a dig follows isAgressive.
+                if (!isAgressive)
                 {
                     if(behaviour.isFlying())
                     {

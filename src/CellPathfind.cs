@@ -67,11 +67,11 @@ public class CellPathfind : MonoBehaviour
         List<Vector2> path = FindPath( pathfindMap, start, end, false );
 
         // When no walking route exists, an empty list is returned. When no diggable cell can be
-        // found, null is returned instead, so callers must handle both.
+        // found or reached, null is returned instead, so callers must handle both.
         if( path == null )
             return new List<Vector2>();
 
-        for( int i = 0; i < path.Count; i++ )
+        for( int i = 0; i < path.Count - 1; i++ )
         {
             Vector2 p = path[i];
             if( p.y + 1 <= 90 || pathfindMap[(int)p.x, (int)p.y + 1] == 0 )
@@ -81,8 +81,8 @@ public class CellPathfind : MonoBehaviour
             }
         }
 
-        // The last walking cell is taken off and used as the start of the digging leg. The digging
-        // leg begins with that same cell, so it appears only once in the result.
+        // The last walking cell is left whole, taken off and used as the start of the digging leg.
+        // The digging leg begins with that same cell, so it appears only once in the result.
         Vector2 pos = path.LastOrDefault();
         path.Remove( pos );
 
@@ -96,7 +96,10 @@ public class CellPathfind : MonoBehaviour
         // The second leg may pass through diggable cells. It stops at the first diggable cell it
         // reaches.
         List<Vector2> digablePath = FindPath( pathfindMap, pos, neight.Value, true );
-        
+
+        if( digablePath == null )
+            return null;
+
         foreach( var p in digablePath )
             path.Add( p );
 
@@ -240,7 +243,7 @@ public class CellPathfind : MonoBehaviour
             j = -j;
         if( pathfindMap == null ) return;
 
-        bool isChange = pathfindMap[i, j] == 0;
+        bool isChange = pathfindMap[i, j] != 0;
 
         pathfindMap[i, j] = 0;
 

@@ -8,7 +8,7 @@ using UnityEngine;
     public class ComplexTrigger : MonoBehaviour
     {
         /// <summary>
-        /// Static, so the groups outlive any scene. This class only ever adds to them.
+        /// Static, so the groups outlive any scene. A trigger leaves its group when destroyed.
         /// </summary>
         private static SortedDictionary<int, HashSet<ComplexTrigger>> TriggerGroups = new SortedDictionary<int, HashSet<ComplexTrigger>>();
     
@@ -44,18 +44,21 @@ using UnityEngine;
 
         void Add()
         {
-            // Joins a group only when TriggerGroups already has that key. A null set under the key
-            // is replaced with a new one.
-            if (TriggerGroups.ContainsKey(Group))
+            // Joins its group, whose set is made under the key when the group has none yet.
+            HashSet<ComplexTrigger> hs;
+            if (!TriggerGroups.TryGetValue(Group, out hs) || hs == null)
             {
-                var hs = TriggerGroups[Group];
-                if (hs == null)
-                {
-                    hs = new HashSet<ComplexTrigger>();
-                    TriggerGroups[Group] = hs;
-                }
-                hs.Add(this);
+                hs = new HashSet<ComplexTrigger>();
+                TriggerGroups[Group] = hs;
             }
+            hs.Add(this);
+        }
+
+        void OnDestroy()
+        {
+            HashSet<ComplexTrigger> hs;
+            if (TriggerGroups.TryGetValue(Group, out hs) && hs != null)
+                hs.Remove(this);
         }
 
         void Show()

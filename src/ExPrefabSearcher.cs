@@ -14,11 +14,11 @@ public static class ExPrefabSearcher
     /// Caches one Guid-to-object map per list, keyed by a weak reference so the list itself can
     /// still be collected.
     /// </summary>
-    private static SortedDictionary<WeakReference, SortedDictionary<Guid, GameObject>> hash;
+    private static Dictionary<WeakReference, SortedDictionary<Guid, GameObject>> hash;
 
     static ExPrefabSearcher()
     { 
-        hash = new SortedDictionary<WeakReference, SortedDictionary<Guid, GameObject>>();
+        hash = new Dictionary<WeakReference, SortedDictionary<Guid, GameObject>>();
     }
 
     /// <summary>
@@ -35,16 +35,15 @@ public static class ExPrefabSearcher
             {
                 if(item.Key.Target == list)
                 {
-                    // On a cache hit, a guid absent from the map throws KeyNotFoundException
-                    // instead of returning null.
-                    return item.Value[guid];
+                    // On a cache hit, a guid absent from the map returns null, as a miss does.
+                    return item.Value.ContainsKey(guid) ? item.Value[guid] : null;
                 }
-                else
-                {
-                    // Live entries for other lists are removed only on a cache miss. A hit returns
-                    // before any clearing.
-                    keysToClear.Add(item.Key);
-                }
+            }
+            else
+            {
+                // Entries whose list was collected are removed only on a cache miss. A hit returns
+                // before any clearing.
+                keysToClear.Add(item.Key);
             }
         }
         
@@ -97,12 +96,12 @@ public static class ExPrefabSearcher
             {
                 if(item.Key.Target == list)
                 {
-                    return item.Value[guid];
+                    return item.Value.ContainsKey(guid) ? item.Value[guid] : null;
                 }
-                else
-                {
-                    keysToClear.Add(item.Key);
-                }
+            }
+            else
+            {
+                keysToClear.Add(item.Key);
             }
         }
 

@@ -112,9 +112,9 @@ public class IncellEnemyBehaviour : AbstractEnemyBehaviour
             }
         }
 
-        // Arrival with an empty path ends the trip out; velocity is cleared so the kinematic body
-        // does not keep drifting.
-        if (Mathf.Abs(raz.magnitude) < 0.01f && state == EnemyState.GoOut && !path.Any())
+        // Arrival with an empty path, or none when no digable block was reached, ends the trip out;
+        // velocity is cleared so the kinematic body does not keep drifting.
+        if (Mathf.Abs(raz.magnitude) < 0.01f && state == EnemyState.GoOut && (path == null || !path.Any()))
         {
             rigidBody.velocity = Vector2.zero;
             SetStateForce(EnemyState.GoToSleep);

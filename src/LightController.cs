@@ -24,6 +24,7 @@ public class LightController : Singleton<LightController>
     public SleepController sleepController;
     public float deathTime;
     public bool deathCoroutine;
+    private Coroutine dieLight;
     public GameObject uilightGO;
     private bool sleep;
     private Vector2 updatePos; //Место, куда смотрит свет
@@ -33,6 +34,7 @@ public class LightController : Singleton<LightController>
     public const float SLEEP_RAD = 0.7f;
     private float lighters = 1;
     private List<LighterBehaviour> LightsWithR = new List<LighterBehaviour>();
+    private Texture2D lightsTexture;
 
 	private float windowAnimTime = 0.615f;
 
@@ -199,15 +201,14 @@ public class LightController : Singleton<LightController>
     public void StartDieLight()
     {
         deathCoroutine = true;
-        StartCoroutine(DeathCoroutine());
+        dieLight = StartCoroutine(DeathCoroutine());
     }
 
     public void StopDieLight()
     {
         deathCoroutine = false;
-        // StopCoroutine with a new enumerator instance matches no running coroutine, so the death
-        // animation keeps running.
-        StopCoroutine(DeathCoroutine());
+        if (dieLight != null)
+            StopCoroutine(dieLight);
         uilightGO.SetActive(false);
     }
 
@@ -435,6 +436,10 @@ public class LightController : Singleton<LightController>
                 texture.Apply();
                 LightMaterial.SetInt("_LightsSize", count);
                 LightMaterial.SetTexture("_Lights", texture);
+                // The texture of the frame before is no longer shown.
+                if (lightsTexture != null)
+                    Destroy(lightsTexture);
+                lightsTexture = texture;
                 return;
             } 
         }

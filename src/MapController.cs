@@ -571,9 +571,9 @@ public class MapController : Singleton<MapController>
     {
         foreach (Sprite sprite in sprites)
         {
-            // Dictionary.Add throws if a name is added twice, so sprite names must be unique
-            // across all the arrays passed here.
-            cachedSprites.Add(sprite.name, sprite);
+            // The cache is static, so a second load of the scene finds the names already there;
+            // a name added again keeps the latest sprite.
+            cachedSprites[sprite.name] = sprite;
         }
     }
 

@@ -474,7 +474,7 @@ public class ShellEnemyBehaviour : AbstractEnemyBehaviour
     {
         Vector2 raz = Rigidbody2D.worldCenterOfMass - (Vector2)(Singleton<PlayerController>.Instance.transform.position + new Vector3(0, -0.4f));
         Collider2D otherObject = Physics2D.Raycast(Rigidbody2D.worldCenterOfMass,
-                                                   raz, raz.magnitude,
+                                                   -raz, raz.magnitude,
                                                    _mapLayerMask).collider;
 
         if (otherObject != null)
@@ -483,7 +483,7 @@ public class ShellEnemyBehaviour : AbstractEnemyBehaviour
 
         raz.y -= 0.2f;
         otherObject = Physics2D.Raycast(Rigidbody2D.worldCenterOfMass,
-                                       raz, raz.magnitude,
+                                       -raz, raz.magnitude,
                                        _mapLayerMask).collider;
 
         if (otherObject != null)
@@ -491,7 +491,7 @@ public class ShellEnemyBehaviour : AbstractEnemyBehaviour
 
         raz.y += 0.4f;
         otherObject = Physics2D.Raycast(Rigidbody2D.worldCenterOfMass,
-                                       raz, raz.magnitude,
+                                       -raz, raz.magnitude,
                                        _mapLayerMask).collider;
 
         if (otherObject != null)
@@ -864,8 +864,10 @@ public class ShellEnemyBehaviour : AbstractEnemyBehaviour
                 {
                     Dig_Common(Direction.Down);
 
-                    // Digging down compares a y target with the x position.
-                    opacityAction = () => AutoMove_DigOpacity(1, transform.position.y - 1, transform.position.x, 1);
+                    // Progress is measured to the cell below, on y.
+                    float pos = transform.position.y - 1;
+
+                    opacityAction = () => AutoMove_DigOpacity(1, pos, transform.position.y, 1);
 
                 }
             }

@@ -21,9 +21,13 @@ namespace NorbeLor.EnemyObject.Idol
 
         private float lastDamageTime;
 
+        private Coroutine poisonRegionCoroutine;
+
         protected override void OnEnable()
         {
             base.OnEnable();
+            // Disabling the object ended the cloud cycle, so the next Shoot starts it again.
+            poisonRegionCoroutine = null;
 
             // Plain assignment replaces any handlers set earlier on the trigger helper.
             damageRegion.OnEnter = ColliderEnter;
@@ -60,8 +64,9 @@ namespace NorbeLor.EnemyObject.Idol
 
         protected void GenerateBulllet()
         {
-            // Each call starts its own cloud cycle.
-            StartCoroutine(StartPoisonRegion());
+            // The first call starts the cloud cycle, which then repeats by itself.
+            if (poisonRegionCoroutine == null)
+                poisonRegionCoroutine = StartCoroutine(StartPoisonRegion());
         }
 
         private IEnumerator StartPoisonRegion()
