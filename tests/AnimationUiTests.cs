@@ -205,4 +205,33 @@ public class AnimationUiTests
         Assert.False(InventoryItemsController.Instance.inventoryItems.ContainsKey(0));
         Assert.Same(bone, InventoryItemsController.Instance.chestItems[2]);
     }
+
+    [Fact]
+    public void ShowGroupSetsTheShowTriggerOfEachTriggerInTheGroupAlone()
+    {
+        EngineHost.Reset();
+        List<Animator> animators = new List<Animator>();
+        EngineHost.LoadScene(() =>
+        {
+            foreach (int group in new[] { 4601, 4601, 4602 })
+            {
+                GameObject go = new GameObject("Trigger");
+                Animator animator = go.AddComponent<Animator>();
+                animator.AddState("Hidden", null);
+                animator.AddState("Show", new AnimationClip("Show", 1f, true));
+                ComplexTrigger trigger = go.AddComponent<ComplexTrigger>();
+                trigger.Group = group;
+                trigger.Animator = animator;
+                trigger.ShowHideStrings = new[] { "Show", "Hide" };
+                animators.Add(animator);
+            }
+        });
+
+        ComplexTrigger.ShowGroup(4601);
+        EngineHost.Step(0.1f);
+
+        Assert.True(animators[0].GetCurrentAnimatorStateInfo(0).IsName("Show"));
+        Assert.True(animators[1].GetCurrentAnimatorStateInfo(0).IsName("Show"));
+        Assert.True(animators[2].GetCurrentAnimatorStateInfo(0).IsName("Hidden"));
+    }
 }

@@ -1,5 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using NorbeLor.EnemyObject.Idol;
+using Spine.Unity;
+using UnityEngine;
 using Xunit;
 
 /// <summary>
@@ -58,5 +62,126 @@ public class EnemiesTests
         // 5 for the arrow and 2 a second of its poison (at the hit and a second later); health comes
         // back at 1 a second.
         Assert.InRange(Health(save), 91, 92.5);
+    }
+
+    // A map block of the pathfinding test, in column x and row (depth) row.
+    static FilledBlockController Block(int x, int row, bool digable)
+    {
+        FilledBlockController block = new GameObject("Block").AddComponent<FilledBlockController>();
+        block.CreateElement();
+        block.IsDigable = digable;
+        Map.Instance.SetBlockController(x, row, block);
+        return block;
+    }
+
+    [Fact]
+    public void TheRetreatsSearchEndsInAWholeDigableCellOrNoneAndAClearedCellIsReported()
+    {
+        EngineHost.Reset();
+        CellPathfind pathfind = null;
+        EngineHost.LoadScene(() =>
+        {
+            new GameObject("Map").AddComponent<Map>();
+            new GameObject("MapController").AddComponent<MapController>().AllSprites = new Sprite[0];
+            pathfind = new GameObject("Pathfind").AddComponent<CellPathfind>();
+            // Rows 0 to 3 are empty, closed below by solid row 4; a digable cell in row 2 beside the
+            // enemy, and one in row 6 behind the solid row.
+            for (int x = 0; x < 52; x++)
+                Block(x, 4, false);
+            Block(3, 2, true);
+            Block(10, 6, true);
+        }, "EditorScene");
+        pathfind.Init();
+
+        // From the cell at x 2 in row 2 the enemy digs into the cell beside it, whole.
+        List<Vector2> path = pathfind.GetPathToDigableBlock(new Vector2(2, -2), new Vector2(2, -2));
+        Assert.Equal(new[] { new Vector2(2, 2), new Vector2(3, 2) }, path);
+
+        // Clearing the digable cell is a change of the map; clearing an empty one is none.
+        List<IVector2> changes = new List<IVector2>();
+        CellPathfind.OnChangeMap = cell => changes.Add(cell);
+        pathfind.SetEmpty(3, -2);
+        pathfind.SetEmpty(2, -2);
+        CellPathfind.OnChangeMap = null;
+        Assert.Single(changes);
+        Assert.Equal(new Vector2(3, 2), changes[0].GetVector2());
+
+        // The nearest digable cell left lies behind the solid row: no route, and no path.
+        Assert.Null(pathfind.GetPathToDigableBlock(new Vector2(2, -2), new Vector2(2, -2)));
+    }
+
+    [Fact]
+    public void AShellEnemySeesTheWallBetweenItAndTheDogAndNotOneBehindIt()
+    {
+        EngineHost.Reset();
+        ShellEnemyBehaviour shell = null;
+        GameObject wall = null;
+        EngineHost.LoadScene(() =>
+        {
+            new GameObject("Dog").AddComponent<PlayerController>().transform.position = new Vector3(5, -2.6f, 0);
+            shell = new GameObject("Shell").AddComponent<ShellEnemyBehaviour>();
+            shell.transform.position = new Vector3(2, -3, 0);
+            shell.Rigidbody2D = shell.gameObject.AddComponent<Rigidbody2D>();
+            wall = new GameObject("Wall");
+            wall.layer = LayerMask.NameToLayer("Map");
+            wall.AddComponent<BoxCollider2D>().size = new Vector2(1, 1);
+            wall.transform.position = new Vector3(3.5f, -3, 0);
+        });
+        shell.Start();
+
+        Assert.True(shell.CheckObtacle());
+        wall.transform.position = new Vector3(0.5f, -3, 0);
+        Assert.False(shell.CheckObtacle());
+    }
+
+    [Fact]
+    public void AnEnemyDoneDiggingShowsTheHeadOfItsMood()
+    {
+        EngineHost.Reset();
+        LineEnemyAnimator animator = null;
+        SkeletonAnimation skeleton = null;
+        EngineHost.LoadScene(() =>
+        {
+            GameObject enemy = new GameObject("Enemy");
+            SkeletonDataAsset data = new SkeletonDataAsset { name = "Enemy" };
+            data.GetSkeletonData(true).AddAnimation("Dig(Side)", 0.5f);
+            skeleton = enemy.AddComponent<SkeletonAnimation>();
+            skeleton.skeletonDataAsset = data;
+            LineEnemyBehaviour behaviour = enemy.AddComponent<LineEnemyBehaviour>();
+            animator = enemy.AddComponent<LineEnemyAnimator>();
+            animator.behaviour = behaviour;
+            animator.animation = skeleton;
+            animator.wings = new GameObject("Wings");
+            animator.audioSource = enemy.AddComponent<AudioSource>();
+            behaviour.animator = animator;
+        });
+        EngineHost.Step(0.1f);
+
+        animator.BecomeAgressive();
+        animator.PlayDig(true);
+        EngineHost.Run(0.7f, 0.1f);
+
+        Assert.Equal("CrawlingHead2", skeleton.state.GetCurrent(1).Animation.Name);
+    }
+
+    [Fact]
+    public void ThePoisonCloudIsOffFifteenSecondsAndOnFiveOverAndOver()
+    {
+        EngineHost.Reset();
+        PoisonCloudIdol idol = null;
+        EngineHost.LoadScene(() =>
+        {
+            idol = new GameObject("PoisonCloudIdol").AddComponent<PoisonCloudIdol>();
+            idol.damageRegion = new GameObject("DamageRegion").AddComponent<TriggerHelper>();
+            idol.textActive = new GameObject("Cloud");
+        });
+
+        // The idol's first shot (at 10 s) starts the cycle: on from 25 s to 30 s, then from 45 s.
+        EngineHost.Run(27f, 0.1f);
+        Assert.True(idol.textActive.activeSelf);
+        EngineHost.Run(10f, 0.1f);
+        Assert.False(idol.textActive.activeSelf);
+        EngineHost.Run(10f, 0.1f);
+        Assert.True(idol.textActive.activeSelf);
     }
 }

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using UnityEngine;
 using Xunit;
 
 /// <summary>
@@ -62,5 +64,28 @@ public class ItemsTests
         Assert.DoesNotContain("Exception", log);
         Assert.Equal(before + 1, Money(save));
         Assert.Equal(golds - 1, Convert.ToInt64(StartTests.Read(save, "SELECT COUNT(*) FROM DBDataItem WHERE Guid = @v", Gold)));
+    }
+
+    static GameObject WithGuid(Guid guid)
+    {
+        GameObject go = new GameObject("Item");
+        go.AddComponent<GuidForObject>().ItemGUIDString = guid.ToString();
+        return go;
+    }
+
+    [Fact]
+    public void ThePrefabSearchFindsInASecondListAndAnAbsentGuidIsNull()
+    {
+        EngineHost.Reset();
+        Guid bone = Guid.NewGuid(), gold = Guid.NewGuid();
+        List<GameObject> first = new List<GameObject> { WithGuid(bone) };
+        List<GameObject> second = new List<GameObject> { WithGuid(gold) };
+
+#pragma warning disable 618
+        Assert.Same(first[0], ExPrefabSearcher.Search(first, bone));
+        Assert.Same(second[0], ExPrefabSearcher.Search(second, gold));
+        // The second list is cached now; a guid that it does not hold is not found.
+        Assert.Null(ExPrefabSearcher.Search(second, bone));
+#pragma warning restore 618
     }
 }

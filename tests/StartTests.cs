@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using Mono.Data.Sqlite;
+using UnityEngine;
 using Xunit;
 
 /// <summary>
@@ -175,5 +176,23 @@ public class StartTests
 
         Assert.Contains("> loaded", log);
         Assert.Equal(52L * 90, Count(save, "DBDataUBlock"));
+    }
+
+    [Fact]
+    public void ASecondLoadOfTheSceneCachesTheMapsSpritesAgain()
+    {
+        EngineHost.Reset();
+        MapController map = null;
+        EngineHost.LoadScene(() =>
+        {
+            map = new GameObject("MapController").AddComponent<MapController>();
+            map.AllSprites = new Sprite[0];
+        }, "EditorScene");
+        Sprite first = new Sprite { name = "d_cache_test" }, second = new Sprite { name = "d_cache_test" };
+
+        map.CachSprites(new[] { first });
+        map.CachSprites(new[] { second });
+
+        Assert.Same(second, MapController.GetCachedSprite("d_cache_test"));
     }
 }
