@@ -309,8 +309,8 @@ public class MapController : Singleton<MapController>
         var blocksAdmin = Singleton<ItemsController>.Instance.GetSpawnAbleBlocksWithAdminOnBottom(layer.startDepth == 0 ? 3 : layer.startDepth,
             layer.endDepth, 1f).ToList();
         count = layer.ShellEnemyCount;
-        // Shell enemies need a filled block with an admin stone under it. Each one also places an
-        // admin stone in the cell above, so that cell is removed from the candidates.
+        // Shell enemies need a filled block with a free block under it. Each one places an admin
+        // stone in that cell below (world y - 1), so that cell is removed from the candidates.
         for (i2 = 0; i2 < count; i2++)
         {
             if (!blocksAdmin.Any())
