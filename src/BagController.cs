@@ -235,12 +235,12 @@ public class BagController : Singleton<BagController>
         {
             save = true;
         }
-        // Load path: the item is recreated from its guid and placed without the fly-to-bag
-        // animation.
+        // The item is recreated from its guid; only the load path places it without the fly-to-bag
+        // animation, which updates the bag bar as it ends.
         var item = ItemsController.Instance.SpawnItem(null, guid);
         item.state = ItemBehaviour.ItemState.InBag;
 
-        PlaceToBag(item, true);
+        PlaceToBag(item, fromLoad);
     }
 
     public void PlaceToBag(System.Guid guid)

@@ -76,7 +76,7 @@ public class ChestProgressBarTrigger : MonoBehaviour
         }
 
         // Subscriptions are made even when the chest is already open; OnTriggerExit2D removes them
-        // only if wasTriggered was set.
+        // on every exit.
         DogBehaviour.OnStateChange += DogBehaviourOnOnStateChange;
         sleepController.OnWakeUp += SleepControllerOnOnWakeUp;
 
@@ -98,11 +98,12 @@ public class ChestProgressBarTrigger : MonoBehaviour
             ChestBehaviour.CloudAnimation.Play("CloudAnimReverse");
         }
 
-        // Exit without a prior triggered enter leaves the handlers and bar untouched.
-        if (!wasTriggered) return;
-        wasTriggered = false;
+        // The handlers go even when the opened bar has already cleared wasTriggered; an exit
+        // without a prior triggered enter leaves the bar untouched.
         DogBehaviour.OnStateChange -= DogBehaviourOnOnStateChange;
         sleepController.OnWakeUp -= SleepControllerOnOnWakeUp;
+        if (!wasTriggered) return;
+        wasTriggered = false;
 
         _progressBar.SetProgressBarActive(false);
     }

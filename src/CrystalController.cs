@@ -218,7 +218,6 @@ public class CrystalController : Singleton<CrystalController>, ICurrencyControll
             return;
         }
         adAvailableCount -= 1;
-        AddCrystals(CRYSTALS_FOR_AD);
 
         // The timer starts only when the first of a full set is spent, so later ads don't postpone
         // the refill.
@@ -230,6 +229,8 @@ public class CrystalController : Singleton<CrystalController>, ICurrencyControll
         StopAllCoroutines();
         // The argument is unused; the wait reads the stored start time.
         StartCoroutine(WaitADCoroutine(TIME_AD));
+        // Added after StopAllCoroutines, which would stop the label's count animation.
+        AddCrystals(CRYSTALS_FOR_AD);
 
         saveData = true;
     }

@@ -298,6 +298,7 @@ public class FrameTutorialWindow : AbstractWindow<FrameTutorialWindow>
 			el.transform.SetParent(disabledElementsParent);
 			disabledElements.Add(el.gameObject);
 		}
+		elements.Clear();
 		framesList.Clear();
 		Resources.UnloadUnusedAssets();
 	}

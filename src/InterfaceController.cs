@@ -68,11 +68,13 @@ public class InterfaceController : MonoBehaviour {
 
     /// <summary>
     /// The callback is stored before any animation starts, and only OnAnimationFinish runs it,
-    /// once. A forced Show or Hide clears it, so it never fires.
+    /// once. A forced Show or Hide clears it, so it never fires. With the top panel already in the
+    /// asked state no animation ends, so the callback runs at once instead.
     /// </summary>
     public void SetActiveBackGroundElements(bool value, System.Action callback)
     {
-        this.callback = callback;
+        bool already = topHided != value;
+        this.callback = already ? null : callback;
         if (value)
         {
             TopPanelShow(false);
@@ -90,6 +92,10 @@ public class InterfaceController : MonoBehaviour {
         {
             DownPanelHide(false);
         }
+        if (already && callback != null)
+        {
+            callback();
+        }
     }
 
     bool topHided = true;
@@ -101,8 +107,10 @@ public class InterfaceController : MonoBehaviour {
     {
         if(callback != null)
         {
-            callback();
+            // Cleared before it runs, so a callback that stores a new one keeps it.
+            System.Action pending = callback;
             callback = null;
+            pending();
             return;
         }
 
@@ -137,8 +145,9 @@ public class InterfaceController : MonoBehaviour {
         }
 
         // The drag threshold scales with the popup canvas, e.g. a scale factor of 2 gives 10
-        // pixels. The factor is truncated to int first, so 1.5 becomes 1 and gives 5.
-        EventSystem.current.pixelDragThreshold = 5 * (int)instance.popupCanvas.scaleFactor;
+        // pixels. The factor is truncated to int first, so 1.5 becomes 1 and gives 5; a factor
+        // below 1 counts as 1.
+        EventSystem.current.pixelDragThreshold = 5 * Mathf.Max(1, (int)instance.popupCanvas.scaleFactor);
         OnChangeWindows();
     }
 

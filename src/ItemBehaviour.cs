@@ -987,10 +987,9 @@ public class ItemBehaviour : MonoBehaviour, IGuidObject
         float scaleSpeed = 7;
 
         startTime = Time.time;
-        // This loop reads SellAnimationCost even when the null branch above only logged it, and
-        // the cost label grows at 7 per second, reaching 1.5 after about 0.21 s while the sprite
-        // shrinks twice as fast to zero.
-        while (SellAnimationCost.transform.localScale.x < 1.5)
+        // Without a cost label the loop is skipped; the label grows at 7 per second, reaching 1.5
+        // after about 0.21 s while the sprite shrinks twice as fast to zero.
+        while (SellAnimationCost != null && SellAnimationCost.transform.localScale.x < 1.5)
         {
             float calcScale = scaleSpeed * (Time.time - startTime);
             float revScale = 1.5f - scaleSpeed * 2 * (Time.time - startTime);
@@ -1005,7 +1004,10 @@ public class ItemBehaviour : MonoBehaviour, IGuidObject
 
         yield return new WaitForSeconds(0.5f);
 
-        SellAnimationCost.SetActive(false);
+        if (SellAnimationCost != null)
+        {
+            SellAnimationCost.SetActive(false);
+        }
         // The sale price is cost times the buff modifier, truncated to an int, just as shown on
         // the label: 10 with a 1.25 modifier gives 12.
         Singleton<MoneyController>.Instance.AddMoneyWithoutSound((int)(cost * Singleton<BuffController>.Instance.GetSellItemGoldModify()));

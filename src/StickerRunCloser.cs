@@ -7,7 +7,12 @@ public class StickerRunCloser : MonoBehaviour
 
 	void Start () 
 	{
+		DogBehaviour.instance.OnStateChange += InstanceOnOnStateChange;
+	}
 
+	void OnDestroy()
+	{
+		DogBehaviour.instance.OnStateChange -= InstanceOnOnStateChange;
 	}
 
 	/// <summary>
