@@ -205,4 +205,73 @@ public class AnimationUiTests
         Assert.False(InventoryItemsController.Instance.inventoryItems.ContainsKey(0));
         Assert.Same(bone, InventoryItemsController.Instance.chestItems[2]);
     }
+
+    [Fact]
+    public void ThePanelsCallbackRunsAtOnceWhenNothingMovesAndOneItStoresRunsAtTheNextHidesEnd()
+    {
+        EngineHost.Reset();
+        InterfaceController ui = null;
+        EngineHost.LoadScene(() =>
+        {
+            // Only the panels take part: the controller's object stays asleep.
+            GameObject go = new GameObject("UI");
+            go.SetActive(false);
+            ui = InterfaceController.instance = go.AddComponent<InterfaceController>();
+            GameObject top = new GameObject("TopPanel");
+            ui.topPanel = top.AddComponent<Animator>();
+            ui.topPanel.AddState("Hidden", null);
+            ui.topPanel.AddState("Shown", new AnimationClip("Shown", 1f, true));
+            ui.topPanel.AddState("Show", new AnimationClip("Show", 0.3f));
+            ui.topPanel.AddState("Hide", new AnimationClip("Hide", 0.3f));
+            ui.topPanel.AddTransition("Show", "Shown");
+            ui.topPanel.AddTransition("Hide", "Hidden");
+            ui.TopInterfacePanel = top.AddComponent<InterfacePanel>();
+            ui.TopInterfacePanel.animator = ui.topPanel;
+            ui.bottomPanel = new GameObject("BottomPanel").AddComponent<Animator>();
+        });
+        List<string> ran = new List<string>();
+
+        // The top panel starts hidden: a hide asked for moves nothing, so its callback runs now.
+        ui.SetActiveBackGroundElements(false, () => ran.Add("hidden"));
+        Assert.Equal(new[] { "hidden" }, ran);
+
+        ui.SetActiveBackGroundElements(true, null);
+        EngineHost.Run(0.5f, 0.02f);
+        // The hide's callback asks for a show with a callback of its own, run as the next hide ends.
+        ui.SetActiveBackGroundElements(false, () =>
+        {
+            ran.Add("hide");
+            ui.SetActiveBackGroundElements(true, () => ran.Add("show"));
+        });
+        EngineHost.Run(0.6f, 0.02f);
+        Assert.Equal(new[] { "hidden", "hide" }, ran);
+        EngineHost.Run(0.5f, 0.02f);
+        ui.TopPanelHide();
+        EngineHost.Run(0.6f, 0.02f);
+        Assert.Equal(new[] { "hidden", "hide", "show" }, ran);
+    }
+
+    [Fact]
+    public void TheDogStartingToRunClosesTheStickerOfAStickerRunCloser()
+    {
+        EngineHost.Reset();
+        ToggleAnimation sticker = null;
+        DogBehaviour dog = null;
+        EngineHost.LoadScene(() =>
+        {
+            new GameObject("Sounds").AddComponent<SoundsController>();
+            dog = new GameObject("Dog").AddComponent<DogBehaviour>();
+            GameObject go = new GameObject("Sticker");
+            sticker = go.AddComponent<ToggleAnimation>();
+            sticker.toggleAnimation = AddAnimation(go, new AnimationClip("Open", 0.3f), new AnimationClip("Close", 0.3f));
+            go.AddComponent<StickerRunCloser>().animation = sticker;
+        });
+        sticker.Toggle(false);
+        EngineHost.Run(0.5f, 0.1f);
+
+        dog.state = MovementState.Dig;
+        Assert.True(sticker.visible);
+        dog.state = MovementState.Run;
+        Assert.False(sticker.visible);
+    }
 }
