@@ -1,10 +1,14 @@
 using System;
 using System.IO;
+using System.Collections.Generic;
 using System.Text.RegularExpressions;
+using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// The shop and the wear, each game in its own process through the example (see StartTests).
+/// The shop and the wear, each game in its own process through the example (see StartTests); the
+/// crystals' label after an ad, in this process.
 /// </summary>
 public class ShopTests
 {
@@ -60,6 +64,32 @@ public class ShopTests
 
         Assert.Equal(6L + 4, Param(save, 2500));
         Assert.Equal(2L, Param(save, 2600));
+    }
+
+    [Fact]
+    public void AnAdsCrystalCountsUpOnTheCrystalsLabel()
+    {
+        EngineHost.Reset();
+        Application.persistentDataPath = StartTests.NewSave();
+        CrystalController crystals = null;
+        Text label = null;
+        EngineHost.LoadScene(() =>
+        {
+            GameObject db = new GameObject("DB");
+            db.AddComponent<SQLiteController>().Init();
+            db.AddComponent<DBController>();
+            label = new GameObject("CrystalsLabel").AddComponent<Text>();
+            crystals = new GameObject("Crystals").AddComponent<CrystalController>();
+            crystals.CrystalText = new List<Text> { label };
+        });
+        EngineHost.Run(0.1f, 0.02f);
+        Assert.Equal("6", label.text);
+
+        crystals.OnShowAD();
+        EngineHost.Run(1.5f, 0.02f);
+
+        Assert.Equal(7, crystals.Crystals);
+        Assert.Equal("7", label.text);
     }
 
     [Fact]
