@@ -260,7 +260,10 @@ public class AnimationUiTests
         EngineHost.LoadScene(() =>
         {
             new GameObject("Sounds").AddComponent<SoundsController>();
-            dog = new GameObject("Dog").AddComponent<DogBehaviour>();
+            // The dog stays asleep: only its state's event takes part.
+            GameObject asleep = new GameObject("Dog");
+            asleep.SetActive(false);
+            dog = DogBehaviour.instance = asleep.AddComponent<DogBehaviour>();
             GameObject go = new GameObject("Sticker");
             sticker = go.AddComponent<ToggleAnimation>();
             sticker.toggleAnimation = AddAnimation(go, new AnimationClip("Open", 0.3f), new AnimationClip("Close", 0.3f));

@@ -1,8 +1,12 @@
 using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Picking items up and selling the bag at home, each game in its own process through the example.
+/// Picking items up and selling the bag at home, each game in its own process through the example;
+/// an item's sale without its cost label, in this process.
 /// </summary>
 public class ItemsTests
 {
@@ -41,6 +45,38 @@ public class ItemsTests
         Assert.DoesNotContain("Exception", log);
         Assert.DoesNotContain(Bone, (string)StartTests.Read(save, "SELECT ObjectValue FROM DBParametrData WHERE ParamID = 2700"));
         Assert.Equal(before + 3 * 10, Money(save));
+    }
+
+    [Fact]
+    public void AnItemWithoutACostLabelSellsAndGoes()
+    {
+        EngineHost.Reset();
+        ItemBehaviour item = null;
+        EngineHost.LoadScene(() =>
+        {
+            // Only the item and what its sale reads take part; the others' object stays asleep.
+            GameObject controllers = new GameObject("Controllers");
+            controllers.SetActive(false);
+            DogBehaviour.instance = controllers.AddComponent<DogBehaviour>();
+            controllers.AddComponent<MapController>();
+            controllers.AddComponent<BuffController>();
+            controllers.AddComponent<WearController>();
+            controllers.AddComponent<MoneyController>().MoneyText = new List<Text>();
+            GameObject go = new GameObject("Bone");
+            go.AddComponent<Rigidbody2D>();
+            item = go.AddComponent<ItemBehaviour>();
+            item.SpriteRenderer = new GameObject("Sprite").AddComponent<SpriteRenderer>();
+            item.SpriteRenderer.transform.SetParent(go.transform, false);
+            item.PickupTrigger = new GameObject("Pickup");
+            item.PickupTrigger.transform.SetParent(go.transform, false);
+            item.price = 10;
+        });
+
+        item.StartCoroutine(item.ToGoldAsCoroutine());
+        EngineHost.Run(2f, 0.02f);
+
+        Assert.Equal(10, MoneyController.Instance.Money);
+        Assert.True(item == null, "the sold item is destroyed");
     }
 
     [Fact]
