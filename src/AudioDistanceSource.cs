@@ -34,9 +34,9 @@ public class AudioDistanceSource : MonoBehaviour {
 
     void Update() {
 
-        // A source that was disabled stops playing, so it is not re-enabled here until StartPlay
-        // runs.
-        if (!source.isPlaying) return;
+        // A source that was disabled stops playing; it is still followed here, so that it is
+        // enabled and played again when the dog comes back.
+        if (!source.isPlaying && source.enabled) return;
 
         float dist = Vector3.Distance(DogBehaviour.DOG_POS_IN_CURRENT_FRAME, transform.position);
 
@@ -47,7 +47,7 @@ public class AudioDistanceSource : MonoBehaviour {
         }
         else {
             if (dist < maxDistanceEnabled)
-                if (!source.enabled) source.enabled = true;
+                if (!source.enabled) { source.enabled = true; source.Play(); }
         }
 
         if (dist > maxDistance) {

@@ -132,10 +132,11 @@ public class AutoEatController : Singleton<AutoEatController>
         while (true)
         {
             float bar = foodController.Bar.Value;
-            if (bar >= 0.95f || moneyController.CanBuy(price) == false)
+            if (justFood || bar >= 0.95f || moneyController.CanBuy(price) == false)
             {
                 // Stopping between 0.5 and 4 s after the start sets justFood instead, so the eat
-                // animation keeps playing without further purchases until that window passes.
+                // animation keeps playing without further purchases until that window passes and
+                // the meal ends.
                 if ((System.DateTime.UtcNow - startTime).TotalSeconds > 0.5 
                     && (System.DateTime.UtcNow - startTime).TotalSeconds <= 4)
                 {

@@ -328,6 +328,7 @@ public class DeathContoller : Singleton<DeathContoller>
     {
         PlayerController.instance.Die();
         StopAllCoroutines();
+        waitCoroutine = false;
     }
 
     public void RestoreButtonClick()

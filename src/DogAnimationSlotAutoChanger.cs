@@ -27,9 +27,9 @@ public class DogAnimationSlotAutoChanger : MonoBehaviour
         CheckNeedCkeck();
         if (needCheck)
         {
-            // Uses the clip's duration, not the play time, folded into 3.6 s. Values from 1.3333
-            // to 3 s count as facing left.
-            float time = animation.state.GetCurrent(0).Animation.Duration;
+            // Uses the play time, folded into 3.6 s. Values from 1.3333 to 3 s count as facing
+            // left.
+            float time = animation.state.GetCurrent(0).TrackTime;
             time %= 3.6f;
             bool currentIsRight = !(time >= 1.3333f && time <= 3f);
             if (currentIsRight != isRightPlace)

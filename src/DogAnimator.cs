@@ -306,14 +306,17 @@ public class DogAnimator : MonoBehaviour
             AutoEatController.Instance.CreateMisk();
         }
 
-        // After Pi the skeleton is reinitialized, which resets its attachments. Handlers are added
-        // again, the paw attachment and facing are restored, and wear is reapplied.
+        // After Pi the skeleton is reinitialized, which keeps the built skeleton and its state, so
+        // the handlers are added once (removed first), the paw attachment and facing are restored,
+        // and wear is reapplied.
         if (trackEntry.animation.name.Equals("Pi"))
         {
             currentAnimator.AnimationName = null;
             currentAnimator.Initialize(false);
 
+            currentAnimator.state.Complete -= OnComplete;
             currentAnimator.state.Complete += OnComplete;
+            currentAnimator.state.End -= StateOnEnd;
             currentAnimator.state.End += StateOnEnd;
 
             var flipX = currentAnimator.skeleton.flipX;
@@ -340,8 +343,7 @@ public class DogAnimator : MonoBehaviour
 
             if (nextAnimation == DogAnimations.Pi)
             {
-                // Within 15 minutes of the last pee, idle is shown. Note that the queued animation
-                // is still assigned just below.
+                // Within 15 minutes of the last pee, idle is shown instead.
                 if (lastPeeAnimationTime.AddMinutes(15) < DateTime.UtcNow)
                 {
                     SoundsController.instance.PlayIdlePee();
@@ -349,6 +351,7 @@ public class DogAnimator : MonoBehaviour
                 else
                 {
                     ShowIdle(flipped);
+                    return;
                 }
             }
 
@@ -526,8 +529,10 @@ public class DogAnimator : MonoBehaviour
             return;
         }
         
-        // Forgets hidden-slot records before reapplying wear, so SetWear hides those slots again
-        // on this skeleton.
+        // Puts back the slots that wear hid and forgets their records before reapplying wear, so
+        // SetWear hides those slots again on this skeleton and records their real attachments.
+        foreach (KeyValuePair<string, Attachment> disabledSlot in disabledSlots)
+            currentAnimator.skeleton.FindSlot(disabledSlot.Key).attachment = disabledSlot.Value;
         disabledSlots.Clear();
         LoadWearAndSet();
 
@@ -552,23 +557,23 @@ public class DogAnimator : MonoBehaviour
                 }
                 else if (currentAnimator == fearAnimations)
                 {
-                    fearSkin.FindAttachmentsForSlot(baseAnimations.skeleton.FindSlotIndex(rEar.ToString()),
+                    fearSkin.FindAttachmentsForSlot(fearAnimations.skeleton.FindSlotIndex(rEar.ToString()),
                         attachments);
-                    fearSkin.FindAttachmentsForSlot(baseAnimations.skeleton.FindSlotIndex(lEar.ToString()),
+                    fearSkin.FindAttachmentsForSlot(fearAnimations.skeleton.FindSlotIndex(lEar.ToString()),
                         attachments2);
                 }
                 else if (currentAnimator == sleepAnimations)
                 {
-                    sleepSkin.FindAttachmentsForSlot(baseAnimations.skeleton.FindSlotIndex(rEar.ToString()),
+                    sleepSkin.FindAttachmentsForSlot(sleepAnimations.skeleton.FindSlotIndex(rEar.ToString()),
                         attachments);
-                    sleepSkin.FindAttachmentsForSlot(baseAnimations.skeleton.FindSlotIndex(lEar.ToString()),
+                    sleepSkin.FindAttachmentsForSlot(sleepAnimations.skeleton.FindSlotIndex(lEar.ToString()),
                         attachments2);
                 }
                 else if (currentAnimator == eatAnimations)
                 {
-                    eatSkin.FindAttachmentsForSlot(baseAnimations.skeleton.FindSlotIndex(rEar.ToString()),
+                    eatSkin.FindAttachmentsForSlot(eatAnimations.skeleton.FindSlotIndex(rEar.ToString()),
                         attachments);
-                    eatSkin.FindAttachmentsForSlot(baseAnimations.skeleton.FindSlotIndex(lEar.ToString()),
+                    eatSkin.FindAttachmentsForSlot(eatAnimations.skeleton.FindSlotIndex(lEar.ToString()),
                         attachments2);
                 }
 
@@ -632,10 +637,10 @@ public class DogAnimator : MonoBehaviour
 
         if (anim.Equals(DogAnimations.JetPack))
         {
-            (flipped ? jetPackJoyRideRight : jetPackJoyRideLeft).Play();
+            (flipX ? jetPackJoyRideRight : jetPackJoyRideLeft).Play();
         }
         
-        SkeletonAnimation oldAnimator = null;
+        SkeletonAnimation oldAnimator = currentAnimator;
         // On a skeleton change, the old one is hidden and the new one is initialized and hooked.
         // It inherits the facing, and wear is reapplied because the new skeleton has its own
         // slots.
@@ -652,8 +657,11 @@ public class DogAnimator : MonoBehaviour
             newAnimator.gameObject.SetActive(true);
             
             newAnimator.Initialize(false);
+            newAnimator.state.Start -= StateOnStart;
             newAnimator.state.Start += StateOnStart;
+            newAnimator.state.End -= StateOnEnd;
             newAnimator.state.End += StateOnEnd;
+            newAnimator.state.Complete -= OnComplete;
             newAnimator.state.Complete += OnComplete;
 
             if (oldAnimator != null)
@@ -870,8 +878,10 @@ public class DogAnimator : MonoBehaviour
             foreach (string disableSlot in wear.disableIfUsing)
             {
                 var slot = currentAnimator.skeleton.FindSlot(disableSlot);
-                // Expects every slot in disableIfUsing to have been stored by SetWear on the
-                // current skeleton.
+                // A slot missing on the current skeleton, or given back already by another wear,
+                // has nothing to put back.
+                if (slot == null || !disabledSlots.ContainsKey(slot.ToString()))
+                    continue;
                 slot.attachment = disabledSlots[slot.ToString()];
                 disabledSlots.Remove(slot.ToString());
             }
@@ -902,23 +912,23 @@ public class DogAnimator : MonoBehaviour
                 }
                 else if (currentAnimator == fearAnimations)
                 {
-                    fearSkin.FindAttachmentsForSlot(baseAnimations.skeleton.FindSlotIndex(rEar.ToString()),
+                    fearSkin.FindAttachmentsForSlot(fearAnimations.skeleton.FindSlotIndex(rEar.ToString()),
                         attachments);
-                    fearSkin.FindAttachmentsForSlot(baseAnimations.skeleton.FindSlotIndex(lEar.ToString()),
+                    fearSkin.FindAttachmentsForSlot(fearAnimations.skeleton.FindSlotIndex(lEar.ToString()),
                         attachments2);
                 }
                 else if (currentAnimator == sleepAnimations)
                 {
-                    sleepSkin.FindAttachmentsForSlot(baseAnimations.skeleton.FindSlotIndex(rEar.ToString()),
+                    sleepSkin.FindAttachmentsForSlot(sleepAnimations.skeleton.FindSlotIndex(rEar.ToString()),
                         attachments);
-                    sleepSkin.FindAttachmentsForSlot(baseAnimations.skeleton.FindSlotIndex(lEar.ToString()),
+                    sleepSkin.FindAttachmentsForSlot(sleepAnimations.skeleton.FindSlotIndex(lEar.ToString()),
                         attachments2);
                 }
                 else if (currentAnimator == eatAnimations)
                 {
-                    eatSkin.FindAttachmentsForSlot(baseAnimations.skeleton.FindSlotIndex(rEar.ToString()),
+                    eatSkin.FindAttachmentsForSlot(eatAnimations.skeleton.FindSlotIndex(rEar.ToString()),
                         attachments);
-                    eatSkin.FindAttachmentsForSlot(baseAnimations.skeleton.FindSlotIndex(lEar.ToString()),
+                    eatSkin.FindAttachmentsForSlot(eatAnimations.skeleton.FindSlotIndex(lEar.ToString()),
                         attachments2);
                 }
 
@@ -1075,7 +1085,7 @@ public class DogAnimator : MonoBehaviour
     }
 
     /// <summary>
-    /// Reinitializing drops the state's handlers, so they are added again.
+    /// Reinitializing keeps a built state and its handlers, so they are added once (removed first).
     /// </summary>
     public void ReinitCurrentAnimator()
     {
@@ -1084,7 +1094,9 @@ public class DogAnimator : MonoBehaviour
             currentAnimator.Initialize(false);
         }
         
+        currentAnimator.state.Complete -= OnComplete;
         currentAnimator.state.Complete += OnComplete;
+        currentAnimator.state.End -= StateOnEnd;
         currentAnimator.state.End += StateOnEnd;
     }
     

@@ -72,12 +72,11 @@ public class DogBehaviour : EventBehaviour {
         {
             if (_state != value)
             {
-                // A sound-loop stop is only considered when leaving Run, Climb, Idle or JumpDown.
-                // The inner test also requires the old state to be Dig, which can never hold
-                // inside this branch, so StopIdle is not reached from here.
+                // A sound-loop stop is only considered when leaving Run, Climb, Idle or JumpDown, and
+                // made when the new state is none of them nor Dig, which start their own loops.
                 if(_state == MovementState.Run || _state == MovementState.Climb || _state == MovementState.Idle || _state == MovementState.JumpDown)
                 {
-                    if ((value != MovementState.Run && _state != MovementState.Climb && _state != MovementState.Idle && _state == MovementState.Dig && _state != MovementState.JumpDown))
+                    if ((value != MovementState.Run && value != MovementState.Climb && value != MovementState.Idle && value != MovementState.Dig && value != MovementState.JumpDown))
                     {
                         SoundsController.instance.StopIdle();
                     }

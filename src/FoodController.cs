@@ -49,7 +49,7 @@ public class FoodController : Singleton<FoodController>
 
     /// <summary>
     /// Dig cost multiplier for each 10 units of depth. Example: depth 35 uses index 3, which is
-    /// 3.6.
+    /// 3.6; depth 90 or more uses the last.
     /// </summary>
     private float[] foodDegreesByPosition = new float[]
     {
@@ -235,7 +235,7 @@ public class FoodController : Singleton<FoodController>
         switch (dogBehaviour.state)
         {
             case MovementState.Dig:
-                return -GetDigK()/frequency;
+                return GetDigK()/frequency;
             case MovementState.Run:
                 if (SlowDogController.IsSlowDog())
                 {
@@ -244,7 +244,7 @@ public class FoodController : Singleton<FoodController>
                 }
                 return runK / frequency;
             case MovementState.Climb:
-                return -dogBehaviour.GetClimbFood() * 0.25f;
+                return dogBehaviour.GetClimbFood() * 0.25f;
             default:
                 return idleK / frequency;
         }
@@ -255,10 +255,10 @@ public class FoodController : Singleton<FoodController>
     {
         if (dogBehaviour._digObject != null)
         {
-            return Mathf.Max(1, foodDegreesByPosition[(int)(Mathf.Abs(dogBehaviour._digObject.Position.y) / 10)]);
+            return Mathf.Max(1, foodDegreesByPosition[Math.Min((int)(Mathf.Abs(dogBehaviour._digObject.Position.y) / 10), foodDegreesByPosition.Length - 1)]);
         }
 
-        return Mathf.Max(1,foodDegreesByPosition[(int)(Mathf.Abs(dogBehaviour.transform.position.y) / 10)]);
+        return Mathf.Max(1,foodDegreesByPosition[Math.Min((int)(Mathf.Abs(dogBehaviour.transform.position.y) / 10), foodDegreesByPosition.Length - 1)]);
     }
 
     private void OnUpgradeFood()
@@ -283,7 +283,12 @@ public class FoodController : Singleton<FoodController>
 
     public void Load()
     {
-        Load();
+        DBParametrData data = DBController.instance.GetParamData(700);
+
+        if (data != null)
+        {
+            SetFood(data.FloatValue, true);
+        }
     }
 
     /// <summary>

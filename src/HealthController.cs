@@ -193,11 +193,15 @@ public class HealthController : Singleton<HealthController>, Healthable
     }
 
     /// <summary>
-    /// Calls itself, so any call never returns and overflows the stack.
+    /// Sets the health saved under key 800, if any.
     /// </summary>
     public void Load()
     {
-        Load();
+        var data = DBController.Instance.GetParamData(800);
+        if (data != null)
+        {
+            SetHealth(data.FloatValue, true);
+        }
     }
 
 
@@ -228,12 +232,12 @@ public class HealthController : Singleton<HealthController>, Healthable
 
     /// <summary>
     /// Sign of depth is ignored; each 10 cells pick the next entry, e.g. depth -34 gives index 3,
-    /// damage 13. Depth 90 or more is past the table's end.
+    /// damage 13. Depth 90 or more takes the table's last entry.
     /// </summary>
     public static float GetDamageForFearDig(int depth)
     {
         depth = Mathf.Abs(depth);
-        return DAMAGE_FOR_FEARDIG[depth / 10];
+        return DAMAGE_FOR_FEARDIG[System.Math.Min(depth / 10, DAMAGE_FOR_FEARDIG.Length - 1)];
     }
 
     /// <summary>

@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -192,11 +193,11 @@ public class PlayerController : Singleton<PlayerController>
             return;
         }
 
-        float value = FoodController.Instance.Upgrader.GetMaxValue();
+        float value = FoodController.Instance.Upgrader.GetMaxValue() - FoodController.Instance.Value;
         Debug.Log("Food " + value);
 
-        // Price of a full refill; example: max 100 at 0.5 per unit costs 50.
-        int totalPrice = Mathf.RoundToInt(FoodController.Instance.Upgrader.GetMaxValue() * FoodController.Instance.homeEatPrice);
+        // Price of the food missing to the max; example: 40 missing at 0.5 per unit costs 20.
+        int totalPrice = Mathf.RoundToInt(value * FoodController.Instance.homeEatPrice);
         Debug.Log("Денег надо " + totalPrice);
 
         if (money < totalPrice)
@@ -295,17 +296,17 @@ public class PlayerController : Singleton<PlayerController>
         Save();
     }
 
-    private Coroutine poisonEffect;
+    private List<Coroutine> poisonEffects = new List<Coroutine>();
     public void SetPoison(float timeActive, float deltaTime, float damag)
     {
-        // Only the latest poison is tracked; starting a new one leaves any earlier one running
-        // untracked.
-        poisonEffect = StartCoroutine(PoisonActive(timeActive, deltaTime, damag));
+        // Every poison is tracked, so a new one runs beside an earlier one and both can be stopped.
+        poisonEffects.Add(StartCoroutine(PoisonActive(timeActive, deltaTime, damag)));
     }
 
     public void DeactivePoison()
     {
-        if(poisonEffect != null) StopCoroutine(poisonEffect);
+        foreach (Coroutine poisonEffect in poisonEffects) StopCoroutine(poisonEffect);
+        poisonEffects.Clear();
     }
 
     IEnumerator PoisonActive(float timeActive, float deltaTime, float damag)

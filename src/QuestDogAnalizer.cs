@@ -34,14 +34,12 @@ public class QuestDogAnalizer : MonoBehaviour
 
         if (dogBehaviour.state == MovementState.Run)
         {
-            // Distance is measured from this component's transform, while oldPos is first taken
-            // from dogTransform.
-            runStatistic += Vector3.Distance(oldPos, transform.position);
+            runStatistic += Vector3.Distance(oldPos, dogTransform.position);
         }
 
         if (dogBehaviour.state == MovementState.Fall)
         {
-            fallStatistic += Vector3.Distance(oldPos, transform.position);
+            fallStatistic += Vector3.Distance(oldPos, dogTransform.position);
         }
         else
         {
@@ -53,9 +51,8 @@ public class QuestDogAnalizer : MonoBehaviour
 
         if (fallStatistic > nextSendEventFall)
         {
-            // The threshold value itself is passed as progress, so one fall of 2.5 units reports 1
-            // and then 2.
-            AchievementEvents.OnProgressAdd.Call(AchievementConditionTypes.DOG_FALL, nextSendEventFall);
+            // Each unit passed is one of progress, so one fall of 2.5 units reports 1 and then 1.
+            AchievementEvents.OnProgressAdd.Call(AchievementConditionTypes.DOG_FALL, 1);
             nextSendEventFall++;
         }
 
@@ -67,6 +64,6 @@ public class QuestDogAnalizer : MonoBehaviour
             runStatistic--;
         }
 
-        oldPos = transform.position;
+        oldPos = dogTransform.position;
     }
 }

@@ -50,8 +50,7 @@ public class SleepTimer : MonoBehaviour
 
             energy.AddEnergy(GetEnergyForTick(energy), false);
 
-            // GetValueForFoodLost gives digging and climbing as negative and running and standing
-            // as positive; each is a loss.
+            // GetValueForFoodLost gives the loss of each state as a positive amount.
             float foodLost = Mathf.Abs(food.GetValueForFoodLost());
             if (foodLost > 0)
             {
