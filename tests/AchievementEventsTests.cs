@@ -16,6 +16,61 @@ public class AchievementEventsTests
         }
     }
 
+    public class ProgressListener : EventBehaviour
+    {
+        public float fall, run;
+
+        [ExEventHandler(typeof(AchievementEvents.OnProgressAdd))]
+        public void OnProgress(AchievementEvents.OnProgressAdd e)
+        {
+            if (e.type == AchievementConditionTypes.DOG_FALL) fall += e.value;
+            if (e.type == AchievementConditionTypes.DOG_RUN) run += e.value;
+        }
+    }
+
+    [Fact]
+    public void TheDogAnalizerCountsOneForEachUnitTheDogFallsOrRuns()
+    {
+        EngineHost.Reset();
+        typeof(EventDispatcher).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        DogBehaviour dog = null;
+        ProgressListener listener = null;
+        EngineHost.LoadScene(() =>
+        {
+            new GameObject("Sounds").AddComponent<SoundsController>();
+            // Only the dog's state and place are read: its object stays asleep.
+            GameObject dogObject = new GameObject("Dog");
+            dogObject.SetActive(false);
+            dog = dogObject.AddComponent<DogBehaviour>();
+            // The analizer on an object of its own, away from the dog.
+            QuestDogAnalizer analizer = new GameObject("Analizer").AddComponent<QuestDogAnalizer>();
+            analizer.transform.position = new Vector3(5, 5, 0);
+            analizer.dogBehaviour = dog;
+            analizer.dogTransform = dog.transform;
+            analizer.DeathContoller = dogObject.AddComponent<DeathContoller>();
+            listener = new GameObject("Listener").AddComponent<ProgressListener>();
+        });
+
+        // The dog stands a frame, then falls 2.5 units and runs 2.5 units, a tenth a frame: two units
+        // of progress each.
+        EngineHost.Step(0.02f);
+        dog.state = MovementState.Fall;
+        for (int i = 0; i < 25; i++)
+        {
+            dog.transform.position += Vector3.down * 0.1f;
+            EngineHost.Step(0.02f);
+        }
+        dog.state = MovementState.Run;
+        for (int i = 0; i < 25; i++)
+        {
+            dog.transform.position += Vector3.right * 0.1f;
+            EngineHost.Step(0.02f);
+        }
+
+        Assert.Equal(2f, listener.fall);
+        Assert.Equal(2f, listener.run);
+    }
+
     [Fact]
     public void ProgressOfItsConditionCompletesTheStage()
     {

@@ -35,14 +35,14 @@ public class SpineTests
     }
 
     [Fact]
-    public void DogAnimationSlotAutoChangerMovesTheWornGlassesToTheLeftSlotsForALeftFacingAnimation()
+    public void DogAnimationSlotAutoChangerMovesTheWornGlassesToTheLeftSlotsWhileTheTurnFacesLeft()
     {
         EngineHost.Reset();
         SkeletonAnimation dog = null;
         EngineHost.LoadScene(() =>
         {
             SkeletonDataAsset dogData = new SkeletonDataAsset { name = "Dog" };
-            dogData.GetSkeletonData(true).AddAnimation("Turn", 2f);
+            dogData.GetSkeletonData(true).AddAnimation("Turn", 3.6f);
             dogData.GetSkeletonData(true).AddSlot("Glasses", "Glasses_Round");
             dog = new GameObject("Dog").AddComponent<SkeletonAnimation>();
             dog.skeletonDataAsset = dogData;
@@ -56,10 +56,19 @@ public class SpineTests
         Assert.Equal("Glasses_Round", dog.skeleton.FindSlot("Glasses").attachment.Name);
         Assert.Null(dog.skeleton.FindSlot("GlassesLeft").attachment);
 
-        // Turn lasts 2 s, which the changer reads as facing left.
+        // The turn faces left from 1.3333 s to 3 s of its play.
         dog.AnimationName = "Turn";
         EngineHost.Step(0.1f);
+        Assert.Equal("Glasses_Round", dog.skeleton.FindSlot("Glasses").attachment.Name);
+        EngineHost.Run(1.4f, 0.1f);
         Assert.Null(dog.skeleton.FindSlot("Glasses").attachment);
+        Assert.Equal("Glasses_Round", dog.skeleton.FindSlot("GlassesLeft").attachment.Name);
+        EngineHost.Run(1.7f, 0.1f);
+        Assert.Equal("Glasses_Round", dog.skeleton.FindSlot("Glasses").attachment.Name);
+        Assert.Null(dog.skeleton.FindSlot("GlassesLeft").attachment);
+
+        // The second loop of the turn faces left again.
+        EngineHost.Run(1.8f, 0.1f);
         Assert.Equal("Glasses_Round", dog.skeleton.FindSlot("GlassesLeft").attachment.Name);
 
         dog.AnimationName = "Idle";

@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Threading;
+using UnityEngine;
 using Xunit;
 
 /// <summary>
@@ -27,6 +28,31 @@ public class StonesChestsTests
             Assert.True(game.WaitForExit(300000), "the game did not end");
             return log + error.Result;
         }
+    }
+
+    [Fact]
+    public void AStonesSoundFarFromTheDogIsOffAndComesBackWhenTheDogComesNear()
+    {
+        EngineHost.Reset();
+        AudioDistanceSource sound = null;
+        EngineHost.LoadScene(() =>
+        {
+            GameObject stone = new GameObject("RoundStone");
+            sound = stone.AddComponent<AudioDistanceSource>();
+            sound.source = stone.AddComponent<AudioSource>();
+            sound.maxDistance = 10;
+            sound.AutoPlayDisabled = true;
+        });
+
+        // Past 13 units the source is turned off; 4 units away it is on again at 0.6 of its volume.
+        DogBehaviour.DOG_POS_IN_CURRENT_FRAME = new Vector3(20, 0, 0);
+        sound.StartPlay(new AudioClip { name = "RockFall" });
+        Assert.False(sound.source.enabled);
+        DogBehaviour.DOG_POS_IN_CURRENT_FRAME = new Vector3(4, 0, 0);
+        EngineHost.Step(0.02f);
+
+        Assert.True(sound.source.enabled);
+        Assert.Equal(0.6f, sound.source.volume, 3);
     }
 
     [Fact]
