@@ -9,7 +9,7 @@ using Xunit;
 public class NeedsJobTests
 {
     [Fact]
-    public void ADogLowOnEnergySleepsAndTheWakeButtonWakesItAtTheKennelWithTheSleepCredited()
+    public void ADogLowOnEnergySleepsAndTheWakeButtonWakesItAtTheKennelWithTheSleepCreditedThenItEatsAtHomeForTheMissingFood()
     {
         string save = StartTests.NewGame();
         StartTests.Write(save, "UPDATE DBParametrData SET FloatValue = 5 WHERE ParamID = 600");
@@ -22,12 +22,15 @@ public class NeedsJobTests
 
         // Two hours asleep (the saved time of the sleep set back) credit 15 energy on the resume.
         StartTests.Write(save, "UPDATE DBParametrData SET DateTimeValue = datetime(DateTimeValue, '-2 hours') WHERE ParamID = 1100");
-        string log = StartTests.Play(save, "wait 1\ntap WakeUpButton\nwait 1\nquit\n");
+        // Awake, it eats at home: the few units of food missing at 100 gold a unit, of its 500.
+        string log = StartTests.Play(save, "wait 1\ntap WakeUpButton\nwait 1\ntap HomeEatButton\nwait 1\nquit\n");
 
         Assert.DoesNotContain("> nothing named WakeUpButton", log);
         Assert.Equal(0.0, StartTests.Param(save, 1100, "BoolValue"));
         Assert.InRange(StartTests.Param(save, 600), 19.5, 20.5);
         Assert.InRange(StartTests.Param(save, 900), 19.5, 20.5);
+        Assert.InRange(StartTests.Param(save, 200, "IntValue"), 1, 499);
+        Assert.True(StartTests.Param(save, 700) > 99, "the food is full");
     }
 
     [Fact]
