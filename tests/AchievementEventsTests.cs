@@ -29,15 +29,18 @@ public class AchievementEventsTests
     }
 
     [Fact]
-    public void TheDogAnalizerCountsOneForEachUnitTheDogFallsOrRuns()
+    public void TheDogAnalizerCountsOneForEachUnitTheDogFallsOrRunsAndTheRunsSoundStopsAtAJump()
     {
         EngineHost.Reset();
         typeof(EventDispatcher).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         DogBehaviour dog = null;
+        SoundsController sounds = null;
         ProgressListener listener = null;
         EngineHost.LoadScene(() =>
         {
-            new GameObject("Sounds").AddComponent<SoundsController>();
+            sounds = new GameObject("Sounds").AddComponent<SoundsController>();
+            for (int i = 0; i < sounds.IdleClips.Length; i++)
+                sounds.IdleClips[i] = new AudioClip { name = "Idle" + i };
             // Only the dog's state and place are read: its object stays asleep.
             GameObject dogObject = new GameObject("Dog");
             dogObject.SetActive(false);
@@ -69,6 +72,13 @@ public class AchievementEventsTests
 
         Assert.Equal(2f, listener.fall);
         Assert.Equal(2f, listener.run);
+
+        // The run's sound loop (played again as the run goes on) stops when the dog jumps back from a
+        // block it can't dig.
+        dog.state = MovementState.Run;
+        Assert.Contains(sounds.GetComponentsInChildren<AudioSource>(), source => source.isPlaying);
+        dog.state = MovementState.CancelDig;
+        Assert.DoesNotContain(sounds.GetComponentsInChildren<AudioSource>(), source => source.isPlaying);
     }
 
     [Fact]
