@@ -1,5 +1,8 @@
 using System;
+using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using System.Threading;
 using Xunit;
 
 /// <summary>
@@ -8,6 +11,29 @@ using Xunit;
 /// </summary>
 public class NeedsJobTests
 {
+    // The example, its lines typed once the game has loaded, one every `pause` seconds of the clock:
+    // a meal's first seconds are counted on the clock (DateTime.UtcNow), not in game time.
+    static string PlayPaced(string save, string[] lines, int pause)
+    {
+        using (Process game = StartTests.Start(save))
+        {
+            var error = game.StandardError.ReadToEndAsync();
+            string log = "", line;
+            while ((line = game.StandardOutput.ReadLine()) != null && line != "> loaded")
+                log += line + "\n";
+            foreach (string typed in lines)
+            {
+                game.StandardInput.WriteLine(typed);
+                game.StandardInput.Flush();
+                Thread.Sleep(pause);
+            }
+            game.StandardInput.Close();
+            log += game.StandardOutput.ReadToEnd();
+            Assert.True(game.WaitForExit(300000), "the game did not end");
+            return log + error.Result;
+        }
+    }
+
     [Fact]
     public void ADogLowOnEnergySleepsAndTheWakeButtonWakesItAtTheKennelWithTheSleepCreditedThenItEatsAtHomeForTheMissingFood()
     {
@@ -53,6 +79,19 @@ public class NeedsJobTests
 
         Assert.Equal(50.0, StartTests.Param(save, 200, "IntValue"));
         Assert.True(StartTests.Param(save, 700) < 60, "no food without its price");
+
+        // Game time running no faster than the clock: the first portion (100) is paid 2 s into the
+        // meal, after which the next (100) can't be, so the meal goes on unpaid until 4 s of the clock
+        // from its start, then ends (an eaten meal for the achievements; the dog may start the next)
+        // though the top-up (about 60) could be paid.
+        StartTests.Write(save, "UPDATE DBParametrData SET FloatValue = 60 WHERE ParamID = 700");
+        StartTests.Write(save, "UPDATE DBParametrData SET IntValue = 180 WHERE ParamID = 200");
+        string meals = "SELECT Progress FROM DBAchievementData WHERE AchievementGuid = 'achievement-MISK_EAT'";
+        double eaten = Convert.ToDouble(StartTests.Read(save, meals));
+        PlayPaced(save, Enumerable.Repeat("wait 0.5", 17).ToArray(), 700);
+
+        Assert.True(Convert.ToDouble(StartTests.Read(save, meals)) > eaten, "the meal ended");
+        Assert.True(StartTests.Param(save, 200, "IntValue") <= 80, "the first portion paid");
     }
 
     [Fact]
