@@ -116,9 +116,10 @@ public class EnemiesTests
         EngineHost.Reset();
         ShellEnemyBehaviour shell = null;
         GameObject wall = null;
+        PlayerController dog = null;
         EngineHost.LoadScene(() =>
         {
-            new GameObject("Dog").AddComponent<PlayerController>().transform.position = new Vector3(5, -2.6f, 0);
+            dog = new GameObject("Dog").AddComponent<PlayerController>();
             shell = new GameObject("Shell").AddComponent<ShellEnemyBehaviour>();
             shell.transform.position = new Vector3(2, -3, 0);
             shell.Rigidbody2D = shell.gameObject.AddComponent<Rigidbody2D>();
@@ -127,6 +128,8 @@ public class EnemiesTests
             wall.AddComponent<BoxCollider2D>().size = new Vector2(1, 1);
             wall.transform.position = new Vector3(3.5f, -3, 0);
         });
+        // Placed after its Awake, which may move it to the start with another test's database.
+        dog.transform.position = new Vector3(5, -2.6f, 0);
         shell.Start();
 
         Assert.True(shell.CheckObtacle());
