@@ -62,13 +62,13 @@ public static class ExPrefabSearcher
         // list.
         foreach(var item in list)
         {
-            var govVal = item.GetComponent<GuidForObject>();
-            if(govVal)
+            var guidForObject = item.GetComponent<GuidForObject>();
+            if(guidForObject)
             {
                 // Two objects with the same GUID make Add throw ArgumentException, which aborts
                 // the whole search.
-                currentSearchObject.Add(govVal.ItemGUID, item.gameObject);
-                if(!result && govVal.ItemGUID == guid)
+                currentSearchObject.Add(guidForObject.ItemGUID, item.gameObject);
+                if(!result && guidForObject.ItemGUID == guid)
                 {
                     result = item.gameObject;
                 }
@@ -118,11 +118,11 @@ public static class ExPrefabSearcher
 
         foreach(var item in list)
         {
-            var govVal = item.GetComponent<GuidForObject>();
-            if(govVal)
+            var guidForObject = item.GetComponent<GuidForObject>();
+            if(guidForObject)
             { 
-                currentSearchObject.Add(govVal.ItemGUID, item);
-                if(!result && govVal.ItemGUID == guid)
+                currentSearchObject.Add(guidForObject.ItemGUID, item);
+                if(!result && guidForObject.ItemGUID == guid)
                 {
                     result = item;
                 }

@@ -67,9 +67,9 @@ public static class PrefabSearcher
 
     private static bool IfGuidEquality(GameObject go, Guid g)
     {
-        GuidForObject gov = go.GetComponent<GuidForObject>();
+        GuidForObject guidForObject = go.GetComponent<GuidForObject>();
         // Unity's bool conversion treats a missing or destroyed GuidForObject as false.
-        return gov && gov.ItemGUID == g;
+        return guidForObject && guidForObject.ItemGUID == g;
     }
 
     private static bool IfGuidEquality(Component co, Guid g)
