@@ -161,7 +161,7 @@ public class DBController : Singleton<DBController>
 		SQLiteController.Instance.DropDB();
 
 		IEnumerable<ChunkData> chunks = SQOController.Instance.GetAllObjects<ChunkData>();
-		List<DBDataUBlock> newChunks = new List<DBDataUBlock>();
+		List<DBDataUBlock> newBlocks = new List<DBDataUBlock>();
 		int chunksCounter = 0;
 		foreach (ChunkData chunk in chunks)
 		{
@@ -191,7 +191,7 @@ public class DBController : Singleton<DBController>
 	                    newblock.Flags = (block as DBDataEmptyBLock).Flags;
 	                    newblock.RndSprites = (block as DBDataEmptyBLock).RndSprites;
 	                }
-	                newChunks.Add(newblock);
+	                newBlocks.Add(newblock);
 	            }
 	        }
 
@@ -202,7 +202,7 @@ public class DBController : Singleton<DBController>
 			chunksCounter++;
 		}
 		
-		foreach(DBDataUBlock block in newChunks)
+		foreach(DBDataUBlock block in newBlocks)
 			SQLiteController.Instance.AddObject<DBDataUBlock>(block);
 		
 		yield return null;
