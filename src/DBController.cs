@@ -887,8 +887,7 @@ public class DBController : Singleton<DBController>
     {
         version = version.Trim();
         version = version.Replace(".", string.Empty);
-        int value = int.Parse(version);
-        return value;
+        return int.Parse(version);
     }
 
     /// <summary>

@@ -53,8 +53,7 @@ public class SQLiteController : Singleton<SQLiteController>
                 Debug.Log("Database written");
             }
 
-            string databasePath = PathToWorkBD;
-            string connection = "URI=file:" + databasePath;
+            string connection = "URI=file:" + PathToWorkBD;
             dbcon = new SqliteConnection(connection);
             dbcon.Open();
 
@@ -195,8 +194,7 @@ public class SQLiteController : Singleton<SQLiteController>
                 cmd.Prepare();
                 // Relies on a count query; the all-rows SELECT returns the first column of the
                 // first row instead, and 0 when the table is empty.
-                int res = Convert.ToInt32(cmd.ExecuteScalar());
-                return res > 0;
+                return Convert.ToInt32(cmd.ExecuteScalar()) > 0;
             }
         }
         catch (Exception e)
