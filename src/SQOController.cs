@@ -189,7 +189,7 @@ public class SQOController : Singleton<SQOController>
 	public DBParametrData GetParamData(int param)
 	{
 		// Returns null when no row matches the parameter.
-		return _db.Query<DBParametrData>().Where(data => data.paramid == param).DefaultIfEmpty(null).First() as DBParametrData;
+		return _db.Query<DBParametrData>().Where(data => data.paramid == param).DefaultIfEmpty(null).First();
 	}
 
     public bool IsExistsAndFilled()
