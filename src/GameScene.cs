@@ -240,7 +240,7 @@ public static class GameScene
         Zone(Get<AutoEatController>(), 18);
         Zone(Get<AutoSleepController>(), 21);
         ItemPanelController panel = Get<ItemPanelController>();
-        for (int i = 0; i < 6; i++)
+        for (int i = 0; i < InventoryItemsController.MAX_ITEMS_IN_INVENTORY; i++)
         {
             panel.elements.Add((InventoryElement)Add(Make("Slot" + i, panel.gameObject, true), typeof(InventoryElement), false));
             panel.elements[i].slotNumber = i;
