@@ -161,7 +161,7 @@ public class DBController : Singleton<DBController>
 		SQLiteController.Instance.DropDB();
 
 		IEnumerable<ChunkData> chunks = SQOController.Instance.GetAllObjects<ChunkData>();
-		List<DBDataUBlock> newChunks = new List<DBDataUBlock>();
+		List<DBDataUBlock> newBlocks = new List<DBDataUBlock>();
 		int chunksCounter = 0;
 		foreach (ChunkData chunk in chunks)
 		{
@@ -191,7 +191,7 @@ public class DBController : Singleton<DBController>
 	                    newblock.Flags = (block as DBDataEmptyBLock).Flags;
 	                    newblock.RndSprites = (block as DBDataEmptyBLock).RndSprites;
 	                }
-	                newChunks.Add(newblock);
+	                newBlocks.Add(newblock);
 	            }
 	        }
 
@@ -202,7 +202,7 @@ public class DBController : Singleton<DBController>
 			chunksCounter++;
 		}
 		
-		foreach(DBDataUBlock block in newChunks)
+		foreach(DBDataUBlock block in newBlocks)
 			SQLiteController.Instance.AddObject<DBDataUBlock>(block);
 		
 		yield return null;
@@ -887,8 +887,7 @@ public class DBController : Singleton<DBController>
     {
         version = version.Trim();
         version = version.Replace(".", string.Empty);
-        int value = int.Parse(version);
-        return value;
+        return int.Parse(version);
     }
 
     /// <summary>
