@@ -102,7 +102,7 @@ public class BowlSpawner : MonoBehaviour
         if (!entries.Any())
             return;
 
-        bool hasDenominated = false;
+        bool hasExpired = false;
         for (var i = 0; i < entries.Count; i++)
         {
             currentLookBowlEntry = entries[i];
@@ -117,12 +117,12 @@ public class BowlSpawner : MonoBehaviour
                     currentLookBowlEntry.animator.Update(Time.deltaTime);
                     currentLookBowlEntry.animator.speed = 1;
 
-                    hasDenominated = true;
+                    hasExpired = true;
                 }
             }
         }
 
-        if (hasDenominated)
+        if (hasExpired)
             entries.RemoveAll(entry => entry.timer <= 0);
     }
 
