@@ -543,42 +543,42 @@ public class DogAnimator : MonoBehaviour
         {
             Slot rEar = currentAnimator.skeleton.FindSlot("Thor_png/rEar");
             Slot lEar = currentAnimator.skeleton.FindSlot("Thor_png/lEar");
-            List<Attachment> attachments = new List<Attachment>();
-            List<Attachment> attachments2 = new List<Attachment>();
+            List<Attachment> rEarAttachments = new List<Attachment>();
+            List<Attachment> lEarAttachments = new List<Attachment>();
 
             if (rEar != null && lEar != null)
             {
                 if (currentAnimator == baseAnimations)
                 {
                     baseSkin.FindAttachmentsForSlot(baseAnimations.skeleton.FindSlotIndex(rEar.ToString()),
-                        attachments);
+                        rEarAttachments);
                     baseSkin.FindAttachmentsForSlot(baseAnimations.skeleton.FindSlotIndex(lEar.ToString()),
-                        attachments2);
+                        lEarAttachments);
                 }
                 else if (currentAnimator == fearAnimations)
                 {
                     fearSkin.FindAttachmentsForSlot(fearAnimations.skeleton.FindSlotIndex(rEar.ToString()),
-                        attachments);
+                        rEarAttachments);
                     fearSkin.FindAttachmentsForSlot(fearAnimations.skeleton.FindSlotIndex(lEar.ToString()),
-                        attachments2);
+                        lEarAttachments);
                 }
                 else if (currentAnimator == sleepAnimations)
                 {
                     sleepSkin.FindAttachmentsForSlot(sleepAnimations.skeleton.FindSlotIndex(rEar.ToString()),
-                        attachments);
+                        rEarAttachments);
                     sleepSkin.FindAttachmentsForSlot(sleepAnimations.skeleton.FindSlotIndex(lEar.ToString()),
-                        attachments2);
+                        lEarAttachments);
                 }
                 else if (currentAnimator == eatAnimations)
                 {
                     eatSkin.FindAttachmentsForSlot(eatAnimations.skeleton.FindSlotIndex(rEar.ToString()),
-                        attachments);
+                        rEarAttachments);
                     eatSkin.FindAttachmentsForSlot(eatAnimations.skeleton.FindSlotIndex(lEar.ToString()),
-                        attachments2);
+                        lEarAttachments);
                 }
 
-                rEar.attachment = attachments.FirstOrDefault();
-                lEar.attachment = attachments2.FirstOrDefault();
+                rEar.attachment = rEarAttachments.FirstOrDefault();
+                lEar.attachment = lEarAttachments.FirstOrDefault();
             }
         }
         else
@@ -892,48 +892,48 @@ public class DogAnimator : MonoBehaviour
             SetWear(wear);
         }
         
-        WearBehaviour wear2 = WearController.Instance.GetUsedWears()
+        WearBehaviour earsHidingWear = WearController.Instance.GetUsedWears()
             .FirstOrDefault(behaviour => behaviour.disableEars);
-        if (wear2 == null)
+        if (earsHidingWear == null)
         {
             Slot rEar = currentAnimator.skeleton.FindSlot("Thor_png/rEar");
             Slot lEar = currentAnimator.skeleton.FindSlot("Thor_png/lEar");
-            List<Attachment> attachments = new List<Attachment>();
-            List<Attachment> attachments2 = new List<Attachment>();
+            List<Attachment> rEarAttachments = new List<Attachment>();
+            List<Attachment> lEarAttachments = new List<Attachment>();
 
             if (rEar != null && lEar != null)
             {
                 if (currentAnimator == baseAnimations)
                 {
                     baseSkin.FindAttachmentsForSlot(baseAnimations.skeleton.FindSlotIndex(rEar.ToString()),
-                        attachments);
+                        rEarAttachments);
                     baseSkin.FindAttachmentsForSlot(baseAnimations.skeleton.FindSlotIndex(lEar.ToString()),
-                        attachments2);
+                        lEarAttachments);
                 }
                 else if (currentAnimator == fearAnimations)
                 {
                     fearSkin.FindAttachmentsForSlot(fearAnimations.skeleton.FindSlotIndex(rEar.ToString()),
-                        attachments);
+                        rEarAttachments);
                     fearSkin.FindAttachmentsForSlot(fearAnimations.skeleton.FindSlotIndex(lEar.ToString()),
-                        attachments2);
+                        lEarAttachments);
                 }
                 else if (currentAnimator == sleepAnimations)
                 {
                     sleepSkin.FindAttachmentsForSlot(sleepAnimations.skeleton.FindSlotIndex(rEar.ToString()),
-                        attachments);
+                        rEarAttachments);
                     sleepSkin.FindAttachmentsForSlot(sleepAnimations.skeleton.FindSlotIndex(lEar.ToString()),
-                        attachments2);
+                        lEarAttachments);
                 }
                 else if (currentAnimator == eatAnimations)
                 {
                     eatSkin.FindAttachmentsForSlot(eatAnimations.skeleton.FindSlotIndex(rEar.ToString()),
-                        attachments);
+                        rEarAttachments);
                     eatSkin.FindAttachmentsForSlot(eatAnimations.skeleton.FindSlotIndex(lEar.ToString()),
-                        attachments2);
+                        lEarAttachments);
                 }
 
-                rEar.attachment = attachments.FirstOrDefault();
-                lEar.attachment = attachments2.FirstOrDefault();
+                rEar.attachment = rEarAttachments.FirstOrDefault();
+                lEar.attachment = lEarAttachments.FirstOrDefault();
             }
         }
         else
