@@ -1357,9 +1357,9 @@ public class DogBehaviour : EventBehaviour {
     /// </summary>
     IEnumerator AutoMoveXCoroutine(float speed, float pos, Action callback)
     {
-        // Despite its name, positivemove is true when the target lies to the LEFT (pos is smaller
-        // than x). It is used only as the overshoot test below.
-        bool positivemove = transform.position.x > pos;
+        // movingLeft is true when the target lies to the left (pos is smaller than x). It is used
+        // only as the overshoot test below.
+        bool movingLeft = transform.position.x > pos;
 
         float totalMoveX = Mathf.Abs(transform.position.x - pos);
         // This gives infinity when the hero already stands on pos. It is harmless in that case,
@@ -1372,7 +1372,7 @@ public class DogBehaviour : EventBehaviour {
 
         bool move = epsilonDelta;
 
-        // Unlike positivemove, this sign follows the real direction: 2.0 to 3.0 at speed 2 gives
+        // Like movingLeft, this sign follows the real direction: 2.0 to 3.0 at speed 2 gives
         // +2, and 2.0 to 1.0 gives -2.
         float targetMoveSpeed = pos > transform.position.x ? speed : -speed;
 
@@ -1421,7 +1421,7 @@ public class DogBehaviour : EventBehaviour {
 
             // This is the overshoot guard: the loop also stops if the hero has already passed pos,
             // for example after a large frame step.
-            if (positivemove && pos > transform.position.x || !positivemove && pos < transform.position.x)
+            if (movingLeft && pos > transform.position.x || !movingLeft && pos < transform.position.x)
             {
                 move = false;
             }
