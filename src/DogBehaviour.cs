@@ -1595,12 +1595,12 @@ public class DogBehaviour : EventBehaviour {
 
         // The surface block is read here once, and read again after the loop to redraw the hole
         // edges.
-        var db = Singleton<MapController>.Instance.getBC(_digObject.Position);
+        var digBlock = Singleton<MapController>.Instance.getBC(_digObject.Position);
 
-        if (db.IsTopDoor)
+        if (digBlock.IsTopDoor)
         {
-            db.Cast<TopBlockController>().SetHoleEdgeLeft(true);
-            db.Cast<TopBlockController>().SetHoleEdgeRight(true);
+            digBlock.Cast<TopBlockController>().SetHoleEdgeLeft(true);
+            digBlock.Cast<TopBlockController>().SetHoleEdgeRight(true);
             _digObject.TopShadow.gameObject.SetActive(false);
             _digObject.TopShadowMask.gameObject.SetActive(true);
         }
@@ -1647,7 +1647,7 @@ public class DogBehaviour : EventBehaviour {
 
         // Coordinates are captured before Destroy, as in the horizontal version.
         Vector2D deleteBlock = _digObject == null ? null : new Vector2D((int)Mathf.Abs(_digObject.Position.x), (int)Mathf.Abs(_digObject.Position.y));
-        var db2 = _digObject.Element;
+        var block = _digObject.Element;
         if ((bool)_digObject)
         {
             if (_digObject.ContainObject)
@@ -1695,10 +1695,10 @@ public class DogBehaviour : EventBehaviour {
         AutoMove_ItemInDigCheck();
         
 
-        if(db.IsTopDoor)
+        if(digBlock.IsTopDoor)
         {
-            db.Cast<TopBlockController>().UpdateHoleSprite();
-            db.Cast<TopBlockController>().DisableCollider();
+            digBlock.Cast<TopBlockController>().UpdateHoleSprite();
+            digBlock.Cast<TopBlockController>().DisableCollider();
         }
 
 
@@ -1708,7 +1708,7 @@ public class DogBehaviour : EventBehaviour {
             callback();
 
         if(deleteBlock != null)
-        Singleton<MapController>.Instance.DeleteAndSaveNeightBlocks(deleteBlock.x, deleteBlock.y, 1, db2);
+        Singleton<MapController>.Instance.DeleteAndSaveNeightBlocks(deleteBlock.x, deleteBlock.y, 1, block);
     }
 
     #endregion
