@@ -680,14 +680,14 @@ public class DogBehaviour : EventBehaviour {
                         // For an off-centre hit, the cell is estimated from the contact point,
                         // nudged 0.5 up and rounded to the nearer whole-number column. No damage
                         // is done if that cell is empty.
-                        Vector2 loner_pos = coll.contacts[0].point;
-                        loner_pos.x = Mathf.RoundToInt(loner_pos.x);
-                        loner_pos.y += 0.5f;
-                        if(loner_pos.x < coll.contacts[0].point.x && coll.contacts[0].point.x - loner_pos.x > loner_pos.x + 1 - coll.contacts[0].point.x)
+                        Vector2 contactCell = coll.contacts[0].point;
+                        contactCell.x = Mathf.RoundToInt(contactCell.x);
+                        contactCell.y += 0.5f;
+                        if(contactCell.x < coll.contacts[0].point.x && coll.contacts[0].point.x - contactCell.x > contactCell.x + 1 - coll.contacts[0].point.x)
                         {
-                            loner_pos.x += 1;
+                            contactCell.x += 1;
                         }
-                        var colBlock = Singleton<MapController>.Instance.getBC(loner_pos);
+                        var colBlock = Singleton<MapController>.Instance.getBC(contactCell);
                         if(colBlock.IsEmpty)
                         {
                             return;
@@ -792,19 +792,19 @@ public class DogBehaviour : EventBehaviour {
             if (IsGrounded() && rigidbody2D.velocity.y > -0.01f && rigidbody2D.velocity.y <= 0)
             {
                 SoundsController.instance.PlaySoundSecondary(AudioTypes.DOG__LANDED);
-                int x = Mathf.RoundToInt(Mathf.Abs((_lastSpeed * _lastSpeed) / Physics2D.gravity.y));
+                int fallCells = Mathf.RoundToInt(Mathf.Abs((_lastSpeed * _lastSpeed) / Physics2D.gravity.y));
 
                 // The fall height is capped at 14, so it cannot index past FallDamageForCells.
                 // That array must hold at least 15 entries.
-                if (x >= 15)
+                if (fallCells >= 15)
                 {
-                    x = 14;
+                    fallCells = 14;
                 }
 
-                if (x >= 4 && Singleton<BuffController>.Instance.CanDamageByStopFly())
+                if (fallCells >= 4 && Singleton<BuffController>.Instance.CanDamageByStopFly())
                 {
                     // Value is negative: the handler receives the change to apply, not an amount.
-                    DecreaseHealth(RequestHealthDecreaseArgs.RequstType.Drop, -Singleton<HealthController>.Instance.FallDamageForCells[x]);
+                    DecreaseHealth(RequestHealthDecreaseArgs.RequstType.Drop, -Singleton<HealthController>.Instance.FallDamageForCells[fallCells]);
                 }
 
                 state = MovementState.Idle;
