@@ -363,15 +363,15 @@ public class SleepController : Singleton<SleepController>
 
             if (DeathContoller.Instance.IsAlive == false) return;
 
-            DBParametrData data = DBController.Instance.GetParamData(1100);
-            DBParametrData data2 = DBController.Instance.GetParamData(1200);
+            DBParametrData sleepData = DBController.Instance.GetParamData(1100);
+            DBParametrData sleepHouseData = DBController.Instance.GetParamData(1200);
 
-            if (data != null)
+            if (sleepData != null)
             {
                 float RestorePerSecond = 0;
-                if (data2 != null && data.BoolValue == true)
+                if (sleepHouseData != null && sleepData.BoolValue == true)
                 {
-                    if (data2.BoolValue)
+                    if (sleepHouseData.BoolValue)
                     {
                         // Kennel sleep: on the first Init the full Sleep is replayed to restore
                         // the kennel state.
@@ -402,7 +402,7 @@ public class SleepController : Singleton<SleepController>
                         }
                     }
 
-                    if (data2.BoolValue == false)
+                    if (sleepHouseData.BoolValue == false)
                     {
                         if (DogBehaviour.instance.InAir())
                             dogAnimator.ShowIdle(dogAnimator.FlippedNow());
@@ -430,9 +430,9 @@ public class SleepController : Singleton<SleepController>
                     // Offline energy is rate times whole seconds since the last save; 600 s at 0.1
                     // per second gives 60. Before EnergyController loads, it is queued instead.
                     if (Singleton<EnergyController>.Instance.loaded)
-                        Singleton<EnergyController>.Instance.AddEnergy((RestorePerSecond * Mathf.Round((float)(DateTime.UtcNow - data.DateTimeValue).TotalSeconds)), false);
+                        Singleton<EnergyController>.Instance.AddEnergy((RestorePerSecond * Mathf.Round((float)(DateTime.UtcNow - sleepData.DateTimeValue).TotalSeconds)), false);
                     else
-                        Singleton<EnergyController>.Instance.AddEnergyInNextTimerIteration = (RestorePerSecond * Mathf.Round((float)(DateTime.UtcNow - data.DateTimeValue).TotalSeconds));
+                        Singleton<EnergyController>.Instance.AddEnergyInNextTimerIteration = (RestorePerSecond * Mathf.Round((float)(DateTime.UtcNow - sleepData.DateTimeValue).TotalSeconds));
                 }
 
                 if (notFirstInit == false)
