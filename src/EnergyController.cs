@@ -169,7 +169,7 @@ public class EnergyController : Singleton<EnergyController>
     /// </summary>
     public float GetSecondsForTimer()
     {
-            float cash = lostEnergyPerSecond / frequency;
+            float lost = lostEnergyPerSecond / frequency;
 
             float resInSec = sleepController.IsSleeping ? 
                                 (sleepController.IsSleepingHouse ? RES_IN_SEC / frequency : 
@@ -179,7 +179,7 @@ public class EnergyController : Singleton<EnergyController>
                                                              EnergyController.instance.IsUnderBoundaryValue(true) 
                                                              || FoodController.instance.IsUnderBoundaryValue(true) 
                                                              || HealthController.instance.IsUnderBoundaryValue() ?
-                                                                -cash * 0.6f : -cash);
+                                                                -lost * 0.6f : -lost);
          return ( Upgrader.GetMaxValue() - Value) / (resInSec * frequency);
     }
 
