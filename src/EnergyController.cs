@@ -137,11 +137,7 @@ public class EnergyController : Singleton<EnergyController>
             return;
         } 
         
-        TimeSpan t = DateTime.UtcNow - data.DateTimeValue;
-       
-        float value = data.FloatValue;             
-
-        SetEnergy(value, true);
+        SetEnergy(data.FloatValue, true);
         if (AddEnergyInNextTimerIteration != 0)
         {
             AddEnergy(AddEnergyInNextTimerIteration, false);
@@ -291,8 +287,6 @@ public class EnergyController : Singleton<EnergyController>
         }
 
         float summ = this.Value;
-
-        float start = summ;
 
         float max = Upgrader.GetMaxValue();
 

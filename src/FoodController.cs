@@ -99,8 +99,6 @@ public class FoodController : Singleton<FoodController>
     {
         if (!pause)
         {
-            SaveController saveController = SaveController.instance;
-
             DBParametrData data =
             DBController.instance.GetParamData(700);
 

@@ -37,7 +37,6 @@ public class HealthController : Singleton<HealthController>, Healthable
             throw new System.NullReferenceException("Bar");
         if(Upgrader == null)
             throw new System.NullReferenceException("Upgrader");
-        SaveController saveCont = SaveController.Instance;
         Upgrader.Load(HEALTH_U_KEY_ID);
         // Key 800 holds saved absolute health; with no saved row the hero starts full.
         var data = DBController.Instance.GetParamData(800);
