@@ -165,7 +165,7 @@ public class MoneyController : Singleton<MoneyController>, ICurrencyController
         var anim = moneyAnimationObjects.FirstOrDefault(text1 => !text1.gameObject.activeInHierarchy);
         if (anim == null)
         {
-            GameObject go = (GameObject)Instantiate(moneyAnimation);
+            GameObject go = Instantiate(moneyAnimation);
             go.transform.SetParent(UiCamera);
             go.transform.localScale = new Vector3(1, 1, 1);
             anim = go.transform.GetChild(0).GetComponent<TextMesh>();
