@@ -935,10 +935,10 @@ public class DogBehaviour : EventBehaviour {
         
         if (transform.position.y < 1)
         {
-            Vector2 mousePos = TouchBehaviour.Instance.delta.normalized;
-            if (mousePos.y > 0)
+            Vector2 swipeDirection = TouchBehaviour.Instance.delta.normalized;
+            if (swipeDirection.y > 0)
             {
-                vel = mousePos * ClimbSpeed;
+                vel = swipeDirection * ClimbSpeed;
             }
             else
             {
@@ -1613,10 +1613,10 @@ public class DogBehaviour : EventBehaviour {
                 // speed stays constant.
                 if(transform.position.y < 1.3)
                 {
-                    Vector2 mousePos = TouchBehaviour.Instance.delta.normalized;
-                    if (up && mousePos.y > 0)
+                    Vector2 swipeDirection = TouchBehaviour.Instance.delta.normalized;
+                    if (up && swipeDirection.y > 0)
                     {
-                        targetMoveSpeedV = mousePos * targetSpeed;
+                        targetMoveSpeedV = swipeDirection * targetSpeed;
                     }
                     else
                     {
