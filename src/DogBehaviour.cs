@@ -680,14 +680,14 @@ public class DogBehaviour : EventBehaviour {
                         // For an off-centre hit, the cell is estimated from the contact point,
                         // nudged 0.5 up and rounded to the nearer whole-number column. No damage
                         // is done if that cell is empty.
-                        Vector2 loner_pos = coll.contacts[0].point;
-                        loner_pos.x = Mathf.RoundToInt(loner_pos.x);
-                        loner_pos.y += 0.5f;
-                        if(loner_pos.x < coll.contacts[0].point.x && coll.contacts[0].point.x - loner_pos.x > loner_pos.x + 1 - coll.contacts[0].point.x)
+                        Vector2 contactCell = coll.contacts[0].point;
+                        contactCell.x = Mathf.RoundToInt(contactCell.x);
+                        contactCell.y += 0.5f;
+                        if(contactCell.x < coll.contacts[0].point.x && coll.contacts[0].point.x - contactCell.x > contactCell.x + 1 - coll.contacts[0].point.x)
                         {
-                            loner_pos.x += 1;
+                            contactCell.x += 1;
                         }
-                        var colBlock = Singleton<MapController>.Instance.getBC(loner_pos);
+                        var colBlock = Singleton<MapController>.Instance.getBC(contactCell);
                         if(colBlock.IsEmpty)
                         {
                             return;
@@ -792,19 +792,19 @@ public class DogBehaviour : EventBehaviour {
             if (IsGrounded() && rigidbody2D.velocity.y > -0.01f && rigidbody2D.velocity.y <= 0)
             {
                 SoundsController.instance.PlaySoundSecondary(AudioTypes.DOG__LANDED);
-                int x = Mathf.RoundToInt(Mathf.Abs((_lastSpeed * _lastSpeed) / Physics2D.gravity.y));
+                int fallCells = Mathf.RoundToInt(Mathf.Abs((_lastSpeed * _lastSpeed) / Physics2D.gravity.y));
 
                 // The fall height is capped at 14, so it cannot index past FallDamageForCells.
                 // That array must hold at least 15 entries.
-                if (x >= 15)
+                if (fallCells >= 15)
                 {
-                    x = 14;
+                    fallCells = 14;
                 }
 
-                if (x >= 4 && Singleton<BuffController>.Instance.CanDamageByStopFly())
+                if (fallCells >= 4 && Singleton<BuffController>.Instance.CanDamageByStopFly())
                 {
                     // Value is negative: the handler receives the change to apply, not an amount.
-                    DecreaseHealth(RequestHealthDecreaseArgs.RequstType.Drop, -Singleton<HealthController>.Instance.FallDamageForCells[x]);
+                    DecreaseHealth(RequestHealthDecreaseArgs.RequstType.Drop, -Singleton<HealthController>.Instance.FallDamageForCells[fallCells]);
                 }
 
                 state = MovementState.Idle;
@@ -935,10 +935,10 @@ public class DogBehaviour : EventBehaviour {
         
         if (transform.position.y < 1)
         {
-            Vector2 mousePos = TouchBehaviour.Instance.delta.normalized;
-            if (mousePos.y > 0)
+            Vector2 swipeDirection = TouchBehaviour.Instance.delta.normalized;
+            if (swipeDirection.y > 0)
             {
-                vel = mousePos * ClimbSpeed;
+                vel = swipeDirection * ClimbSpeed;
             }
             else
             {
@@ -1357,9 +1357,9 @@ public class DogBehaviour : EventBehaviour {
     /// </summary>
     IEnumerator AutoMoveXCoroutine(float speed, float pos, Action callback)
     {
-        // Despite its name, positivemove is true when the target lies to the LEFT (pos is smaller
-        // than x). It is used only as the overshoot test below.
-        bool positivemove = transform.position.x > pos;
+        // movingLeft is true when the target lies to the left (pos is smaller than x). It is used
+        // only as the overshoot test below.
+        bool movingLeft = transform.position.x > pos;
 
         float totalMoveX = Mathf.Abs(transform.position.x - pos);
         // This gives infinity when the hero already stands on pos. It is harmless in that case,
@@ -1372,7 +1372,7 @@ public class DogBehaviour : EventBehaviour {
 
         bool move = epsilonDelta;
 
-        // Unlike positivemove, this sign follows the real direction: 2.0 to 3.0 at speed 2 gives
+        // Like movingLeft, this sign follows the real direction: 2.0 to 3.0 at speed 2 gives
         // +2, and 2.0 to 1.0 gives -2.
         float targetMoveSpeed = pos > transform.position.x ? speed : -speed;
 
@@ -1421,7 +1421,7 @@ public class DogBehaviour : EventBehaviour {
 
             // This is the overshoot guard: the loop also stops if the hero has already passed pos,
             // for example after a large frame step.
-            if (positivemove && pos > transform.position.x || !positivemove && pos < transform.position.x)
+            if (movingLeft && pos > transform.position.x || !movingLeft && pos < transform.position.x)
             {
                 move = false;
             }
@@ -1595,12 +1595,12 @@ public class DogBehaviour : EventBehaviour {
 
         // The surface block is read here once, and read again after the loop to redraw the hole
         // edges.
-        var db = Singleton<MapController>.Instance.getBC(_digObject.Position);
+        var digBlock = Singleton<MapController>.Instance.getBC(_digObject.Position);
 
-        if (db.IsTopDoor)
+        if (digBlock.IsTopDoor)
         {
-            db.Cast<TopBlockController>().SetHoleEdgeLeft(true);
-            db.Cast<TopBlockController>().SetHoleEdgeRight(true);
+            digBlock.Cast<TopBlockController>().SetHoleEdgeLeft(true);
+            digBlock.Cast<TopBlockController>().SetHoleEdgeRight(true);
             _digObject.TopShadow.gameObject.SetActive(false);
             _digObject.TopShadowMask.gameObject.SetActive(true);
         }
@@ -1613,10 +1613,10 @@ public class DogBehaviour : EventBehaviour {
                 // speed stays constant.
                 if(transform.position.y < 1.3)
                 {
-                    Vector2 mousePos = TouchBehaviour.Instance.delta.normalized;
-                    if (up && mousePos.y > 0)
+                    Vector2 swipeDirection = TouchBehaviour.Instance.delta.normalized;
+                    if (up && swipeDirection.y > 0)
                     {
-                        targetMoveSpeedV = mousePos * targetSpeed;
+                        targetMoveSpeedV = swipeDirection * targetSpeed;
                     }
                     else
                     {
@@ -1647,7 +1647,7 @@ public class DogBehaviour : EventBehaviour {
 
         // Coordinates are captured before Destroy, as in the horizontal version.
         Vector2D deleteBlock = _digObject == null ? null : new Vector2D((int)Mathf.Abs(_digObject.Position.x), (int)Mathf.Abs(_digObject.Position.y));
-        var db2 = _digObject.Element;
+        var block = _digObject.Element;
         if ((bool)_digObject)
         {
             if (_digObject.ContainObject)
@@ -1695,10 +1695,10 @@ public class DogBehaviour : EventBehaviour {
         AutoMove_ItemInDigCheck();
         
 
-        if(db.IsTopDoor)
+        if(digBlock.IsTopDoor)
         {
-            db.Cast<TopBlockController>().UpdateHoleSprite();
-            db.Cast<TopBlockController>().DisableCollider();
+            digBlock.Cast<TopBlockController>().UpdateHoleSprite();
+            digBlock.Cast<TopBlockController>().DisableCollider();
         }
 
 
@@ -1708,7 +1708,7 @@ public class DogBehaviour : EventBehaviour {
             callback();
 
         if(deleteBlock != null)
-        Singleton<MapController>.Instance.DeleteAndSaveNeightBlocks(deleteBlock.x, deleteBlock.y, 1, db2);
+        Singleton<MapController>.Instance.DeleteAndSaveNeightBlocks(deleteBlock.x, deleteBlock.y, 1, block);
     }
 
     #endregion

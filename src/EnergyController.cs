@@ -137,11 +137,7 @@ public class EnergyController : Singleton<EnergyController>
             return;
         } 
         
-        TimeSpan t = DateTime.UtcNow - data.DateTimeValue;
-       
-        float value = data.FloatValue;             
-
-        SetEnergy(value, true);
+        SetEnergy(data.FloatValue, true);
         if (AddEnergyInNextTimerIteration != 0)
         {
             AddEnergy(AddEnergyInNextTimerIteration, false);
@@ -169,7 +165,7 @@ public class EnergyController : Singleton<EnergyController>
     /// </summary>
     public float GetSecondsForTimer()
     {
-            float cash = lostEnergyPerSecond / frequency;
+            float lost = lostEnergyPerSecond / frequency;
 
             float resInSec = sleepController.IsSleeping ? 
                                 (sleepController.IsSleepingHouse ? RES_IN_SEC / frequency : 
@@ -179,7 +175,7 @@ public class EnergyController : Singleton<EnergyController>
                                                              EnergyController.instance.IsUnderBoundaryValue(true) 
                                                              || FoodController.instance.IsUnderBoundaryValue(true) 
                                                              || HealthController.instance.IsUnderBoundaryValue() ?
-                                                                -cash * 0.6f : -cash);
+                                                                -lost * 0.6f : -lost);
          return ( Upgrader.GetMaxValue() - Value) / (resInSec * frequency);
     }
 
@@ -291,8 +287,6 @@ public class EnergyController : Singleton<EnergyController>
         }
 
         float summ = this.Value;
-
-        float start = summ;
 
         float max = Upgrader.GetMaxValue();
 
