@@ -24,10 +24,9 @@ public class CellPathfind : MonoBehaviour
 
     public void Init ()
     {
-        // The grid holds 52 columns by 90 rows, and these sizes are written out again in several
-        // methods below. Cell values are 0 for empty or missing, 1 for diggable and 2 for anything
-        // else.
-        pathfindMap = new byte[52, 90];
+        // The grid holds the map's 52 columns by 90 rows. Cell values are 0 for empty or missing, 1
+        // for diggable and 2 for anything else.
+        pathfindMap = new byte[MapController.MAP_WIDTH, MapController.MAP_HEIGTH];
         FullUpdateMap();
     }
 
@@ -36,9 +35,9 @@ public class CellPathfind : MonoBehaviour
         MapController map = Singleton<MapController>.Instance;
 
         BlockController newBlock = null;
-        for( int i = 0; i < 52; i++ )
+        for( int i = 0; i < MapController.MAP_WIDTH; i++ )
         {
-            for( int j = 0; j < 90; j++ )
+            for( int j = 0; j < MapController.MAP_HEIGTH; j++ )
             {
                 // The map stores depth as negative y, so row j is read from world y = -j. Every
                 // caller has to flip the sign of y the same way before indexing.
@@ -74,7 +73,7 @@ public class CellPathfind : MonoBehaviour
         for( int i = 0; i < path.Count - 1; i++ )
         {
             Vector2 p = path[i];
-            if( p.y + 1 <= 90 || pathfindMap[(int)p.x, (int)p.y + 1] == 0 )
+            if( p.y + 1 <= MapController.MAP_HEIGTH || pathfindMap[(int)p.x, (int)p.y + 1] == 0 )
             {
                 p.y -= groundMinus;
                 path[i] = p;
@@ -172,9 +171,9 @@ public class CellPathfind : MonoBehaviour
     {
         // Offsets that leave the 52 by 90 grid count as not matching, so the ring scan can run
         // past the edges.
-        if (startCell.x + xOffset < 0 || startCell.x + xOffset >= 52)
+        if (startCell.x + xOffset < 0 || startCell.x + xOffset >= MapController.MAP_WIDTH)
             return false;
-        if (startCell.y + yOffset < 0 || startCell.y + yOffset >= 90)
+        if (startCell.y + yOffset < 0 || startCell.y + yOffset >= MapController.MAP_HEIGTH)
             return false;
 
         return pathfindMap [startCell.x + xOffset, startCell.y + yOffset] == value &&
@@ -223,7 +222,7 @@ public class CellPathfind : MonoBehaviour
     {
         // Rings grow from 0 to 89, so the nearest diggable cell by ring distance wins. Ties are
         // settled by the scan order in FindDigableCell.
-        for( int i = 0; i < 90; i++ )
+        for( int i = 0; i < MapController.MAP_HEIGTH; i++ )
         {
             Vector2D v = FindDigableCell( new Vector2D( (int)pos.x, (int)pos.y ), i );
             if( v != null )
@@ -272,7 +271,7 @@ public class CellPathfind : MonoBehaviour
         for (int i = 0; i < path.Count; i++)
         {
             Vector2  p = path[i];
-            if( p.y + 1 <= 90 || pathfindMap [(int)p.x, (int)p.y + 1] == 0)
+            if( p.y + 1 <= MapController.MAP_HEIGTH || pathfindMap [(int)p.x, (int)p.y + 1] == 0)
             {
                 p.y -= groundMinus;
                 path[i] = p;
@@ -332,9 +331,9 @@ public class CellPathfind : MonoBehaviour
 
     private bool CanDigInside( Vector2 pos )
     {
-        if( pos.y + 1 >= 90 || pathfindMap[(int)pos.x, (int)pos.y + 1] == 1 )
+        if( pos.y + 1 >= MapController.MAP_HEIGTH || pathfindMap[(int)pos.x, (int)pos.y + 1] == 1 )
             return false;
-        if( pos.x + 1 < 52 && pathfindMap[(int)pos.x + 1, (int)pos.y]== 1  )
+        if( pos.x + 1 < MapController.MAP_WIDTH && pathfindMap[(int)pos.x + 1, (int)pos.y]== 1  )
             return true;
         if( pos.x - 1 > 0 && pathfindMap[(int)pos.x - 1, (int)pos.y] == 1  )
             return true;

@@ -413,7 +413,7 @@ public class FilledBlockController : BlockController
                 if (i == 0 && j == 0) continue;
                 // Grid bounds: x runs from 0 to 51. The y test skips any cell with y above 0, so
                 // only rows at or below 0 are examined.
-                if (i + Position.x < 0 || j + Position.y > 0 || i + Position.x >= 52 || j + Position.y >= 90) continue;
+                if (i + Position.x < 0 || j + Position.y > 0 || i + Position.x >= MapController.MAP_WIDTH || j + Position.y >= MapController.MAP_HEIGTH) continue;
                 var n = MapController.Instance.getBC(
                     new Vector2(Position.x + i, Position.y + j));
 

@@ -39,7 +39,7 @@ public class Map : Singleton<Map>
 	/// <summary>
 	/// Карта расположения блоков на сцене
 	/// </summary>
-	private BlockController[,] blockMap = new BlockController[52, 91];
+	private BlockController[,] blockMap = new BlockController[MapController.MAP_WIDTH, MapController.MAP_HEIGTH + 1];
 
 	[Space(10)]
 
@@ -87,8 +87,8 @@ public class Map : Singleton<Map>
 	/// ignores any size set through SetSize.
 	/// </summary>
 	private void CheckAllBlocksNeighbours() {
-		for (var i = 0; i < 52; i++) {
-			for (var j = 0; j < 90; j++) {
+		for (var i = 0; i < MapController.MAP_WIDTH; i++) {
+			for (var j = 0; j < MapController.MAP_HEIGTH; j++) {
 				GetBlockController(i, j).CheckNeighbours();
 			}
 		}
@@ -214,11 +214,11 @@ public class Map : Singleton<Map>
 	/// whatever SetSize allocated.
 	/// </summary>
 	public BlockController GetBlockController(int i, int j) {
-		if (j < 0 || j > 90) {
+		if (j < 0 || j > MapController.MAP_HEIGTH) {
 			return null;
 		}
 
-		if (i < 0 || i >= 52) {
+		if (i < 0 || i >= MapController.MAP_WIDTH) {
 			return null;
 		}
 
@@ -308,7 +308,7 @@ public class Map : Singleton<Map>
 		for (var i = startX; i < endX; i++) {
 			for (var j = startY; j >= endY; j--) {
 				// Skips rows 90 and below the grid, but -j under 0 still throws on the array.
-				if (-j >= 90) continue;
+				if (-j >= MapController.MAP_HEIGTH) continue;
 				if (excludeY.Contains(j)) continue;
 
 				BlockController c = null;

@@ -100,13 +100,13 @@ public class StonesController : Singleton<StonesController>, ISaveObjectOnPause
                     array = stonesUnderGroundThird;
                     break;
             }
-            for (var k = 0; k < 52; k++)
+            for (var k = 0; k < MapController.MAP_WIDTH; k++)
             {
                 var square = (GameObject)Instantiate(SquareStoneUnderMap);
                 // Each stonesUnderGround array needs at least 52 entries, and each entry must be a
                 // valid index into SquareStoneUnderMapSprites.
                 square.GetComponent<SpriteRenderer>().sprite = SquareStoneUnderMapSprites[array[k]];
-                square.transform.position = new Vector3(k, -i - 90);
+                square.transform.position = new Vector3(k, -i - MapController.MAP_HEIGTH);
             }
         }
     }
@@ -198,7 +198,7 @@ public class StonesController : Singleton<StonesController>, ISaveObjectOnPause
         // startY 10, endY 20 and 0.25 give 52 * 10 * 0.25 = 130. Values above 1 are an absolute
         // count. Exactly 0, exactly 1 or a negative value takes every candidate.
         if (percentage < 1 && percentage > 0) {
-            count = (int)((52 * (endY - startY)) * percentage);
+            count = (int)((MapController.MAP_WIDTH * (endY - startY)) * percentage);
         } else if (percentage > 1) {
             count = (int)percentage;
         } else {
@@ -206,7 +206,7 @@ public class StonesController : Singleton<StonesController>, ISaveObjectOnPause
         }
 
         // Only blocks that are digable and hold no item are candidates.
-        var listToShake = Singleton<Map>.Instance.GetBlocks(0, 52, -startY, -endY, new List<int>(),
+        var listToShake = Singleton<Map>.Instance.GetBlocks(0, MapController.MAP_WIDTH, -startY, -endY, new List<int>(),
                 delegate(BlockController b) { return b.IsDigable && !b.IsContainItem; });
 
         // Only the first count slots are shuffled, which is all the loop below reads.
