@@ -814,7 +814,7 @@ public class MapController : Singleton<MapController>
 
         // Returning 96 gives the caller the final loading progress value. Hole sprites and
         // autosave start only after this yield.
-        yield return (object) 96;
+        yield return 96;
         CheckHoles();
         Singleton<DBController>.Instance.StartAutoSave();
     }
@@ -1397,12 +1397,12 @@ public class MapController : Singleton<MapController>
         // down.
         if (Mathf.Approximately(position.y, 0))
         {
-            digOrigin = (TopBlockController)Singleton<Map>.Instance.Init<TopBlockController>(position);
+            digOrigin = Singleton<Map>.Instance.Init<TopBlockController>(position);
             updateSprite = direction == Direction.Down;
         }
         else
         {
-            digOrigin = (EmptyBlockController)Singleton<Map>.Instance.Init<EmptyBlockController>(position);
+            digOrigin = Singleton<Map>.Instance.Init<EmptyBlockController>(position);
         }
         SetEmptyBlock(position, digOrigin, updateSprite);
         
@@ -1569,11 +1569,11 @@ public class MapController : Singleton<MapController>
         // A block is at the surface when its world Y is exactly 0.
         if (current.transform.position.y == 0)
         {
-            clone = (TopBlockController)Singleton<Map>.Instance.Init<TopBlockController>((Vector2) current.transform.position);
+            clone = Singleton<Map>.Instance.Init<TopBlockController>((Vector2) current.transform.position);
         }
         else
         {
-            clone = (EmptyBlockController)Singleton<Map>.Instance.Init<EmptyBlockController>((Vector2) current.transform.position);
+            clone = Singleton<Map>.Instance.Init<EmptyBlockController>((Vector2) current.transform.position);
         }
         MapController.Instance.SetEmptyBlock((Vector2)current.transform.position, clone, updateSprite);
         if (wihAddToDB)
@@ -1751,7 +1751,7 @@ public class MapController : Singleton<MapController>
         }
         // Bottom and side border cells are never destroyed, and admin stones are never destroyed.
         // The row passed to IsBottomBorder is the negated world Y.
-        if (current != null && !IsBottomBorder((int)-(y + j)) && !IsSideBorder((int)(x + i)))
+        if (current != null && !IsBottomBorder(-(y + j)) && !IsSideBorder(x + i))
         {
             BlockController nc = current;
             if (current.ContainType == ContainObjectType.AdminStone)
@@ -2042,7 +2042,7 @@ public class MapController : Singleton<MapController>
         // A random variant from Rev1 to Rev3 is picked, since Range excludes 3. Rev4 is never
         // chosen here, but an existing Rev4 is kept.
         if (randomRevddFlags == 0)
-            randomRevddFlags = (SpriteFlags)((int) SpriteFlags.Rev1 << (int)Random.Range(0, 3));
+            randomRevddFlags = (SpriteFlags)((int) SpriteFlags.Rev1 << Random.Range(0, 3));
 
         flags |= randomRevddFlags;
 

@@ -722,7 +722,7 @@ public class ShellEnemyBehaviour : AbstractEnemyBehaviour
         // first.
         AutoMove_MovePartCheck();
 
-        BlockController c1 = (BlockController)MapController.Instance.getBC(transform.position);
+        BlockController c1 = MapController.Instance.getBC(transform.position);
         if (c1 != null && c1.IsTopDoor)
             ((TopBlockController)c1).UpdateHoleSprite();
 
@@ -827,7 +827,7 @@ public class ShellEnemyBehaviour : AbstractEnemyBehaviour
 
             wantedBlock = block.Position;
 
-            _digObject = (FilledBlockController)block;
+            _digObject = block;
             if (_digObject)
             {
                 if (_digObject.IsDigable)

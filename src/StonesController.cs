@@ -102,7 +102,7 @@ public class StonesController : Singleton<StonesController>, ISaveObjectOnPause
             }
             for (var k = 0; k < MapController.MAP_WIDTH; k++)
             {
-                var square = (GameObject)Instantiate(SquareStoneUnderMap);
+                var square = Instantiate(SquareStoneUnderMap);
                 // Each stonesUnderGround array needs at least 52 entries, and each entry must be a
                 // valid index into SquareStoneUnderMapSprites.
                 square.GetComponent<SpriteRenderer>().sprite = SquareStoneUnderMapSprites[array[k]];

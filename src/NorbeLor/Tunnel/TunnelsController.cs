@@ -131,7 +131,7 @@ namespace NorbeLor.Tunnel
         public GameObject Spawn(Vector2 pos)
         {
             // Spawned gates are parented to the manager and activated, which runs their OnEnable.
-            var instance = (GameObject)GameObject.Instantiate(prefab);
+            var instance = GameObject.Instantiate(prefab);
             instance.transform.SetParent(this.transform);
             instance.transform.position = pos;
             instance.SetActive(true);
