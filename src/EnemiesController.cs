@@ -266,8 +266,7 @@ public class EnemiesController : MonoBehaviour
         IVector2 onePos = new IVector2(pos);
         // The Vector2 is rounded while stored positions were truncated, so negative or fractional
         // inputs can land on different cells.
-        var contain = cellsOfIncellEnemies.Any(vector2 => vector2.PositionX == onePos.x && vector2.PositionY == onePos.y);
-        return contain;
+        return cellsOfIncellEnemies.Any(vector2 => vector2.PositionX == onePos.x && vector2.PositionY == onePos.y);
     }
 
     public void SetIncellEnemyToBlock(Vector2 pos)

@@ -100,9 +100,7 @@ public class FilledBlockController : BlockController
     {
         base.LoadFromXElement(element);
 
-        DBDataUBlock tempElem = element;
-
-        IsDigable = tempElem.IsDigable;
+        IsDigable = element.IsDigable;
 
 
         // Only the surface row gets shadow and grass. The x coordinate modulo the sprite count

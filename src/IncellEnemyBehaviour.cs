@@ -355,8 +355,7 @@ public class IncellEnemyBehaviour : AbstractEnemyBehaviour
             return null;
         }
 
-        var b = col.GetComponent<BlockController>();
-        return b;
+        return col.GetComponent<BlockController>();
     }
 
     public override void Save(bool full)

@@ -355,10 +355,9 @@ public class LightController : Singleton<LightController>
     /// <returns></returns>
     public bool IsActiveTorchNearPlayer(Vector2 pos)
     {
-        var result = LightsWithR.Any(light => {
+        return LightsWithR.Any(light => {
             return Vector2.Distance(light.transform.position, pos) <= light.Range;
         });
-        return result;
     }
 
     /// <summary>

@@ -146,8 +146,7 @@ public class MapController : Singleton<MapController>
                 switch (template.GetTileValue(i, j))
                 {
                     case GenerateTemplateDesignations.I:
-                        ItemCountEntry g = GetRandomItemForLayer(layer, true);
-                        DrawItem(g.item.gameObject, x + i, y + j);
+                        DrawItem(GetRandomItemForLayer(layer, true).item.gameObject, x + i, y + j);
                         usedItems[layer]++;
                         break;
                     case GenerateTemplateDesignations.C:
@@ -235,7 +234,7 @@ public class MapController : Singleton<MapController>
 
     public void DrawItem(GameObject item, int x, int y)
     {
-        ItemBehaviour itemInBlock = Singleton<ItemsController>.Instance.SpawnItem(((FilledBlockController)Singleton<Map>.Instance.GetBlockController(x, y)), item);
+        Singleton<ItemsController>.Instance.SpawnItem(((FilledBlockController)Singleton<Map>.Instance.GetBlockController(x, y)), item);
     }
 
     public void DrawItem(GameObject item, FilledBlockController block)

@@ -462,8 +462,7 @@ public class ShellEnemyBehaviour : AbstractEnemyBehaviour
             return null;
 
 
-        var block = otherObject.GetComponent<BlockController>();
-        return block;
+        return otherObject.GetComponent<BlockController>();
     }
 
     /// <summary>
@@ -816,9 +815,7 @@ public class ShellEnemyBehaviour : AbstractEnemyBehaviour
 
             wantedBlock = block.Position;
             // A true result aborts the dig and freezes the enemy in place.
-            bool b = EnemiesController.Instance.IsBlockDigable(block.Position, false);
-
-            if (b)
+            if (EnemiesController.Instance.IsBlockDigable(block.Position, false))
             {
                 wantedBlock = Vector2.zero;
                 Rigidbody2D.isKinematic = true;
@@ -847,9 +844,7 @@ public class ShellEnemyBehaviour : AbstractEnemyBehaviour
         if (direction == Direction.Down)
         {
             wantedBlock = block.Position;
-            bool b = EnemiesController.Instance.IsBlockDigable(block.Position, false);
-
-            if (b)
+            if (EnemiesController.Instance.IsBlockDigable(block.Position, false))
             {
                 wantedBlock = Vector2.zero;
                 Rigidbody2D.isKinematic = true;
