@@ -1962,33 +1962,33 @@ public class MapController : Singleton<MapController>
     {
         Vector2 blockController_pos = blockController.Position;
 
-        BlockController nGetter = getBC(blockController_pos + directionVectors[Direction.Up]);
-        BlockController nGetterAlt = getBC(blockController_pos + directionVectors[Direction.Left]);
-        BlockController nGetterAlt2 = getBC(blockController_pos + directionVectors[Direction.UpLeft]);
+        BlockController vertical = getBC(blockController_pos + directionVectors[Direction.Up]);
+        BlockController horizontal = getBC(blockController_pos + directionVectors[Direction.Left]);
+        BlockController diagonal = getBC(blockController_pos + directionVectors[Direction.UpLeft]);
         blockController.SetLeftTopFill(
-            nGetter != null && nGetter.IsEmpty && nGetterAlt != null && nGetterAlt.IsEmpty && nGetterAlt2 != null &&
-            nGetterAlt2.IsEmpty);
+            vertical != null && vertical.IsEmpty && horizontal != null && horizontal.IsEmpty && diagonal != null &&
+            diagonal.IsEmpty);
 
-        nGetter = getBC(blockController_pos + directionVectors[Direction.Up]);
-        nGetterAlt = getBC(blockController_pos + directionVectors[Direction.Right]);
-        nGetterAlt2 = getBC(blockController_pos + directionVectors[Direction.UpRight]);
+        vertical = getBC(blockController_pos + directionVectors[Direction.Up]);
+        horizontal = getBC(blockController_pos + directionVectors[Direction.Right]);
+        diagonal = getBC(blockController_pos + directionVectors[Direction.UpRight]);
         blockController.SetRightTopFill(
-            nGetter != null && nGetter.IsEmpty && nGetterAlt != null && nGetterAlt.IsEmpty && nGetterAlt2 != null &&
-            nGetterAlt2.IsEmpty);
+            vertical != null && vertical.IsEmpty && horizontal != null && horizontal.IsEmpty && diagonal != null &&
+            diagonal.IsEmpty);
 
-        nGetter = getBC(blockController_pos + directionVectors[Direction.Down]);
-        nGetterAlt = getBC(blockController_pos + directionVectors[Direction.Left]);
-        nGetterAlt2 = getBC(blockController_pos + directionVectors[Direction.DownLeft]);
+        vertical = getBC(blockController_pos + directionVectors[Direction.Down]);
+        horizontal = getBC(blockController_pos + directionVectors[Direction.Left]);
+        diagonal = getBC(blockController_pos + directionVectors[Direction.DownLeft]);
         blockController.SetLeftBottomFill(
-            nGetter != null && nGetter.IsEmpty && nGetterAlt != null && nGetterAlt.IsEmpty && nGetterAlt2 != null &&
-            nGetterAlt2.IsEmpty);
+            vertical != null && vertical.IsEmpty && horizontal != null && horizontal.IsEmpty && diagonal != null &&
+            diagonal.IsEmpty);
 
-        nGetter = getBC(blockController_pos + directionVectors[Direction.Down]);
-        nGetterAlt = getBC(blockController_pos + directionVectors[Direction.Right]);
-        nGetterAlt2 = getBC(blockController_pos + directionVectors[Direction.DownRight]);
+        vertical = getBC(blockController_pos + directionVectors[Direction.Down]);
+        horizontal = getBC(blockController_pos + directionVectors[Direction.Right]);
+        diagonal = getBC(blockController_pos + directionVectors[Direction.DownRight]);
         blockController.SetRightBottomFill(
-            nGetter != null && nGetter.IsEmpty && nGetterAlt != null && nGetterAlt.IsEmpty && nGetterAlt2 != null &&
-            nGetterAlt2.IsEmpty);
+            vertical != null && vertical.IsEmpty && horizontal != null && horizontal.IsEmpty && diagonal != null &&
+            diagonal.IsEmpty);
     }
 
     private void SetSpriteForEmptyBlock(EmptyBlockController blockController, bool randomRev = false)
