@@ -1058,12 +1058,12 @@ public class MapController : Singleton<MapController>
             // In the tutorial map only the top 8 rows exist. Columns 17 to 23 stay open at the
             // surface, framed by admin stone columns 16 and 24 down to row 4, over a solid admin
             // floor on rows 5 to 7.
-            bool z = j == tilesBeforeChange;
-            if (z)
+            bool layerChanged = j == tilesBeforeChange;
+            if (layerChanged)
             {
                 curLayer++;
                 layer = layers[curLayer];
-                z = lastType != layer.type;
+                layerChanged = lastType != layer.type;
                 lastType = layer.type;
                 tilesBeforeChange = layer.endDepth + 1;
             }
@@ -2007,11 +2007,11 @@ public class MapController : Singleton<MapController>
 
     public Sprite GetUpdatedSpriteForBlock(EmptyBlockController blockController, out SpriteFlags flags, bool randomRev = false)
     {
-        SpriteFlags randomRevddFlags = 0;
-        SpriteFlags spriteName = blockController.GetSpriteName().StringToSpriteFlags();
+        SpriteFlags revFlags = 0;
+        SpriteFlags spriteNameFlags = blockController.GetSpriteName().StringToSpriteFlags();
 
         if (!randomRev)
-            randomRevddFlags = spriteName & 
+            revFlags = spriteNameFlags & 
                 (SpriteFlags.Rev1 | SpriteFlags.Rev2 | SpriteFlags.Rev3 | SpriteFlags.Rev4);
 
         flags = 0;
@@ -2040,10 +2040,10 @@ public class MapController : Singleton<MapController>
 
         // A random variant from Rev1 to Rev3 is picked, since Range excludes 3. Rev4 is never
         // chosen here, but an existing Rev4 is kept.
-        if (randomRevddFlags == 0)
-            randomRevddFlags = (SpriteFlags)((int) SpriteFlags.Rev1 << Random.Range(0, 3));
+        if (revFlags == 0)
+            revFlags = (SpriteFlags)((int) SpriteFlags.Rev1 << Random.Range(0, 3));
 
-        flags |= randomRevddFlags;
+        flags |= revFlags;
 
         Sprite tmpSprite;
         // An unknown flag mix gives a null sprite. SetSpriteForEmptyBlock falls back to clearing
