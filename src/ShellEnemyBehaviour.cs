@@ -952,82 +952,82 @@ public class ShellEnemyBehaviour : AbstractEnemyBehaviour
         {
             case Direction.Down:
 
-                // b1 is the side neighbour and b the one above it; they decide inner borders and
-                // which top corners are filled.
-                BlockController b1 = map.getBC((_digObject.Position - Vector2.right));
-                BlockController b = map.getBC((_digObject.Position + new Vector2(-1, 1)));
+                // sideBlock is the side neighbour and cornerBlock the one above it; they decide
+                // inner borders and which top corners are filled.
+                BlockController sideBlock = map.getBC((_digObject.Position - Vector2.right));
+                BlockController cornerBlock = map.getBC((_digObject.Position + new Vector2(-1, 1)));
 
-                if (b1 != null && b != null)
-                    if (!b.IsEmpty)
+                if (sideBlock != null && cornerBlock != null)
+                    if (!cornerBlock.IsEmpty)
                         _digMovePartScript.SetTopLeftInnerBorder();
 
-                if (b1 == null || b1.IsEmpty)
+                if (sideBlock == null || sideBlock.IsEmpty)
                     _digObject.SetLeftTopFill(false);
 
-                if (b1 != null && !b1.IsEmpty)
-                    if (b == null || b.IsEmpty)
-                        ((FilledBlockController)b1).SetRightTopFill(false);
+                if (sideBlock != null && !sideBlock.IsEmpty)
+                    if (cornerBlock == null || cornerBlock.IsEmpty)
+                        ((FilledBlockController)sideBlock).SetRightTopFill(false);
 
 
-                b1 = map.getBC((_digObject.Position + Vector2.right));
-                b = map.getBC((_digObject.Position + new Vector2(1, 1)));
+                sideBlock = map.getBC((_digObject.Position + Vector2.right));
+                cornerBlock = map.getBC((_digObject.Position + new Vector2(1, 1)));
 
-                if (b1 != null && b != null)
-                    if (!b1.IsEmpty && !b.IsEmpty)
+                if (sideBlock != null && cornerBlock != null)
+                    if (!sideBlock.IsEmpty && !cornerBlock.IsEmpty)
                         _digMovePartScript.SetTopRightInnerBorder();
 
-                if (b1 == null || b1.IsEmpty)
+                if (sideBlock == null || sideBlock.IsEmpty)
                     _digObject.SetRightTopFill(false);
 
-                if (b1 != null && !b1.IsEmpty)
-                    if (b == null || b.IsEmpty)
-                        ((FilledBlockController)b1).SetLeftTopFill(false);
+                if (sideBlock != null && !sideBlock.IsEmpty)
+                    if (cornerBlock == null || cornerBlock.IsEmpty)
+                        ((FilledBlockController)sideBlock).SetLeftTopFill(false);
 
                 break;
             case Direction.Left:
 
-                b1 = map.getBC((_digObject.Position + Vector2.up));
-                b = map.getBC((_digObject.Position + new Vector2(1, 1)));
+                sideBlock = map.getBC((_digObject.Position + Vector2.up));
+                cornerBlock = map.getBC((_digObject.Position + new Vector2(1, 1)));
 
-                if (b1 != null && b != null)
-                    if (!b1.IsEmpty && !b.IsEmpty)
+                if (sideBlock != null && cornerBlock != null)
+                    if (!sideBlock.IsEmpty && !cornerBlock.IsEmpty)
                         _digMovePartScript.SetLeftTopInnerBorder();
 
-                if (b1 == null || b1.IsEmpty)
+                if (sideBlock == null || sideBlock.IsEmpty)
                     _digObject.SetRightTopFill(false);
 
-                b1 = map.getBC((_digObject.Position - Vector2.up));
-                b = map.getBC((_digObject.Position + new Vector2(1, -1)));
+                sideBlock = map.getBC((_digObject.Position - Vector2.up));
+                cornerBlock = map.getBC((_digObject.Position + new Vector2(1, -1)));
 
-                if (b1 != null && b != null)
-                    if (!b1.IsEmpty && !b.IsEmpty)
+                if (sideBlock != null && cornerBlock != null)
+                    if (!sideBlock.IsEmpty && !cornerBlock.IsEmpty)
                         _digMovePartScript.SetLeftBottomInnerBorder();
 
-                if (b1 == null || b1.IsEmpty)
+                if (sideBlock == null || sideBlock.IsEmpty)
                     _digObject.SetRightBottomFill(false);
 
                 break;
             case Direction.Right:
 
 
-                b1 = map.getBC((_digObject.Position + Vector2.up));
-                b = map.getBC((_digObject.Position + new Vector2(-1, 1)));
+                sideBlock = map.getBC((_digObject.Position + Vector2.up));
+                cornerBlock = map.getBC((_digObject.Position + new Vector2(-1, 1)));
 
-                if (b1 != null && b != null)
-                    if (!b1.IsEmpty && !b.IsEmpty)
+                if (sideBlock != null && cornerBlock != null)
+                    if (!sideBlock.IsEmpty && !cornerBlock.IsEmpty)
                         _digMovePartScript.SetLeftTopInnerBorder();
 
-                if (b1 == null || b1.IsEmpty)
+                if (sideBlock == null || sideBlock.IsEmpty)
                     _digObject.SetLeftTopFill(false);
 
-                b1 = map.getBC((_digObject.Position - Vector2.up));
-                b = map.getBC((_digObject.Position + new Vector2(-1, -1)));
+                sideBlock = map.getBC((_digObject.Position - Vector2.up));
+                cornerBlock = map.getBC((_digObject.Position + new Vector2(-1, -1)));
 
-                if (b1 != null && b != null)
-                    if (!b1.IsEmpty && !b.IsEmpty)
+                if (sideBlock != null && cornerBlock != null)
+                    if (!sideBlock.IsEmpty && !cornerBlock.IsEmpty)
                         _digMovePartScript.SetLeftBottomInnerBorder();
 
-                if (b1 == null || b1.IsEmpty)
+                if (sideBlock == null || sideBlock.IsEmpty)
                     _digObject.SetLeftTopFill(false);
 
                 break;
