@@ -143,8 +143,8 @@ public class DropStoneBehaviour : BreakableMonoBehaviour
         dirtAnim.SetActive(false);
         dirtAnim.SetActive(true);
 
-        GameObject ss;
-        ItemBehaviour ss2;
+        GameObject moveBlock;
+        ItemBehaviour itemInBlock;
 
         FilledBlockController fbc = MapController.Instance.getBC(transform.position) as FilledBlockController;
         // With no filled block under the stone, it returns early without switching to the drop
@@ -154,9 +154,9 @@ public class DropStoneBehaviour : BreakableMonoBehaviour
             return;
         }
 
-        List<BlockController> list, list1;
+        List<BlockController> updateWhile, updateAfter;
 
-        MapController.Instance.DigBlock(ref fbc, out ss2, out ss, out list, out list1, Direction.Undefined, true, true, sourceIsGeneration);
+        MapController.Instance.DigBlock(ref fbc, out itemInBlock, out moveBlock, out updateWhile, out updateAfter, Direction.Undefined, true, true, sourceIsGeneration);
 
         fbc.gameObject.SetActive(false);
 
