@@ -102,25 +102,25 @@ public class EnemiesController : MonoBehaviour
     {
 
         // An enemy type not handled below throws and stops the rest of the load.
-        foreach (var vector2 in DBController.Instance.GetObjects<DBDataEnemy>())
+        foreach (var enemyData in DBController.Instance.GetObjects<DBDataEnemy>())
         {
-            switch (vector2.Type)
+            switch (enemyData.Type)
             {
                 case EnemiesTypes.SHELL:
-                    SpawnShellEnemy(new Vector2(vector2.PositionX, vector2.PositionY), new Vector2(vector2.StartPositionX, vector2.StartPositionY), vector2.state, vector2, true);
+                    SpawnShellEnemy(new Vector2(enemyData.PositionX, enemyData.PositionY), new Vector2(enemyData.StartPositionX, enemyData.StartPositionY), enemyData.state, enemyData, true);
                     break;
                     case EnemiesTypes.INCELLACTIVE:
                     {
-                SpawnIncellEnemy(vector2).Load(vector2);
+                SpawnIncellEnemy(enemyData).Load(enemyData);
                     break;
                 }
                 case EnemiesTypes.INCELLDIACTIVE:
-                    RegisterMonsterInCell(vector2);
+                    RegisterMonsterInCell(enemyData);
                     break;
                 case EnemiesTypes.LINE:
                     // For line records FloatValue holds the line length in cells and is truncated
                     // to int.
-                    SpawnLine(new Vector2(vector2.PositionX, vector2.PositionY), (int)vector2.FloatValue, vector2);
+                    SpawnLine(new Vector2(enemyData.PositionX, enemyData.PositionY), (int)enemyData.FloatValue, enemyData);
 
                     break;
                 default:
@@ -169,14 +169,14 @@ public class EnemiesController : MonoBehaviour
 
     #endregion
 
-    public void RegisterMonsterInCell(DBDataEnemy pos)
+    public void RegisterMonsterInCell(DBDataEnemy data)
     {
         // Truncation toward zero: 3.7 becomes 3 and -0.5 becomes 0.
-        pos.PositionY = (int)pos.PositionY;
-		pos.PositionX = (int)pos.PositionX;
+        data.PositionY = (int)data.PositionY;
+		data.PositionX = (int)data.PositionX;
 
-        cellsOfIncellEnemies.Add(pos);
-        var block = MapController.Instance.getBC(new Vector2(pos.PositionX, pos.PositionY));
+        cellsOfIncellEnemies.Add(data);
+        var block = MapController.Instance.getBC(new Vector2(data.PositionX, data.PositionY));
         if (block != null)
         {
             var bc = block as FilledBlockController;
@@ -200,7 +200,7 @@ public class EnemiesController : MonoBehaviour
                 }
                 // Dictionary.Add throws if the same DBDataEnemy object is registered twice while
                 // it still has a collider.
-                cellOfIncellEnemiesColliders.Add(pos, collider);
+                cellOfIncellEnemiesColliders.Add(data, collider);
                 collider.SetActive(true);
                 collider.transform.position = bc.Position;
             }
@@ -266,7 +266,7 @@ public class EnemiesController : MonoBehaviour
         IVector2 onePos = new IVector2(pos);
         // The Vector2 is rounded while stored positions were truncated, so negative or fractional
         // inputs can land on different cells.
-        return cellsOfIncellEnemies.Any(vector2 => vector2.PositionX == onePos.x && vector2.PositionY == onePos.y);
+        return cellsOfIncellEnemies.Any(enemy => enemy.PositionX == onePos.x && enemy.PositionY == onePos.y);
     }
 
     public void SetIncellEnemyToBlock(Vector2 pos)
@@ -432,9 +432,9 @@ public class EnemiesController : MonoBehaviour
         {
 			dict.Add(lineOfLineEnemy.enemy, m.getBC(lineOfLineEnemy.enemy.transform.position));
         }
-        foreach (var lineOfLineEnemy in cellEnemies)
+        foreach (var cellEnemy in cellEnemies)
         {
-            dict.Add(lineOfLineEnemy, m.getBC(lineOfLineEnemy.rigidBody.worldCenterOfMass));
+            dict.Add(cellEnemy, m.getBC(cellEnemy.rigidBody.worldCenterOfMass));
         }
 
         return dict;
