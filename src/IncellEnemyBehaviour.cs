@@ -496,12 +496,12 @@ public class IncellEnemyBehaviour : AbstractEnemyBehaviour
     }
 
 
-    System.Collections.Generic.List<Vector2> GetPath(Vector3 v, Vector3 v2,bool b)
+    System.Collections.Generic.List<Vector2> GetPath(Vector3 start, Vector3 end,bool withDig)
     {
         if (cachedPathCooldown > 0.5f)
         {
             cachedPathCooldown = 0;
-            path = CellPathfind.Instance.GetPath(v, v2,b);
+            path = CellPathfind.Instance.GetPath(start, end,withDig);
             // Calls Update at once so the fresh path is drawn in the same frame.
             Update();
         }

@@ -425,12 +425,12 @@ public class ShellEnemyBehaviour : AbstractEnemyBehaviour
     /// Path requests are limited to one every 0.5 seconds; in between the stored path is returned,
     /// even if it was partly consumed.
     /// </summary>
-    List<Vector2> GetPath(Vector3 v, Vector3 v2, bool b = false)
+    List<Vector2> GetPath(Vector3 start, Vector3 end, bool withDig = false)
     {
         if (cachedPathCooldown > 0.5f)
         {
             cachedPathCooldown = 0;
-            path = CellPathfind.Instance.GetPath(v, v2, b);
+            path = CellPathfind.Instance.GetPath(start, end, withDig);
         }
         return path;
     }
