@@ -28,7 +28,7 @@ public class FilledBlockController : BlockController
     /// Renderers that UnsetSubFill resets to LastSubfillMaterial. Nothing shown adds to this list,
     /// so that reset only runs once something else fills it.
     /// </summary>
-    private readonly List<SpriteRenderer> go = new List<SpriteRenderer>();
+    private readonly List<SpriteRenderer> subfillRenderers = new List<SpriteRenderer>();
 
     private bool isDigable = true;
 
@@ -130,12 +130,12 @@ public class FilledBlockController : BlockController
 
         if (TopShadow == null)
         {
-            var newGrass = Instantiate(Map.Instance.FilledFull.TopShadow.gameObject);
-            newGrass.transform.SetParent(transform);
-            newGrass.transform.localPosition = Map.Instance.FilledFull.TopShadow.transform.localPosition;
-            newGrass.transform.localScale = Map.Instance.FilledFull.TopShadow.transform.localScale;
+            var newShadow = Instantiate(Map.Instance.FilledFull.TopShadow.gameObject);
+            newShadow.transform.SetParent(transform);
+            newShadow.transform.localPosition = Map.Instance.FilledFull.TopShadow.transform.localPosition;
+            newShadow.transform.localScale = Map.Instance.FilledFull.TopShadow.transform.localScale;
 
-            TopShadow = newGrass.GetComponent<SpriteRenderer>();
+            TopShadow = newShadow.GetComponent<SpriteRenderer>();
         }
         TopShadow.gameObject.SetActive(true);
 
@@ -263,9 +263,9 @@ public class FilledBlockController : BlockController
 
     public override void UnsetSubFill()
     {
-        if (go.Count > 0)
+        if (subfillRenderers.Count > 0)
         {
-            foreach (var rend in go)
+            foreach (var rend in subfillRenderers)
             {
                 rend.material = LastSubfillMaterial;
             }
