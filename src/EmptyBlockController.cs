@@ -184,20 +184,20 @@ public class EmptyBlockController : BlockController
     }
 
 
-    void SetSpriteBorder(ref SpriteRenderer top, SpriteRenderer prefab, Sprite sprite) {
+    void SetSpriteBorder(ref SpriteRenderer border, SpriteRenderer prefab, Sprite sprite) {
 
         // A null sprite blanks an existing renderer but keeps it rather than pooling it.
         if (sprite != null) {
 
-            if (top == null) { 
-                top = SpawnRenderer(prefab);
+            if (border == null) { 
+                border = SpawnRenderer(prefab);
             }
-            top.sprite = sprite;
+            border.sprite = sprite;
 
         } else {
 
-            if (top != null) {
-                top.sprite = null;
+            if (border != null) {
+                border.sprite = null;
             }
         }
     }
@@ -219,16 +219,16 @@ public class EmptyBlockController : BlockController
         SetFlags(flags);
     }
 
-    void SetActiveBorder(ref SpriteRenderer top, SpriteRenderer prefab, bool value) {
+    void SetActiveBorder(ref SpriteRenderer border, SpriteRenderer prefab, bool value) {
         if (value) {
-            if (top == null) {
-                top = SpawnRenderer(prefab);
+            if (border == null) {
+                border = SpawnRenderer(prefab);
             }
 
-            SetActive(ref top, true);
+            SetActive(ref border, true);
         } else {
-            if (top != null) {
-                SetActive(ref top, false);
+            if (border != null) {
+                SetActive(ref border, false);
             }
         }
     }
@@ -238,21 +238,21 @@ public class EmptyBlockController : BlockController
     /// onto it.
     /// </summary>
     SpriteRenderer SpawnRenderer(SpriteRenderer prefab) {
-        var topBorder = SpritePool.GetSprite(
+        var border = SpritePool.GetSprite(
             prefab.color,
             prefab.sortingOrder,
 
             prefab.sortingLayerID);
-        topBorder.transform.SetParent(transform);
+        border.transform.SetParent(transform);
 
-        topBorder.transform.localPosition = prefab.transform.localPosition;
-        topBorder.transform.localScale = prefab.transform.localScale;
-        topBorder.transform.localRotation = prefab.transform.localRotation;
+        border.transform.localPosition = prefab.transform.localPosition;
+        border.transform.localScale = prefab.transform.localScale;
+        border.transform.localRotation = prefab.transform.localRotation;
 
-        topBorder.sprite = prefab.sprite;
-        topBorder.gameObject.SetActive(true);
+        border.sprite = prefab.sprite;
+        border.gameObject.SetActive(true);
 
-        return topBorder;
+        return border;
     }
 
     public void SetFlags(SpriteFlags flags) {
