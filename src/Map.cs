@@ -271,20 +271,20 @@ public class Map : Singleton<Map>
 		bool isInRotate = q != null;
 
 		if (typeof(T) == typeof(EmptyBlockController)) {
-			GameObject emp = isInRotate
+			GameObject go = isInRotate
 				? Instantiate(Empty.gameObject, (Vector3)position, q.Value)
 				: Instantiate(Empty.gameObject);
-			ctrl = emp.GetComponent<EmptyBlockController>();
+			ctrl = go.GetComponent<EmptyBlockController>();
 		} else if (typeof(T) == typeof(FilledBlockController)) {
-			GameObject emp = isInRotate
+			GameObject go = isInRotate
 				? Instantiate(Filled.gameObject, (Vector3)position, q.Value)
 				: Instantiate(Filled.gameObject);
-			ctrl = emp.GetComponent<FilledBlockController>();
+			ctrl = go.GetComponent<FilledBlockController>();
 		} else if (typeof(T) == typeof(TopBlockController)) {
-			GameObject emp = isInRotate
+			GameObject go = isInRotate
 				? Instantiate(Top.gameObject, (Vector3)position, q.Value)
 				: Instantiate(Top.gameObject);
-			ctrl = emp.GetComponent<TopBlockController>();
+			ctrl = go.GetComponent<TopBlockController>();
 		}
 
 		if (ctrl != null) {
