@@ -394,21 +394,21 @@ public class CellPathfind : MonoBehaviour
                 if( flag )
                     continue;
 
-                PathNode oo = null;
+                PathNode existingNode = null;
                 foreach( var open in openSet )
                 {
                     if( neighbourNode.Position.x == open.Position.x && neighbourNode.Position.y == open.Position.y )
-                        oo = open;
+                        existingNode = open;
                 }
 
-                if( oo == null )
+                if( existingNode == null )
                 {
                     AddList( openSet, neighbourNode );
                 }
-                else if( oo.PathLengthFromStart > neighbourNode.PathLengthFromStart )
+                else if( existingNode.PathLengthFromStart > neighbourNode.PathLengthFromStart )
                 {
-                    oo.CameFrom = currentNode;
-                    oo.PathLengthFromStart = neighbourNode.PathLengthFromStart;
+                    existingNode.CameFrom = currentNode;
+                    existingNode.PathLengthFromStart = neighbourNode.PathLengthFromStart;
                 }
 
             }
@@ -458,21 +458,21 @@ public class CellPathfind : MonoBehaviour
                 if( flag )
                     continue;
 
-                PathNode oo = null;
+                PathNode existingNode = null;
                 foreach( var open in openSet )
                 {
                     if( neighbourNode.Position.x == open.Position.x && neighbourNode.Position.y == open.Position.y )
-                        oo = open;
+                        existingNode = open;
                 }
 
-                if( oo == null )
+                if( existingNode == null )
                 {
                     AddList( openSet, neighbourNode );
                 }
-                else if( oo.PathLengthFromStart > neighbourNode.PathLengthFromStart )
+                else if( existingNode.PathLengthFromStart > neighbourNode.PathLengthFromStart )
                 {
-                    oo.CameFrom = currentNode;
-                    oo.PathLengthFromStart = neighbourNode.PathLengthFromStart;
+                    existingNode.CameFrom = currentNode;
+                    existingNode.PathLengthFromStart = neighbourNode.PathLengthFromStart;
                 }
 
             }
