@@ -63,12 +63,12 @@ public class LineEnemyBehaviour : AbstractEnemyBehaviour
 	{
 		if (state == EnemyState.Follow && LightController.Instance != null)
 		{
-			bool f = LightController.Instance.IsNearEnemyLight(transform.position);
+			bool lightNear = LightController.Instance.IsNearEnemyLight(transform.position);
 			// Reacts once when light first comes near; the flag resets only after the light
 			// leaves.
-			if (f && !isliteNear)
+			if (lightNear && !isliteNear)
 			{
-				isliteNear = f;
+				isliteNear = lightNear;
 
 				animator.SetFlip(positiveMoving);
 				positiveMoving = !positiveMoving;
@@ -89,7 +89,7 @@ public class LineEnemyBehaviour : AbstractEnemyBehaviour
 				animator.SetFlip(!positiveMoving);
 				AchievementEvents.OnProgressAdd.Call(AchievementConditionTypes.ENEMY_GO_OUT_BY_LIGHT, 1);
 			}
-			if (!f) isliteNear = f;
+			if (!lightNear) isliteNear = lightNear;
 		}
 	}
 

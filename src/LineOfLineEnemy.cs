@@ -82,26 +82,26 @@ public class LineOfLineEnemy : MonoBehaviour
             InitAsFullLine(start);
         }
 
-        GameObject leftChild = this.leftChild;
+        GameObject edgeCell = this.leftChild;
         // Enables the end decoration on the last hidden cell before the first visible one, then
         // likewise from the right.
         for (int i = 0; i < cells.Length; i++)
         {
             if (cells[i].GetComponent<SpriteRenderer>().enabled)
                 break;
-            leftChild = cells[i];
+            edgeCell = cells[i];
         }
 
-        leftChild.transform.GetChild(0).gameObject.SetActive(true);
+        edgeCell.transform.GetChild(0).gameObject.SetActive(true);
 
         for (int i = cells.Length - 1; i >= 0; i--)
         {
             if (cells[i].GetComponent<SpriteRenderer>().enabled)
                 break;
-            leftChild = cells[i];
+            edgeCell = cells[i];
         }
 
-        leftChild.transform.GetChild(0).gameObject.SetActive(true);
+        edgeCell.transform.GetChild(0).gameObject.SetActive(true);
 
         this.data = data;
         // A StartPositionY of zero is taken to mean no saved enemy position.
