@@ -64,9 +64,9 @@ public class MoveBlockBehaviour : MonoBehaviour
 
     public void SetMoveBlockValue(float value)
     {
-        var scl = MoveBlock.transform.localPosition;
-        scl.x = value + startX;
-        MoveBlock.transform.localPosition = scl;
+        var pos = MoveBlock.transform.localPosition;
+        pos.x = value + startX;
+        MoveBlock.transform.localPosition = pos;
     }
 
     public void SetAntiCutoffTop()
