@@ -104,12 +104,12 @@ public class CloudSpawner : MonoBehaviour
     {
         // Slot width for spacing: maxValue 60 and 6 clouds gives 10 units apart, each jittered by
         // up to ±5.
-        float halfMinMax = maxValue / cloudNormalCount;
-        float random = halfMinMax * 0.5f;
+        float slotWidth = maxValue / cloudNormalCount;
+        float jitter = slotWidth * 0.5f;
         for (int i = 0; i < cloudNormalCount; i++)
         {
             Transform newGo = CreateCloud(false);
-            newGo.position = new Vector3(newGo.position.x + halfMinMax * i - Random.Range(-random, random), Random.Range(ymin, yMax), newGo.position.z);
+            newGo.position = new Vector3(newGo.position.x + slotWidth * i - Random.Range(-jitter, jitter), Random.Range(ymin, yMax), newGo.position.z);
             newGo.SetParent(parallaxLayerBeetweenTreeAndMountains);
             var spriteRenderer = newGo.GetComponent<SpriteRenderer>();
             spriteRenderer.sortingOrder = orderTree;
@@ -120,7 +120,7 @@ public class CloudSpawner : MonoBehaviour
         for (int i = 0; i < cloudNormalCount; i++)
         {
             Transform newGo = CreateCloud(true);
-            newGo.position = new Vector3(newGo.position.x + halfMinMax * i + Random.Range(-random, random), Random.Range(ymin, yMax), newGo.position.z);
+            newGo.position = new Vector3(newGo.position.x + slotWidth * i + Random.Range(-jitter, jitter), Random.Range(ymin, yMax), newGo.position.z);
             // Each back cloud goes randomly to one of two layers; far-mountain clouds are drawn at
             // 0.7 alpha.
             int rand = Random.Range(0, 2);
