@@ -67,9 +67,9 @@ public class ItemCountEntry
     [SerializeField]
     public int count;
 
-    public ItemCountEntry(ItemBehaviour collection, int count)
+    public ItemCountEntry(ItemBehaviour item, int count)
     {
-        this.item = collection;
+        this.item = item;
         this.count = count;
     }
 
@@ -86,9 +86,9 @@ public class TestCountEntry
     [SerializeField]
     public int count;
 
-    public TestCountEntry(ItemBehaviour collection, int count)
+    public TestCountEntry(ItemBehaviour item, int count)
     {
-        this.item = collection;
+        this.item = item;
         this.count = count;
     }
 
