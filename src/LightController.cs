@@ -469,7 +469,7 @@ public class LightController : Singleton<LightController>
         byte result = 0;
         for (int i = 0; i < 2; i++)
         {
-            floatIn *= LightController.THRESHOLD;
+            floatIn *= 10;
             int digit = (int)floatIn;
             floatIn -= digit;
             if (result != 0) result *= 10;
