@@ -28,7 +28,7 @@ public class FilledBlockController : BlockController
     /// Renderers that UnsetSubFill resets to LastSubfillMaterial. Nothing shown adds to this list,
     /// so that reset only runs once something else fills it.
     /// </summary>
-    private readonly List<SpriteRenderer> go = new List<SpriteRenderer>();
+    private readonly List<SpriteRenderer> subfillRenderers = new List<SpriteRenderer>();
 
     private bool isDigable = true;
 
@@ -100,9 +100,7 @@ public class FilledBlockController : BlockController
     {
         base.LoadFromXElement(element);
 
-        DBDataUBlock tempElem = element;
-
-        IsDigable = tempElem.IsDigable;
+        IsDigable = element.IsDigable;
 
 
         // Only the surface row gets shadow and grass. The x coordinate modulo the sprite count
@@ -132,12 +130,12 @@ public class FilledBlockController : BlockController
 
         if (TopShadow == null)
         {
-            var newGrass = Instantiate(Map.Instance.FilledFull.TopShadow.gameObject);
-            newGrass.transform.SetParent(transform);
-            newGrass.transform.localPosition = Map.Instance.FilledFull.TopShadow.transform.localPosition;
-            newGrass.transform.localScale = Map.Instance.FilledFull.TopShadow.transform.localScale;
+            var newShadow = Instantiate(Map.Instance.FilledFull.TopShadow.gameObject);
+            newShadow.transform.SetParent(transform);
+            newShadow.transform.localPosition = Map.Instance.FilledFull.TopShadow.transform.localPosition;
+            newShadow.transform.localScale = Map.Instance.FilledFull.TopShadow.transform.localScale;
 
-            TopShadow = newGrass.GetComponent<SpriteRenderer>();
+            TopShadow = newShadow.GetComponent<SpriteRenderer>();
         }
         TopShadow.gameObject.SetActive(true);
 
@@ -265,9 +263,9 @@ public class FilledBlockController : BlockController
 
     public override void UnsetSubFill()
     {
-        if (go.Count > 0)
+        if (subfillRenderers.Count > 0)
         {
-            foreach (var rend in go)
+            foreach (var rend in subfillRenderers)
             {
                 rend.material = LastSubfillMaterial;
             }
@@ -413,7 +411,7 @@ public class FilledBlockController : BlockController
                 if (i == 0 && j == 0) continue;
                 // Grid bounds: x runs from 0 to 51. The y test skips any cell with y above 0, so
                 // only rows at or below 0 are examined.
-                if (i + Position.x < 0 || j + Position.y > 0 || i + Position.x >= 52 || j + Position.y >= 90) continue;
+                if (i + Position.x < 0 || j + Position.y > 0 || i + Position.x >= MapController.MAP_WIDTH || j + Position.y >= MapController.MAP_HEIGTH) continue;
                 var n = MapController.Instance.getBC(
                     new Vector2(Position.x + i, Position.y + j));
 

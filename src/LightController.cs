@@ -355,10 +355,9 @@ public class LightController : Singleton<LightController>
     /// <returns></returns>
     public bool IsActiveTorchNearPlayer(Vector2 pos)
     {
-        var result = LightsWithR.Any(light => {
+        return LightsWithR.Any(light => {
             return Vector2.Distance(light.transform.position, pos) <= light.Range;
         });
-        return result;
     }
 
     /// <summary>
@@ -470,7 +469,7 @@ public class LightController : Singleton<LightController>
         byte result = 0;
         for (int i = 0; i < 2; i++)
         {
-            floatIn *= LightController.THRESHOLD;
+            floatIn *= 10;
             int digit = (int)floatIn;
             floatIn -= digit;
             if (result != 0) result *= 10;

@@ -146,8 +146,7 @@ public class MapController : Singleton<MapController>
                 switch (template.GetTileValue(i, j))
                 {
                     case GenerateTemplateDesignations.I:
-                        ItemCountEntry g = GetRandomItemForLayer(layer, true);
-                        DrawItem(g.item.gameObject, x + i, y + j);
+                        DrawItem(GetRandomItemForLayer(layer, true).item.gameObject, x + i, y + j);
                         usedItems[layer]++;
                         break;
                     case GenerateTemplateDesignations.C:
@@ -235,7 +234,7 @@ public class MapController : Singleton<MapController>
 
     public void DrawItem(GameObject item, int x, int y)
     {
-        ItemBehaviour itemInBlock = Singleton<ItemsController>.Instance.SpawnItem(((FilledBlockController)Singleton<Map>.Instance.GetBlockController(x, y)), item);
+        Singleton<ItemsController>.Instance.SpawnItem(((FilledBlockController)Singleton<Map>.Instance.GetBlockController(x, y)), item);
     }
 
     public void DrawItem(GameObject item, FilledBlockController block)
@@ -814,7 +813,7 @@ public class MapController : Singleton<MapController>
 
         // Returning 96 gives the caller the final loading progress value. Hole sprites and
         // autosave start only after this yield.
-        yield return (object) 96;
+        yield return 96;
         CheckHoles();
         Singleton<DBController>.Instance.StartAutoSave();
     }
@@ -1059,12 +1058,12 @@ public class MapController : Singleton<MapController>
             // In the tutorial map only the top 8 rows exist. Columns 17 to 23 stay open at the
             // surface, framed by admin stone columns 16 and 24 down to row 4, over a solid admin
             // floor on rows 5 to 7.
-            bool z = j == tilesBeforeChange;
-            if (z)
+            bool layerChanged = j == tilesBeforeChange;
+            if (layerChanged)
             {
                 curLayer++;
                 layer = layers[curLayer];
-                z = lastType != layer.type;
+                layerChanged = lastType != layer.type;
                 lastType = layer.type;
                 tilesBeforeChange = layer.endDepth + 1;
             }
@@ -1397,12 +1396,12 @@ public class MapController : Singleton<MapController>
         // down.
         if (Mathf.Approximately(position.y, 0))
         {
-            digOrigin = (TopBlockController)Singleton<Map>.Instance.Init<TopBlockController>(position);
+            digOrigin = Singleton<Map>.Instance.Init<TopBlockController>(position);
             updateSprite = direction == Direction.Down;
         }
         else
         {
-            digOrigin = (EmptyBlockController)Singleton<Map>.Instance.Init<EmptyBlockController>(position);
+            digOrigin = Singleton<Map>.Instance.Init<EmptyBlockController>(position);
         }
         SetEmptyBlock(position, digOrigin, updateSprite);
         
@@ -1569,11 +1568,11 @@ public class MapController : Singleton<MapController>
         // A block is at the surface when its world Y is exactly 0.
         if (current.transform.position.y == 0)
         {
-            clone = (TopBlockController)Singleton<Map>.Instance.Init<TopBlockController>((Vector2) current.transform.position);
+            clone = Singleton<Map>.Instance.Init<TopBlockController>((Vector2) current.transform.position);
         }
         else
         {
-            clone = (EmptyBlockController)Singleton<Map>.Instance.Init<EmptyBlockController>((Vector2) current.transform.position);
+            clone = Singleton<Map>.Instance.Init<EmptyBlockController>((Vector2) current.transform.position);
         }
         MapController.Instance.SetEmptyBlock((Vector2)current.transform.position, clone, updateSprite);
         if (wihAddToDB)
@@ -1751,7 +1750,7 @@ public class MapController : Singleton<MapController>
         }
         // Bottom and side border cells are never destroyed, and admin stones are never destroyed.
         // The row passed to IsBottomBorder is the negated world Y.
-        if (current != null && !IsBottomBorder((int)-(y + j)) && !IsSideBorder((int)(x + i)))
+        if (current != null && !IsBottomBorder(-(y + j)) && !IsSideBorder(x + i))
         {
             BlockController nc = current;
             if (current.ContainType == ContainObjectType.AdminStone)
@@ -1963,33 +1962,33 @@ public class MapController : Singleton<MapController>
     {
         Vector2 blockController_pos = blockController.Position;
 
-        BlockController nGetter = getBC(blockController_pos + directionVectors[Direction.Up]);
-        BlockController nGetterAlt = getBC(blockController_pos + directionVectors[Direction.Left]);
-        BlockController nGetterAlt2 = getBC(blockController_pos + directionVectors[Direction.UpLeft]);
+        BlockController vertical = getBC(blockController_pos + directionVectors[Direction.Up]);
+        BlockController horizontal = getBC(blockController_pos + directionVectors[Direction.Left]);
+        BlockController diagonal = getBC(blockController_pos + directionVectors[Direction.UpLeft]);
         blockController.SetLeftTopFill(
-            nGetter != null && nGetter.IsEmpty && nGetterAlt != null && nGetterAlt.IsEmpty && nGetterAlt2 != null &&
-            nGetterAlt2.IsEmpty);
+            vertical != null && vertical.IsEmpty && horizontal != null && horizontal.IsEmpty && diagonal != null &&
+            diagonal.IsEmpty);
 
-        nGetter = getBC(blockController_pos + directionVectors[Direction.Up]);
-        nGetterAlt = getBC(blockController_pos + directionVectors[Direction.Right]);
-        nGetterAlt2 = getBC(blockController_pos + directionVectors[Direction.UpRight]);
+        vertical = getBC(blockController_pos + directionVectors[Direction.Up]);
+        horizontal = getBC(blockController_pos + directionVectors[Direction.Right]);
+        diagonal = getBC(blockController_pos + directionVectors[Direction.UpRight]);
         blockController.SetRightTopFill(
-            nGetter != null && nGetter.IsEmpty && nGetterAlt != null && nGetterAlt.IsEmpty && nGetterAlt2 != null &&
-            nGetterAlt2.IsEmpty);
+            vertical != null && vertical.IsEmpty && horizontal != null && horizontal.IsEmpty && diagonal != null &&
+            diagonal.IsEmpty);
 
-        nGetter = getBC(blockController_pos + directionVectors[Direction.Down]);
-        nGetterAlt = getBC(blockController_pos + directionVectors[Direction.Left]);
-        nGetterAlt2 = getBC(blockController_pos + directionVectors[Direction.DownLeft]);
+        vertical = getBC(blockController_pos + directionVectors[Direction.Down]);
+        horizontal = getBC(blockController_pos + directionVectors[Direction.Left]);
+        diagonal = getBC(blockController_pos + directionVectors[Direction.DownLeft]);
         blockController.SetLeftBottomFill(
-            nGetter != null && nGetter.IsEmpty && nGetterAlt != null && nGetterAlt.IsEmpty && nGetterAlt2 != null &&
-            nGetterAlt2.IsEmpty);
+            vertical != null && vertical.IsEmpty && horizontal != null && horizontal.IsEmpty && diagonal != null &&
+            diagonal.IsEmpty);
 
-        nGetter = getBC(blockController_pos + directionVectors[Direction.Down]);
-        nGetterAlt = getBC(blockController_pos + directionVectors[Direction.Right]);
-        nGetterAlt2 = getBC(blockController_pos + directionVectors[Direction.DownRight]);
+        vertical = getBC(blockController_pos + directionVectors[Direction.Down]);
+        horizontal = getBC(blockController_pos + directionVectors[Direction.Right]);
+        diagonal = getBC(blockController_pos + directionVectors[Direction.DownRight]);
         blockController.SetRightBottomFill(
-            nGetter != null && nGetter.IsEmpty && nGetterAlt != null && nGetterAlt.IsEmpty && nGetterAlt2 != null &&
-            nGetterAlt2.IsEmpty);
+            vertical != null && vertical.IsEmpty && horizontal != null && horizontal.IsEmpty && diagonal != null &&
+            diagonal.IsEmpty);
     }
 
     private void SetSpriteForEmptyBlock(EmptyBlockController blockController, bool randomRev = false)
@@ -2008,11 +2007,11 @@ public class MapController : Singleton<MapController>
 
     public Sprite GetUpdatedSpriteForBlock(EmptyBlockController blockController, out SpriteFlags flags, bool randomRev = false)
     {
-        SpriteFlags randomRevddFlags = 0;
-        SpriteFlags spriteName = blockController.GetSpriteName().StringToSpriteFlags();
+        SpriteFlags revFlags = 0;
+        SpriteFlags spriteNameFlags = blockController.GetSpriteName().StringToSpriteFlags();
 
         if (!randomRev)
-            randomRevddFlags = spriteName & 
+            revFlags = spriteNameFlags & 
                 (SpriteFlags.Rev1 | SpriteFlags.Rev2 | SpriteFlags.Rev3 | SpriteFlags.Rev4);
 
         flags = 0;
@@ -2041,10 +2040,10 @@ public class MapController : Singleton<MapController>
 
         // A random variant from Rev1 to Rev3 is picked, since Range excludes 3. Rev4 is never
         // chosen here, but an existing Rev4 is kept.
-        if (randomRevddFlags == 0)
-            randomRevddFlags = (SpriteFlags)((int) SpriteFlags.Rev1 << (int)Random.Range(0, 3));
+        if (revFlags == 0)
+            revFlags = (SpriteFlags)((int) SpriteFlags.Rev1 << Random.Range(0, 3));
 
-        flags |= randomRevddFlags;
+        flags |= revFlags;
 
         Sprite tmpSprite;
         // An unknown flag mix gives a null sprite. SetSpriteForEmptyBlock falls back to clearing

@@ -425,12 +425,12 @@ public class ShellEnemyBehaviour : AbstractEnemyBehaviour
     /// Path requests are limited to one every 0.5 seconds; in between the stored path is returned,
     /// even if it was partly consumed.
     /// </summary>
-    List<Vector2> GetPath(Vector3 v, Vector3 v2, bool b = false)
+    List<Vector2> GetPath(Vector3 start, Vector3 end, bool withDig = false)
     {
         if (cachedPathCooldown > 0.5f)
         {
             cachedPathCooldown = 0;
-            path = CellPathfind.Instance.GetPath(v, v2, b);
+            path = CellPathfind.Instance.GetPath(start, end, withDig);
         }
         return path;
     }
@@ -462,8 +462,7 @@ public class ShellEnemyBehaviour : AbstractEnemyBehaviour
             return null;
 
 
-        var block = otherObject.GetComponent<BlockController>();
-        return block;
+        return otherObject.GetComponent<BlockController>();
     }
 
     /// <summary>
@@ -722,7 +721,7 @@ public class ShellEnemyBehaviour : AbstractEnemyBehaviour
         // first.
         AutoMove_MovePartCheck();
 
-        BlockController c1 = (BlockController)MapController.Instance.getBC(transform.position);
+        BlockController c1 = MapController.Instance.getBC(transform.position);
         if (c1 != null && c1.IsTopDoor)
             ((TopBlockController)c1).UpdateHoleSprite();
 
@@ -816,9 +815,7 @@ public class ShellEnemyBehaviour : AbstractEnemyBehaviour
 
             wantedBlock = block.Position;
             // A true result aborts the dig and freezes the enemy in place.
-            bool b = EnemiesController.Instance.IsBlockDigable(block.Position, false);
-
-            if (b)
+            if (EnemiesController.Instance.IsBlockDigable(block.Position, false))
             {
                 wantedBlock = Vector2.zero;
                 Rigidbody2D.isKinematic = true;
@@ -827,7 +824,7 @@ public class ShellEnemyBehaviour : AbstractEnemyBehaviour
 
             wantedBlock = block.Position;
 
-            _digObject = (FilledBlockController)block;
+            _digObject = block;
             if (_digObject)
             {
                 if (_digObject.IsDigable)
@@ -847,9 +844,7 @@ public class ShellEnemyBehaviour : AbstractEnemyBehaviour
         if (direction == Direction.Down)
         {
             wantedBlock = block.Position;
-            bool b = EnemiesController.Instance.IsBlockDigable(block.Position, false);
-
-            if (b)
+            if (EnemiesController.Instance.IsBlockDigable(block.Position, false))
             {
                 wantedBlock = Vector2.zero;
                 Rigidbody2D.isKinematic = true;
@@ -957,82 +952,82 @@ public class ShellEnemyBehaviour : AbstractEnemyBehaviour
         {
             case Direction.Down:
 
-                // b1 is the side neighbour and b the one above it; they decide inner borders and
-                // which top corners are filled.
-                BlockController b1 = map.getBC((_digObject.Position - Vector2.right));
-                BlockController b = map.getBC((_digObject.Position + new Vector2(-1, 1)));
+                // sideBlock is the side neighbour and cornerBlock the one above it; they decide
+                // inner borders and which top corners are filled.
+                BlockController sideBlock = map.getBC((_digObject.Position - Vector2.right));
+                BlockController cornerBlock = map.getBC((_digObject.Position + new Vector2(-1, 1)));
 
-                if (b1 != null && b != null)
-                    if (!b.IsEmpty)
+                if (sideBlock != null && cornerBlock != null)
+                    if (!cornerBlock.IsEmpty)
                         _digMovePartScript.SetTopLeftInnerBorder();
 
-                if (b1 == null || b1.IsEmpty)
+                if (sideBlock == null || sideBlock.IsEmpty)
                     _digObject.SetLeftTopFill(false);
 
-                if (b1 != null && !b1.IsEmpty)
-                    if (b == null || b.IsEmpty)
-                        ((FilledBlockController)b1).SetRightTopFill(false);
+                if (sideBlock != null && !sideBlock.IsEmpty)
+                    if (cornerBlock == null || cornerBlock.IsEmpty)
+                        ((FilledBlockController)sideBlock).SetRightTopFill(false);
 
 
-                b1 = map.getBC((_digObject.Position + Vector2.right));
-                b = map.getBC((_digObject.Position + new Vector2(1, 1)));
+                sideBlock = map.getBC((_digObject.Position + Vector2.right));
+                cornerBlock = map.getBC((_digObject.Position + new Vector2(1, 1)));
 
-                if (b1 != null && b != null)
-                    if (!b1.IsEmpty && !b.IsEmpty)
+                if (sideBlock != null && cornerBlock != null)
+                    if (!sideBlock.IsEmpty && !cornerBlock.IsEmpty)
                         _digMovePartScript.SetTopRightInnerBorder();
 
-                if (b1 == null || b1.IsEmpty)
+                if (sideBlock == null || sideBlock.IsEmpty)
                     _digObject.SetRightTopFill(false);
 
-                if (b1 != null && !b1.IsEmpty)
-                    if (b == null || b.IsEmpty)
-                        ((FilledBlockController)b1).SetLeftTopFill(false);
+                if (sideBlock != null && !sideBlock.IsEmpty)
+                    if (cornerBlock == null || cornerBlock.IsEmpty)
+                        ((FilledBlockController)sideBlock).SetLeftTopFill(false);
 
                 break;
             case Direction.Left:
 
-                b1 = map.getBC((_digObject.Position + Vector2.up));
-                b = map.getBC((_digObject.Position + new Vector2(1, 1)));
+                sideBlock = map.getBC((_digObject.Position + Vector2.up));
+                cornerBlock = map.getBC((_digObject.Position + new Vector2(1, 1)));
 
-                if (b1 != null && b != null)
-                    if (!b1.IsEmpty && !b.IsEmpty)
+                if (sideBlock != null && cornerBlock != null)
+                    if (!sideBlock.IsEmpty && !cornerBlock.IsEmpty)
                         _digMovePartScript.SetLeftTopInnerBorder();
 
-                if (b1 == null || b1.IsEmpty)
+                if (sideBlock == null || sideBlock.IsEmpty)
                     _digObject.SetRightTopFill(false);
 
-                b1 = map.getBC((_digObject.Position - Vector2.up));
-                b = map.getBC((_digObject.Position + new Vector2(1, -1)));
+                sideBlock = map.getBC((_digObject.Position - Vector2.up));
+                cornerBlock = map.getBC((_digObject.Position + new Vector2(1, -1)));
 
-                if (b1 != null && b != null)
-                    if (!b1.IsEmpty && !b.IsEmpty)
+                if (sideBlock != null && cornerBlock != null)
+                    if (!sideBlock.IsEmpty && !cornerBlock.IsEmpty)
                         _digMovePartScript.SetLeftBottomInnerBorder();
 
-                if (b1 == null || b1.IsEmpty)
+                if (sideBlock == null || sideBlock.IsEmpty)
                     _digObject.SetRightBottomFill(false);
 
                 break;
             case Direction.Right:
 
 
-                b1 = map.getBC((_digObject.Position + Vector2.up));
-                b = map.getBC((_digObject.Position + new Vector2(-1, 1)));
+                sideBlock = map.getBC((_digObject.Position + Vector2.up));
+                cornerBlock = map.getBC((_digObject.Position + new Vector2(-1, 1)));
 
-                if (b1 != null && b != null)
-                    if (!b1.IsEmpty && !b.IsEmpty)
+                if (sideBlock != null && cornerBlock != null)
+                    if (!sideBlock.IsEmpty && !cornerBlock.IsEmpty)
                         _digMovePartScript.SetLeftTopInnerBorder();
 
-                if (b1 == null || b1.IsEmpty)
+                if (sideBlock == null || sideBlock.IsEmpty)
                     _digObject.SetLeftTopFill(false);
 
-                b1 = map.getBC((_digObject.Position - Vector2.up));
-                b = map.getBC((_digObject.Position + new Vector2(-1, -1)));
+                sideBlock = map.getBC((_digObject.Position - Vector2.up));
+                cornerBlock = map.getBC((_digObject.Position + new Vector2(-1, -1)));
 
-                if (b1 != null && b != null)
-                    if (!b1.IsEmpty && !b.IsEmpty)
+                if (sideBlock != null && cornerBlock != null)
+                    if (!sideBlock.IsEmpty && !cornerBlock.IsEmpty)
                         _digMovePartScript.SetLeftBottomInnerBorder();
 
-                if (b1 == null || b1.IsEmpty)
+                if (sideBlock == null || sideBlock.IsEmpty)
                     _digObject.SetLeftTopFill(false);
 
                 break;
