@@ -91,7 +91,7 @@ public abstract class AbstractChestDropSlot : SlotContainer, IDropHandler {
         }
         // Creates an icon when the slot has none. This overload leaves the icon's slot field
         // unset.
-        GameObject go = Instantiate(itemPrefab) as GameObject;
+        GameObject go = Instantiate(itemPrefab);
         go.transform.SetParent(parentForItem);
         go.transform.position = parentForItem.position;
         // A z scale of 0 flattens the icon, which has no effect on the 2D UI image.
@@ -114,7 +114,7 @@ public abstract class AbstractChestDropSlot : SlotContainer, IDropHandler {
             return;
         }
         
-        GameObject go = Instantiate(itemPrefab) as GameObject;
+        GameObject go = Instantiate(itemPrefab);
         go.transform.SetParent(parentForItem);
         go.transform.position = parentForItem.position;
         go.transform.localRotation = Quaternion.Euler(0, 0, 0);

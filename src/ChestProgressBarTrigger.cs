@@ -31,7 +31,7 @@ public class ChestProgressBarTrigger : MonoBehaviour
         get
         {
             if (progressBar != null) return progressBar;
-            GameObject go = (GameObject)Instantiate(Singleton<ChestController>.Instance.chestsProgressBar.gameObject);
+            GameObject go = Instantiate(Singleton<ChestController>.Instance.chestsProgressBar.gameObject);
             progressBar = go.GetComponent<ChestProgressBar>();
             progressBar.transform.SetParent(Singleton<ChestController>.Instance.chestsProgressBar.transform.parent);
             progressBar.ChestBehaviour = ChestBehaviour;

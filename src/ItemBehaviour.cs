@@ -385,12 +385,9 @@ public class ItemBehaviour : MonoBehaviour, IGuidObject
             bgGoList = new List<GameObject>();
         }
         SoundsController.instance.PlaySound(AudioTypes.NEW_OBJECT_FIND, false);
-        bg = (Instantiate(Singleton<ItemsController>.Instance.specialTeleport)
-                           as GameObject).transform;
-        Transform top = (Instantiate(Singleton<ItemsController>.Instance.specialTeleportTop)
-                           as GameObject).transform;
-        Transform top2 = (Instantiate(Singleton<ItemsController>.Instance.specialTeleportTopText)
-       as GameObject).transform; 
+        bg = Instantiate(Singleton<ItemsController>.Instance.specialTeleport).transform;
+        Transform top = Instantiate(Singleton<ItemsController>.Instance.specialTeleportTop).transform;
+        Transform top2 = Instantiate(Singleton<ItemsController>.Instance.specialTeleportTopText).transform; 
         bg.SetParent(SpriteRenderer.transform);
         top.SetParent(bg.transform);
         top2.SetParent(top);
@@ -438,12 +435,9 @@ public class ItemBehaviour : MonoBehaviour, IGuidObject
         }
         SoundsController.instance.PlaySound(AudioTypes.NEW_OBJECT_FIND, false);
 
-        bg = (Instantiate(Singleton<ItemsController>.Instance.specialQuest)
-                           as GameObject).transform;
-        Transform top = (Instantiate(Singleton<ItemsController>.Instance.specialQuestTop)
-                           as GameObject).transform;
-        Transform top2 = (Instantiate(Singleton<ItemsController>.Instance.specialQuestTopText)
-                           as GameObject).transform;
+        bg = Instantiate(Singleton<ItemsController>.Instance.specialQuest).transform;
+        Transform top = Instantiate(Singleton<ItemsController>.Instance.specialQuestTop).transform;
+        Transform top2 = Instantiate(Singleton<ItemsController>.Instance.specialQuestTopText).transform;
         bg.SetParent(SpriteRenderer.transform);
         top.SetParent(bg.transform);
         top2.SetParent(top);
@@ -480,12 +474,9 @@ public class ItemBehaviour : MonoBehaviour, IGuidObject
         SoundsController.instance.PlaySound(AudioTypes.NEW_OBJECT_FIND, false);
         haveBg = true;
 
-        bg = (Instantiate(Singleton<ItemsController>.Instance.specialCollection)
-                           as GameObject).transform;
-        Transform top = (Instantiate(Singleton<ItemsController>.Instance.specialCollectionTop)
-                           as GameObject).transform;
-        Transform top2 = (Instantiate(Singleton<ItemsController>.Instance.specialCollectionTopText)
-                           as GameObject).transform;
+        bg = Instantiate(Singleton<ItemsController>.Instance.specialCollection).transform;
+        Transform top = Instantiate(Singleton<ItemsController>.Instance.specialCollectionTop).transform;
+        Transform top2 = Instantiate(Singleton<ItemsController>.Instance.specialCollectionTopText).transform;
         bg.SetParent(SpriteRenderer.transform);
         top.SetParent(bg.transform);
         top2.SetParent(top);
