@@ -252,8 +252,7 @@ public class ItemBehaviour : MonoBehaviour, IGuidObject
         {
             // Contained is read back from the body's kinematic flag, so anything else that changes
             // isKinematic also changes this value.
-            bool one = true;
-            return RigidBody.isKinematic == one;
+            return RigidBody.isKinematic;
         }
         private set
         {
