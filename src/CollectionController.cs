@@ -70,7 +70,7 @@ public class CollectionController : Singleton<CollectionController>
         // First save with no record loaded creates one under the same id 4500 that Load reads.
         if (dataCollection == null)
         {
-            dataCollection = new DBParametrData(4500);
+            dataCollection = new DBParametrData((int)SaveParamType.COLLECTION);
             deserializedDataCollcetion = new DBDataSQLiteCollection();
         }
         deserializedDataCollcetion.CollectionCollected = arr;
@@ -124,7 +124,7 @@ public class CollectionController : Singleton<CollectionController>
     /// </summary>
     public void Load()
     {
-        dataCollection = Singleton<DBController>.Instance.GetParamData(4500);
+        dataCollection = Singleton<DBController>.Instance.GetParamData((int)SaveParamType.COLLECTION);
         if (dataCollection == null) return;
         deserializedDataCollcetion = dataCollection.ObjectValue as DBDataSQLiteCollection;
         newItems = deserializedDataCollcetion.NewItems.ToList();

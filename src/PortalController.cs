@@ -235,11 +235,11 @@ public class PortalController : MonoBehaviour
     public void Load()
     {
 
-        paramData = Singleton<DBController>.Instance.GetParamData(4900);
+        paramData = Singleton<DBController>.Instance.GetParamData((int)SaveParamType.PORTAL);
 
         if (paramData == null)
         {
-            paramData = new DBParametrData(4900);
+            paramData = new DBParametrData((int)SaveParamType.PORTAL);
         }
         else
         {
@@ -349,7 +349,7 @@ public class PortalController : MonoBehaviour
         save = false;
         if (paramData == null)
         {
-            paramData = new DBParametrData(4900);
+            paramData = new DBParametrData((int)SaveParamType.PORTAL);
         }
         // Resets all progress when the stored parameter has no object yet.
         if (paramData.ObjectValue == null)

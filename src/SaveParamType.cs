@@ -1,6 +1,6 @@
 /// <summary>
 /// Parameter ids (DBParametrData rows) that DBController reads and writes. COLLECTION and PORTAL
-/// are the records that CollectionController (4500) and PortalController (4900) read by number.
+/// are the records that CollectionController (4500) and PortalController (4900) read.
 /// </summary>
 public enum SaveParamType
 {
