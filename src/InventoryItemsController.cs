@@ -669,7 +669,7 @@ public class InventoryItemsController : Singleton<InventoryItemsController> {
         if (_inventoryItems == null) //Если объект отсутствует - значит сейв не загружался и это первый запуск.
         {
             // First run: the last three backpack slots start locked.
-            availableSlot = new bool[6] { false, false, false, true, true, true };
+            availableSlot = new bool[MAX_ITEMS_IN_INVENTORY] { false, false, false, true, true, true };
             saveBlockData = true;
             blockData = new DBParametrData(1450);
             if (defaultItemsInventory != null && defaultItemsInventory.Any()) {
@@ -707,12 +707,12 @@ public class InventoryItemsController : Singleton<InventoryItemsController> {
 
         if (blockData == null) {
             // A save with no lock record unlocks every slot.
-            availableSlot = new bool[6] { false, false, false, false, false, false };
+            availableSlot = new bool[MAX_ITEMS_IN_INVENTORY] { false, false, false, false, false, false };
             saveBlockData = true;
             blockData = new DBParametrData(1450);
         } else {
-            availableSlot = new bool[6];
-            for (int i = 0; i < 6; i++)
+            availableSlot = new bool[MAX_ITEMS_IN_INVENTORY];
+            for (int i = 0; i < MAX_ITEMS_IN_INVENTORY; i++)
             {
                 // Reads the first six characters, so the stored string must be at least six long.
                 availableSlot[i] = blockData.StringValue[i] == '1';
