@@ -561,7 +561,7 @@ public class ItemBehaviour : MonoBehaviour, IGuidObject
     {
 
         state = ItemState.IsFlyingToBag;
-        ifNormal = cbhValue;
+        bagBarValue = cbhValue;
 
         CheckAndSetBackGround();
 
@@ -711,7 +711,7 @@ public class ItemBehaviour : MonoBehaviour, IGuidObject
 
     const int FLYOUT_FRAME_COUNT = 225;
     const float FLYOUT_TIME = 0.5f;
-    float ifNormal;
+    float bagBarValue;
 
     bool wasCenterAnimation;
 
@@ -772,7 +772,7 @@ public class ItemBehaviour : MonoBehaviour, IGuidObject
         if (isCrystalItem)
         {
             Singleton<CrystalController>.Instance.AddCrystals(Count);
-            ifNormal = 0;
+            bagBarValue = 0;
             Singleton<DBController>.Instance.AddToDeletableList(dbData);
             Singleton<ItemsController>.Instance.Items.Remove(this);
             Singleton<LightController>.Instance.StopLookOnItem(this);
@@ -783,7 +783,7 @@ public class ItemBehaviour : MonoBehaviour, IGuidObject
         if (isGoldItem)
         {
             Singleton<MoneyController>.Instance.AddMoney(Count);
-            ifNormal = 0;
+            bagBarValue = 0;
             Singleton<DBController>.Instance.AddToDeletableList(dbData);
             Singleton<ItemsController>.Instance.Items.Remove(this);
             Singleton<LightController>.Instance.StopLookOnItem(this);
@@ -794,7 +794,7 @@ public class ItemBehaviour : MonoBehaviour, IGuidObject
         if (isRollBallItem)
         {
             RollController.instance.OnGetBall();
-            ifNormal = 0;
+            bagBarValue = 0;
             Singleton<DBController>.Instance.AddToDeletableList(dbData);
             Singleton<LightController>.Instance.StopLookOnItem(this);
             Singleton<ItemsController>.Instance.Items.Remove(this);
@@ -807,7 +807,7 @@ public class ItemBehaviour : MonoBehaviour, IGuidObject
         if (isPortalItem)
         {
             PortalController.instance.CollectPart(this);
-            ifNormal = 0;
+            bagBarValue = 0;
             Singleton<DBController>.Instance.AddToDeletableList(dbData);
             Singleton<ItemsController>.Instance.Items.Remove(this);
             Destroy(gameObject);
@@ -816,7 +816,7 @@ public class ItemBehaviour : MonoBehaviour, IGuidObject
 
         if (IsUseableItem)
         {
-            ifNormal = 0;
+            bagBarValue = 0;
             (useableItem as IBuyAble).OnBuy(true);
             Singleton<ItemsController>.Instance.useableItemsBehaviour.Remove(this);
             Singleton<DBController>.Instance.AddToDeletableList(dbData);
@@ -860,7 +860,7 @@ public class ItemBehaviour : MonoBehaviour, IGuidObject
             RaiseCheckAchievment();
         }
 
-        ifNormal = 0;
+        bagBarValue = 0;
     }
 
     IEnumerator FlyOutScaleCoroutine(Vector3 start, Vector3 end)
