@@ -194,13 +194,13 @@ public class InventoryItemsController : Singleton<InventoryItemsController> {
             (item as IBuyAble).OnBuy(true);
         }
         var evName = "BUY_ITEM";
-        Hashtable quipOps = new Hashtable();
-        quipOps.Add("Name", item.gameObject.name);
-        quipOps.Add("Type", "Shop");
-        quipOps.Add("Price", item.GetBuyAbleParams().Cost);
-        quipOps.Add("Currency", item.GetBuyAbleParams().Currency);
+        Hashtable eventParams = new Hashtable();
+        eventParams.Add("Name", item.gameObject.name);
+        eventParams.Add("Type", "Shop");
+        eventParams.Add("Price", item.GetBuyAbleParams().Cost);
+        eventParams.Add("Currency", item.GetBuyAbleParams().Currency);
 
-        GameCenterController.ReportEvent(evName, quipOps);
+        GameCenterController.ReportEvent(evName, eventParams);
     }
 
     /// <summary>
