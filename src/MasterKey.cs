@@ -18,11 +18,11 @@ public class MasterKey : AbstractItem, IGuidObject, ICanBeAddedToPanel, IBuyAble
     }
 
     public string ItemGUIDString { get; private set; }
-    public void OnBuy(bool NaN)
+    public void OnBuy(bool onlyInventory)
     {
         // The purchase is saved before the key is put into a slot; the -1 and the flag are passed
         // on to SetItemToSlot as given.
         Singleton<InventoryItemsController>.Instance.SaveBuyInfoMasterKey();
-        Singleton<InventoryItemsController>.Instance.SetItemToSlot( this, NaN, -1);
+        Singleton<InventoryItemsController>.Instance.SetItemToSlot( this, onlyInventory, -1);
     }
 }
