@@ -252,8 +252,7 @@ public class ItemBehaviour : MonoBehaviour, IGuidObject
         {
             // Contained is read back from the body's kinematic flag, so anything else that changes
             // isKinematic also changes this value.
-            bool one = true;
-            return RigidBody.isKinematic == one;
+            return RigidBody.isKinematic;
         }
         private set
         {
@@ -385,12 +384,9 @@ public class ItemBehaviour : MonoBehaviour, IGuidObject
             bgGoList = new List<GameObject>();
         }
         SoundsController.instance.PlaySound(AudioTypes.NEW_OBJECT_FIND, false);
-        bg = (Instantiate(Singleton<ItemsController>.Instance.specialTeleport)
-                           as GameObject).transform;
-        Transform top = (Instantiate(Singleton<ItemsController>.Instance.specialTeleportTop)
-                           as GameObject).transform;
-        Transform top2 = (Instantiate(Singleton<ItemsController>.Instance.specialTeleportTopText)
-       as GameObject).transform; 
+        bg = Instantiate(Singleton<ItemsController>.Instance.specialTeleport).transform;
+        Transform top = Instantiate(Singleton<ItemsController>.Instance.specialTeleportTop).transform;
+        Transform top2 = Instantiate(Singleton<ItemsController>.Instance.specialTeleportTopText).transform; 
         bg.SetParent(SpriteRenderer.transform);
         top.SetParent(bg.transform);
         top2.SetParent(top);
@@ -438,12 +434,9 @@ public class ItemBehaviour : MonoBehaviour, IGuidObject
         }
         SoundsController.instance.PlaySound(AudioTypes.NEW_OBJECT_FIND, false);
 
-        bg = (Instantiate(Singleton<ItemsController>.Instance.specialQuest)
-                           as GameObject).transform;
-        Transform top = (Instantiate(Singleton<ItemsController>.Instance.specialQuestTop)
-                           as GameObject).transform;
-        Transform top2 = (Instantiate(Singleton<ItemsController>.Instance.specialQuestTopText)
-                           as GameObject).transform;
+        bg = Instantiate(Singleton<ItemsController>.Instance.specialQuest).transform;
+        Transform top = Instantiate(Singleton<ItemsController>.Instance.specialQuestTop).transform;
+        Transform top2 = Instantiate(Singleton<ItemsController>.Instance.specialQuestTopText).transform;
         bg.SetParent(SpriteRenderer.transform);
         top.SetParent(bg.transform);
         top2.SetParent(top);
@@ -480,12 +473,9 @@ public class ItemBehaviour : MonoBehaviour, IGuidObject
         SoundsController.instance.PlaySound(AudioTypes.NEW_OBJECT_FIND, false);
         haveBg = true;
 
-        bg = (Instantiate(Singleton<ItemsController>.Instance.specialCollection)
-                           as GameObject).transform;
-        Transform top = (Instantiate(Singleton<ItemsController>.Instance.specialCollectionTop)
-                           as GameObject).transform;
-        Transform top2 = (Instantiate(Singleton<ItemsController>.Instance.specialCollectionTopText)
-                           as GameObject).transform;
+        bg = Instantiate(Singleton<ItemsController>.Instance.specialCollection).transform;
+        Transform top = Instantiate(Singleton<ItemsController>.Instance.specialCollectionTop).transform;
+        Transform top2 = Instantiate(Singleton<ItemsController>.Instance.specialCollectionTopText).transform;
         bg.SetParent(SpriteRenderer.transform);
         top.SetParent(bg.transform);
         top2.SetParent(top);
@@ -571,7 +561,7 @@ public class ItemBehaviour : MonoBehaviour, IGuidObject
     {
 
         state = ItemState.IsFlyingToBag;
-        ifNormal = cbhValue;
+        bagBarValue = cbhValue;
 
         CheckAndSetBackGround();
 
@@ -721,7 +711,7 @@ public class ItemBehaviour : MonoBehaviour, IGuidObject
 
     const int FLYOUT_FRAME_COUNT = 225;
     const float FLYOUT_TIME = 0.5f;
-    float ifNormal;
+    float bagBarValue;
 
     bool wasCenterAnimation;
 
@@ -782,7 +772,7 @@ public class ItemBehaviour : MonoBehaviour, IGuidObject
         if (isCrystalItem)
         {
             Singleton<CrystalController>.Instance.AddCrystals(Count);
-            ifNormal = 0;
+            bagBarValue = 0;
             Singleton<DBController>.Instance.AddToDeletableList(dbData);
             Singleton<ItemsController>.Instance.Items.Remove(this);
             Singleton<LightController>.Instance.StopLookOnItem(this);
@@ -793,7 +783,7 @@ public class ItemBehaviour : MonoBehaviour, IGuidObject
         if (isGoldItem)
         {
             Singleton<MoneyController>.Instance.AddMoney(Count);
-            ifNormal = 0;
+            bagBarValue = 0;
             Singleton<DBController>.Instance.AddToDeletableList(dbData);
             Singleton<ItemsController>.Instance.Items.Remove(this);
             Singleton<LightController>.Instance.StopLookOnItem(this);
@@ -804,7 +794,7 @@ public class ItemBehaviour : MonoBehaviour, IGuidObject
         if (isRollBallItem)
         {
             RollController.instance.OnGetBall();
-            ifNormal = 0;
+            bagBarValue = 0;
             Singleton<DBController>.Instance.AddToDeletableList(dbData);
             Singleton<LightController>.Instance.StopLookOnItem(this);
             Singleton<ItemsController>.Instance.Items.Remove(this);
@@ -817,7 +807,7 @@ public class ItemBehaviour : MonoBehaviour, IGuidObject
         if (isPortalItem)
         {
             PortalController.instance.CollectPart(this);
-            ifNormal = 0;
+            bagBarValue = 0;
             Singleton<DBController>.Instance.AddToDeletableList(dbData);
             Singleton<ItemsController>.Instance.Items.Remove(this);
             Destroy(gameObject);
@@ -826,7 +816,7 @@ public class ItemBehaviour : MonoBehaviour, IGuidObject
 
         if (IsUseableItem)
         {
-            ifNormal = 0;
+            bagBarValue = 0;
             (useableItem as IBuyAble).OnBuy(true);
             Singleton<ItemsController>.Instance.useableItemsBehaviour.Remove(this);
             Singleton<DBController>.Instance.AddToDeletableList(dbData);
@@ -870,7 +860,7 @@ public class ItemBehaviour : MonoBehaviour, IGuidObject
             RaiseCheckAchievment();
         }
 
-        ifNormal = 0;
+        bagBarValue = 0;
     }
 
     IEnumerator FlyOutScaleCoroutine(Vector3 start, Vector3 end)
