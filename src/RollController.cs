@@ -169,7 +169,7 @@ public class RollController : MonoBehaviour, ISaveObjectOnPause
         SlotContentEntry[] sce = new SlotContentEntry[slotContent.Count];
         for (int i = 0; i < slotContent.Count; i++)
         {
-            var ace = slotContent[i];
+            var allContent = slotContent[i];
             var entry = new SlotContentEntry();
             sce[i] = entry;
 
@@ -182,8 +182,8 @@ public class RollController : MonoBehaviour, ISaveObjectOnPause
             }
 
             // currentLevel must be a valid index into both arrays of every entry.
-            entry.item = ace.itemsByLevel[currentLevel];
-            entry.count = ace.countByLevel[currentLevel];
+            entry.item = allContent.itemsByLevel[currentLevel];
+            entry.count = allContent.countByLevel[currentLevel];
         }
 
         return sce;
