@@ -59,15 +59,15 @@ public class AchievementsController : ExEvent.EventBehaviour
     private AchievementStage CreateAchievementStage(AchievementData ach, int index, float progress, AchievementStageStatus completed)
     {
 
-        AchievementStage ts = null;
+        AchievementStage achStage = null;
             
-            ts = new GameObject().AddComponent<AchievementStage>();
-            ts.Init(ach, index, progress,completed);
+            achStage = new GameObject().AddComponent<AchievementStage>();
+            achStage.Init(ach, index, progress,completed);
 
-            ts.transform.SetParent(transform);
-            stages.Add(ts);
+            achStage.transform.SetParent(transform);
+            stages.Add(achStage);
 
-        return ts;
+        return achStage;
     }
 
     private void Load()
