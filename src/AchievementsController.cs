@@ -56,13 +56,13 @@ public class AchievementsController : ExEvent.EventBehaviour
         return achStage;
     }
 
-    private AchievementStage CreateAchievementStage(AchievementData ach, int index, float progress, AchievementStageStatus completed)
+    private AchievementStage CreateAchievementStage(AchievementData ach, int index, float progress, AchievementStageStatus status)
     {
 
         AchievementStage achStage = null;
             
             achStage = new GameObject().AddComponent<AchievementStage>();
-            achStage.Init(ach, index, progress,completed);
+            achStage.Init(ach, index, progress,status);
 
             achStage.transform.SetParent(transform);
             stages.Add(achStage);
