@@ -122,9 +122,9 @@ public class AchievementWindow : AbstractWindow<AchievementWindow>
 			return;
 		}
 		float y = group.GetComponent<RectTransform>().sizeDelta.y;
-		float yyy = -obj.anchoredPosition.y ;
-		float z = y - yyy;
-		// The expression reduces to y - yyy - screen/2. Example: y=1000, yyy=300, screen=400 gives
+		float posY = -obj.anchoredPosition.y ;
+		float z = y - posY;
+		// The expression reduces to y - posY - screen/2. Example: y=1000, posY=300, screen=400 gives
 		// 500.
 		Vector2 pos = new Vector2 (0, y / 2 + (y / 2 - z) - screenRect.sizeDelta.y + screenRect.sizeDelta.y / 2);
 		if (pos.y < 0) {
