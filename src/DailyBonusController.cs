@@ -334,8 +334,8 @@ public class DailyBonusController : MonoBehaviour
             coordinates = list.ToArray();
         }
 
-        var rend = coordinates[UnityEngine.Random.Range(0, coordinates.Length)];
-        return UnityEngine.Random.Range(rend.x, rend.y);
+        var range = coordinates[UnityEngine.Random.Range(0, coordinates.Length)];
+        return UnityEngine.Random.Range(range.x, range.y);
     }
 
     public int GetItemCount()
