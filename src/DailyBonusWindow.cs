@@ -32,9 +32,9 @@ public class DailyBonusWindow : AbstractWindow<DailyBonusWindow>
 	{
 	    // The window is deactivated only after the Spine "Out" animation ends, so the hide
 	    // animation plays in full.
-	    animation.state.End += (delegate(TrackEntry state)
+	    animation.state.End += (delegate(TrackEntry trackEntry)
 	    {
-	        if (state.Animation.Name == "Out")
+	        if (trackEntry.Animation.Name == "Out")
 	        {
 	            gameObject.SetActive(false);
 	            OnHide();
