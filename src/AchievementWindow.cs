@@ -40,7 +40,7 @@ public class AchievementWindow : AbstractWindow<AchievementWindow>
 		List<AchievementStage> list = AchievementsController.instance.GetStages();
 	    foreach (AchievementStage stage in list)
 		{
-			GameObject panel = GameObject.Instantiate(panelPrefab.gameObject) as GameObject;
+			GameObject panel = GameObject.Instantiate(panelPrefab.gameObject);
 			panel.SetActive(true);
 			panel.transform.SetParent(panelsParent);
 			AchievementWindowPanel panelController = panel.GetComponent<AchievementWindowPanel>();
