@@ -37,8 +37,7 @@ public class AchievementWindow : AbstractWindow<AchievementWindow>
 	/// </summary>
 	public void Init()
 	{
-		List<AchievementStage> list = AchievementsController.instance.GetStages();
-	    foreach (AchievementStage stage in list)
+	    foreach (AchievementStage stage in AchievementsController.instance.GetStages())
 		{
 			GameObject panel = GameObject.Instantiate(panelPrefab.gameObject);
 			panel.SetActive(true);

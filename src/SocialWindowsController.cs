@@ -173,8 +173,7 @@ public class SocialWindowsController : MonoBehaviour {
                 onStickerClickAction = action;
                 sticker.SetActive(true);
                 sticker.GetComponent<Animation>().Play("ShowButton");
-                bool tenMinutes = PlayerPrefs.HasKey("tenMinutes");
-                if (!tenMinutes)
+                if (!PlayerPrefs.HasKey("tenMinutes"))
                 {
                     PlayerPrefs.SetInt("tenMinutes", 1);
                     PlayerPrefs.Save();
