@@ -732,7 +732,7 @@ public class DonatPopup : AbstractWindow<DonatPopup>
     {
         int combo = DailyBonusController.instance.GetDayCombo();
         // Fills combo + 1 progress cells, capped at 11, so pbElements needs at least 11 entries.
-        for (int i = 0; i < 11 && i <= combo; i++)
+        for (int i = 0; i < DailyBonusController.MAX_DAY && i <= combo; i++)
         {
             pbElements[i].sprite = BonusPBACtiveSprite;
         }
