@@ -115,8 +115,7 @@ public class BlurEffect : MonoBehaviour
             var anyWindowOpen = InterfaceController.instance.GetAnyWindowOpen();
             if (anyWindowOpen == null)
                 return;
-            var b = anyWindowOpen.GetComponent<BlurBG>();
-            if (!b)
+            if (!anyWindowOpen.GetComponent<BlurBG>())
                 return;
             disableBlur.enabled = true;    
         }

@@ -105,8 +105,6 @@ public class FollowBehaviour : MonoBehaviour {
             newOffset = prevOnTopValue ? offsetYOnTop : 0;
         }
 
-        Vector3 pos = new Vector3(ObjectToFollow.transform.position.x, ObjectToFollow.transform.position.y + newOffset, transform.position.z);
-        
-        transform.position = pos;
+        transform.position = new Vector3(ObjectToFollow.transform.position.x, ObjectToFollow.transform.position.y + newOffset, transform.position.z);
     }
 }

@@ -61,9 +61,7 @@ public class FrameTutorialController : Singleton<FrameTutorialController>
     /// </summary>
     public Sprite LoadTutorialFromResources(FrameTutorialTypes frame)
     {
-        Sprite img = Resources.Load<Sprite>(LOAD_PATH + frame);
-
-        return img;
+        return Resources.Load<Sprite>(LOAD_PATH + frame);
     }
 
     /// <summary>
