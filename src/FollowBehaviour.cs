@@ -54,8 +54,6 @@ public class FollowBehaviour : MonoBehaviour {
             newOffset = prevOnTopValue ? offsetYOnTop : 0;
         }
 
-        float yOffset = newOffset;
-
         // Mathf.Lerp clamps t to 1, so x snaps to the target once Time.time passes 1. While
         // sleeping, t reaches 1 only at 400 seconds. For example, Time.time 200 gives 0.5.
         float t = sleepController != null && sleepController.IsSleeping ? Time.time / 400 : Time.time;
@@ -81,9 +79,6 @@ public class FollowBehaviour : MonoBehaviour {
 
         Vector3 point = new Vector3(x, y, transform.position.z);
 
-         
-                      float wantedSmoothing = this.dampTime;
-        
         // The clamped t is 0.95 when the target's y is at or below 0.7 and 0.7 at 1.7 or above.
         // That is the share of the gap closed each frame. x is then overwritten with the
         // unsmoothed value.
