@@ -370,7 +370,7 @@ public class FrameTutorialWindow : AbstractWindow<FrameTutorialWindow>
 	public override void OnEnable()
 	{
 		base.OnEnable();
-		scrollRect.onValueChanged.AddListener(Call);
+		scrollRect.onValueChanged.AddListener(OnScrollValueChanged);
 		scrollRect.GetComponent<HorizontalScrollSnap>().onScrollFinish += OnOnScrollFinish;
 		SoundsController.instance.SetTutorialSnapShot(true);
 	}
@@ -380,11 +380,11 @@ public class FrameTutorialWindow : AbstractWindow<FrameTutorialWindow>
 		SetCounter(i);
 	}
 
-	private void Call(Vector2 arg0)
+	private void OnScrollValueChanged(Vector2 position)
 	{
 		// A drag counts as a swipe only once the scroll moves past 0.01, which gates the swipe
 		// sound.
-		if (arg0.x > 0.01f && scrollingByHand)
+		if (position.x > 0.01f && scrollingByHand)
 		{
 			scrolled = true;
 		}
