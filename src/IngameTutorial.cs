@@ -81,7 +81,7 @@ public class IngameTutorial : ExEvent.EventBehaviour
 	[ExEventHandler(typeof(UIEvents.OnWindowShow), false)]
 	public virtual void OnFrameTutorialShow(UIEvents.OnWindowShow e)
 	{
-		if(e.type.GetComponent<FrameTutorialWindow>() == null)
+		if(e.window.GetComponent<FrameTutorialWindow>() == null)
 		{
 			return;
 		}
@@ -92,7 +92,7 @@ public class IngameTutorial : ExEvent.EventBehaviour
 	[ExEventHandler(typeof(UIEvents.OnWindowHide), false)]
 	public virtual void OnFrameTutorialHide(UIEvents.OnWindowHide e)
 	{
-		if(e.type.GetComponent<FrameTutorialWindow>() == null)
+		if(e.window.GetComponent<FrameTutorialWindow>() == null)
 		{
 			return;
 		}

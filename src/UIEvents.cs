@@ -8,12 +8,12 @@ public class UIEvents : MonoBehaviour
     public sealed class OnWindowShow : ExEvent.BaseEvent
     {
 
-        public OnWindowShow(GameObject type)
+        public OnWindowShow(GameObject window)
         {
-            this.type = type;
+            this.window = window;
         }
 
-        public GameObject type { get; private set; }
+        public GameObject window { get; private set; }
 
         public static void Call(GameObject window)
         {
@@ -28,12 +28,12 @@ public class UIEvents : MonoBehaviour
     public sealed class OnWindowHide : ExEvent.BaseEvent
     {
 
-        public OnWindowHide(GameObject type)
+        public OnWindowHide(GameObject window)
         {
-            this.type = type;
+            this.window = window;
         }
 
-        public GameObject type { get; private set; }
+        public GameObject window { get; private set; }
 
         public static void Call(GameObject window)
         {
