@@ -47,7 +47,7 @@ public class BirdSpawner : MonoBehaviour {
     void SpawnBird() {
 
 
-        var birdObj = Instantiate(bird.gameObject) as GameObject;
+        var birdObj = Instantiate(bird.gameObject);
         birdObj.transform.SetParent(gameObject.transform);
         // Scale is copied from the prefab before reparenting changes it.
         birdObj.transform.localScale = bird.transform.localScale;

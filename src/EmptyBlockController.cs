@@ -134,7 +134,7 @@ public class EmptyBlockController : BlockController
 
         if(Dino == null) {
             // A Dino is cloned from the map's EmptyFull template the first time a sprite is given.
-            var dino = Instantiate(Singleton<Map>.Instance.EmptyFull.Dino.gameObject) as GameObject;
+            var dino = Instantiate(Singleton<Map>.Instance.EmptyFull.Dino.gameObject);
             dino.transform.SetParent(transform);
             dino.transform.localPosition = Singleton<Map>.Instance.EmptyFull.Dino.transform.localPosition;
             dino.transform.localScale = Singleton<Map>.Instance.EmptyFull.Dino.transform.localScale;

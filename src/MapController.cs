@@ -1632,7 +1632,7 @@ public class MapController : Singleton<MapController>
         if (animateBigExplode)
         {
             var explodeClone = UnityEngine.Object.Instantiate(BombExplode,
-                center, BombExplode.transform.rotation) as GameObject;
+                center, BombExplode.transform.rotation);
             explodeClone.SetActive(false);
             explodeClone.SetActive(true);
             if (explodeScale.HasValue)
@@ -1798,7 +1798,7 @@ public class MapController : Singleton<MapController>
                 GameObject dropDustAnimation = dropDustAnimationsList.FirstOrDefault(o => !o.activeInHierarchy);
                 if (dropDustAnimation == null)
                 {
-                    dropDustAnimation = Instantiate(DropDust, nc.Position, DropDust.transform.localRotation) as GameObject;
+                    dropDustAnimation = Instantiate(DropDust, nc.Position, DropDust.transform.localRotation);
                     dropDustAnimationsList.Add(dropDustAnimation);
                 }
                 else
@@ -1820,7 +1820,7 @@ public class MapController : Singleton<MapController>
         GameObject dropDustAnimation = dropDustAnimationsList.FirstOrDefault(o => !o.activeInHierarchy);
         if (dropDustAnimation == null)
         {
-            dropDustAnimation = Instantiate(DropDust, pos, DropDust.transform.localRotation) as GameObject;
+            dropDustAnimation = Instantiate(DropDust, pos, DropDust.transform.localRotation);
             dropDustAnimationsList.Add(dropDustAnimation);
         }
         else
@@ -1865,7 +1865,7 @@ public class MapController : Singleton<MapController>
         }
         else
         {
-            MoveBlock = Instantiate(isDogDig ? BlockMoveSample : BlockMoveEnemySample) as GameObject;
+            MoveBlock = Instantiate(isDogDig ? BlockMoveSample : BlockMoveEnemySample);
             MoveBlock.transform.position = new Vector3(original.transform.position.x, original.transform.position.y,
                 0.0f);
             Material uMaterialUp = null;

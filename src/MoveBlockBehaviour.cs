@@ -111,7 +111,7 @@ public class MoveBlockBehaviour : MonoBehaviour
     {
         if (dustAnimation != null)
         {
-            GameObject dust = Instantiate(dustAnimation, transform.position, Quaternion.identity) as GameObject;
+            GameObject dust = Instantiate(dustAnimation, transform.position, Quaternion.identity);
             dust.SetActive(true);
         }
     }
